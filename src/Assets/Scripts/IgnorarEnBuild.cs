@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class IgnorarEnBuild : MonoBehaviour
+{
+    public bool ignorarNotEarly = false;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[DisallowMultipleComponent, RequireComponent(typeof(ColorDePaleta))]
+public class ElementoDeEscenario : MonoBehaviour {
+}
