@@ -155,14 +155,14 @@ public class TimeManager : MonoBehaviour
 
         if (ConfiguracionShadowBrawlers.AudioMixerSfxGlobal)
         {
-            TimeManagerConfig config = ConfiguracionShadowBrawlers.TimeManagerConfig;
+            ConfiguracionShadowBrawlers.ConfigTimeManager config = ConfiguracionShadowBrawlers.TimeManagerConfig;
             float sfxp = config.slowDownSFX * slowDownSFX;
             timescaleSFX = (1 - sfxp) + (sfxp) * Time.timeScale;
             ConfiguracionShadowBrawlers.AudioMixerSfxGlobal.audioMixer.SetFloat("Pitch", timescaleSFX);
         }
         if (ConfiguracionShadowBrawlers.AudioMixerMusicaGlobal)
         {
-            TimeManagerConfig config = ConfiguracionShadowBrawlers.TimeManagerConfig;
+            ConfiguracionShadowBrawlers.ConfigTimeManager config = ConfiguracionShadowBrawlers.TimeManagerConfig;
             float musp = config.slowDownMusic * slowDownMusic;
             timescaleMusic = (1 - musp) + (musp) * Time.timeScale;
             ConfiguracionShadowBrawlers.AudioMixerMusicaGlobal.audioMixer.SetFloat("Pitch", timescaleMusic);

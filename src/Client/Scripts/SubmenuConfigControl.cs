@@ -1,14 +1,10 @@
 using UnityEngine;
-using GallaRia.Traduccion;
-using ControlMejorado;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using Rewired;
 using UnityEngine.Serialization;
-using ModoDeJuego.Multijugador;
-using GallaRia;
 
 public class SubmenuConfigControl : MenuGenerico{
 	MenuControles padre;

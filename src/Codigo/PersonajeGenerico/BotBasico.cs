@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Animations;
 using UnityEngine.SceneManagement;
-using UnityEngine.U2D;
 
 /// <summary>
 /// Combinación de GUI mientras (Idle, Atento, Alerta), combinación de GUI completa (Patrullando, Persiguiendo) y cuando está buscando algo.

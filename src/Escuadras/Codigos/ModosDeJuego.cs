@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Rewired.UI.ControlMapper;
 using UnityEngine;
 
 /** @ingroup TOP

@@ -28,7 +28,7 @@ public class DisponibilidadColorManager
     /// <returns>-1 en caso de no encontrar ninguno</returns>
     public int PrimerColorLibre()
     {
-        if (Equipos == DescriptorModoJuego.ModoEquipos.Libre || Equipos == DescriptorModoJuego.ModoEquipos.EquiposLibres || !equiposDefinidos)
+        if (Equipos == DescriptorModoJuego.ModoEquipos.SinEquipos || Equipos == DescriptorModoJuego.ModoEquipos.EquiposLibres || !equiposDefinidos)
         {
             for (int i = 0; i < PaletasDeColores.JugadorCount; i++)
             {
@@ -60,7 +60,7 @@ public class DisponibilidadColorManager
     public bool ColorOcupable(int col)
     {
         var modoEquipos = Equipos;
-        if (modoEquipos == DescriptorModoJuego.ModoEquipos.Libre)
+        if (modoEquipos == DescriptorModoJuego.ModoEquipos.SinEquipos)
         {
             return !coloresOcupados.Contains(col);
         }
@@ -96,7 +96,7 @@ public class DisponibilidadColorManager
     /// <returns>Si y solo si hay un compañero en ese color</returns>
     public bool ColorTeam(int c)
     {
-        if (Equipos == DescriptorModoJuego.ModoEquipos.Libre) return false;
+        if (Equipos == DescriptorModoJuego.ModoEquipos.SinEquipos) return false;
 
         // A menos de que el jugador se haya pre-seleccionado el color, al final no hay equipos.
         if (ColorOcupado(c) && ColorPreseleccionado(c))

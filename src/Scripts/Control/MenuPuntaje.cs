@@ -204,7 +204,7 @@ public class MenuPuntaje : MonoBehaviour
         {
             if (j.Puntos == mayorPuntajeGanador)
             {
-                StartCoroutine(j.Liberar(gameObject, inmediato: false));
+                StartCoroutine(j.Liberar(gameObject, false));
             }
         }
 

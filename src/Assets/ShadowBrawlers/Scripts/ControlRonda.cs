@@ -239,7 +239,7 @@ public abstract class ControlRonda : MonoBehaviour
             Partida.Actual.StartCoroutine(ContinuarUnlockSkin(armaParaDesbloquear, pauseTemp, jugador));
         };
         Transicion.AlFadeOutSuave.AddListener(outEv);
-        Transicion.Iniciar(sb.Position, tP: Transicion.PointType.InOut, oculto: true);
+        Transicion.Iniciar(sb.Position, Transicion.PointType.InOut, true);
     }
 
     IEnumerator ContinuarUnlockSkin(Arma armaParaDesbloquear, bool pauseTemp, Jugador jugador)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using AnimadorEsqueleto;
 using InstantReplay;
 
 public class Bombita : Ataque

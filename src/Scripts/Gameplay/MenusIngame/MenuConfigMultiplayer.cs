@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Direccion = Direccion8;
 using UnityEngine.Events;
 
 public class MenuConfigMultiplayer : MenuGenerico
@@ -171,7 +170,7 @@ public class MenuConfigMultiplayer : MenuGenerico
         if (valor && menuConfirmarReplay && MenuAvisoConfirmar.NoFueMostrado(menuConfirmarReplay))
         {
             var _menuConfirmarReplay = Instantiate(menuConfirmarReplay);
-            _menuConfirmarReplay.PopUp.Desbloquear().cerrable = false;
+            PopUpGenerico.Desbloquear(_menuConfirmarReplay.PopUp).cerrable = false;
             _menuConfirmarReplay.volverCierra = false;
             _menuConfirmarReplay.AlElegir.AddListener(
                 resultado =>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Direccion = Direccion8;
 using Lista = System.Collections.Generic.List<ControlGenerico>;
 using System.Collections.Generic;
 

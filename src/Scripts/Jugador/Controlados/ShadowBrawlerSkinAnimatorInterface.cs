@@ -40,7 +40,7 @@ public class ShadowBrawlerSkinAnimatorInterface : MonoBehaviour, IInstantReplayK
 					SpriteRenderer.sharedMaterial =
 						ConfiguracionShadowBrawlers.MaterialMono;
 					SpriteRenderer.color =
-						jugador? jugador.Color : PaletasDeColores.AleatorioJugador;
+						jugador? jugador.Color : (ColorIndexado)PaletasDeColores.AleatorioJugador;
 					break;
 				case EstadoVisible.Invertido:
 					SpriteRenderer.sharedMaterial =

@@ -1,4 +1,3 @@
-using Mivoro.VFX;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

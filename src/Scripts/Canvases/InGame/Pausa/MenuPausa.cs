@@ -177,7 +177,7 @@ public class MenuPausa : MenuGenerico
             dispColManager.Deseleccionar(colorElegidoIndex);
 
             colorElegidoIndex = dispColManager.ColorSiguiente(colorElegidoIndex, dir);
-            while (dispColManager.Equipos == TeamMode.StockPorRonda && dispColManager.ColorOcupado(colorElegidoIndex))
+            while (dispColManager.Equipos == DescriptorModoJuego.ModoEquipos.SinEquipos && dispColManager.ColorOcupado(colorElegidoIndex))
             {
                 colorElegidoIndex = dispColManager.ColorSiguiente(colorElegidoIndex, dir);
             }
@@ -207,7 +207,7 @@ public class MenuPausa : MenuGenerico
 
             colorElegidoIndex = dispColManager.PrimerColorLibre();
 
-            while (dispColManager.Equipos == TeamMode.StockPorRonda && dispColManager.ColorOcupado(colorElegidoIndex))
+            while (dispColManager.Equipos == DescriptorModoJuego.ModoEquipos.SinEquipos && dispColManager.ColorOcupado(colorElegidoIndex))
                 colorElegidoIndex = dispColManager.ColorSiguiente(colorElegidoIndex, 1);
 
             skin.Color = PaletasDeColores.Jugador(colorElegidoIndex);
@@ -300,7 +300,7 @@ public class MenuPausa : MenuGenerico
             if (fondo) fondo.enabled = enabled;
 
 
-            tiempoPausa = new EstadoTiempo(0f, "Pausa", interrumpirAlseleccionarMismoTipo: false, confgelarAnimTerminada: true);
+            tiempoPausa = new EstadoTiempo(0f, "Pausa");
             TimeManager.Add(tiempoPausa);
             TimeManager.slowDownSFX = downscaleSFX;
             TimeManager.slowDownMusic = 1f / ConfiguracionShadowBrawlers.TimeManagerConfig.slowDownMusic;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using MivoroUtils;
 
 public abstract class Arma : Colectable {
 

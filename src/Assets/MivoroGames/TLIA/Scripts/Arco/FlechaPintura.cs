@@ -1,4 +1,3 @@
-using Mivoro.VFX;
 using UnityEngine;
 
 public class FlechaPintura : Flecha

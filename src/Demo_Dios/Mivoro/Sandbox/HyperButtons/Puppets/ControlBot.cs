@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-using MivoroKeys = Rewired.KeyboardKeyCode;
 
 public class ControlBot : ControlGenerico
 {

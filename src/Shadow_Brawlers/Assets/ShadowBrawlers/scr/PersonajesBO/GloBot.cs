@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using AudioHelm;
 
 public class GloBot : PersonajeGenerico
 {
@@ -192,7 +191,7 @@ public class GloBot : PersonajeGenerico
 		ataque.enabled = false;
 		ActivacionAutomatica = tiempoActivacionAutomatica;
 		rebotaOrig = rebotaContra.layerMask;
-		Atacable.AddListener(AlRecibirAtaque);
+		Atacable.AlRecibirAtaque.AddListener(AlRecibirAtaque);
 		ataque.AlSerBloqueado.AddListener(AlSerBloqueado);
 	}
 	Atacable atacable;

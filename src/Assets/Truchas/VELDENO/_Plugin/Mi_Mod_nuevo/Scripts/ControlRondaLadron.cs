@@ -493,7 +493,7 @@ public class ControlRondaLadron : ControlRonda {
 
 	IEnumerator Siguiente(bool siguienteRonda){
 		if(!siguienteRonda){
-			yield return StartCoroutine(Partida.TerminarRondaDefault(isLastRound:false));
+			yield return StartCoroutine(Partida.TerminarRondaDefault(donavpunt: false));
 			yield return StartCoroutine(Partida.ReplayOrContinuar(Navegacion.DoNavegarAPuntaje));
 		} else {
 			yield return StartCoroutine(SiguienteConDelay());
