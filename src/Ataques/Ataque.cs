@@ -21,7 +21,7 @@ public class Ataque : MonoBehaviour
     public UnityEventProteccion AlSerBloqueado = new UnityEventProteccion();
 
     protected bool interrumpido;
-    protected new Collider2D collider;
+    protected Collider2D collider;
     protected ContactFilter2D filtroAtacable;
     protected Atacable atacableAhora;
     protected Collider2D colliderAhora;

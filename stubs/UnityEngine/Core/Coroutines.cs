@@ -97,7 +97,7 @@ namespace UnityEngine
                 if (!more)
                 {
                     co.stack.Pop();
-                    if (co.stack.Count == 0) co.done = true;
+                    if (co.stack.Count == 0) { co.done = true; ResumeWaiters(co); }
                     continue;
                 }
                 object y = top.Current;
@@ -107,6 +107,13 @@ namespace UnityEngine
                 if (y is WaitForSeconds w) co.resumeTime = Time.timeD + w.seconds;
                 return;
             }
+        }
+
+        // A coroutine waiting on one that just ended goes on at once.
+        static void ResumeWaiters(Coroutine ended)
+        {
+            foreach (var co in all.ToArray())
+                if (!co.done && co.waitingFor == (object)ended && !co.owner.destroyed) Step(co);
         }
 
         internal static void Run(Phase phase)

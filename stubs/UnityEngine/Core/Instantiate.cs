@@ -41,7 +41,7 @@ namespace UnityEngine
             }
 
             GameObject root = CloneTree(src, map);
-            foreach (var pair in map)
+            foreach (var pair in new List<KeyValuePair<object, object>>(map))
                 if (pair.Key is Component c) CopyFields(c, (Component)pair.Value, map, 0, true);
             root.name = src.name + "(Clone)";
 

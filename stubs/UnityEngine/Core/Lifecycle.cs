@@ -46,6 +46,17 @@ namespace UnityEngine
 
         internal static bool Has(Object target, string name) { return Find(target.GetType(), name, false) != null; }
 
+        // Calls each handler of an engine event; one that throws is logged and the others still run.
+        internal static void Raise(Delegate handlers, params object[] args)
+        {
+            if (handlers is null) return;
+            foreach (var h in handlers.GetInvocationList())
+            {
+                try { h.DynamicInvoke(args); }
+                catch (TargetInvocationException e) { Report(e.InnerException); }
+            }
+        }
+
         internal static void Report(Exception e)
         {
             while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;

@@ -127,7 +127,7 @@ namespace UnityEngine.SceneManagement
                 building = null;
                 Lifecycle.EndDefer();
             }
-            sceneLoaded?.Invoke(new Scene(data), mode);
+            Messages.Raise(sceneLoaded, new Scene(data), mode);
         }
 
         static Action FindBuilder(string path)
@@ -146,7 +146,7 @@ namespace UnityEngine.SceneManagement
             data.loaded = false;
             loaded.Remove(data);
             if (active == data) active = loaded.Count > 0 ? loaded[0] : null;
-            sceneUnloaded?.Invoke(new Scene(data));
+            Messages.Raise(sceneUnloaded, new Scene(data));
         }
     }
 }

@@ -36,7 +36,7 @@ namespace UnityEngine
         {
             if (quitRequested) return;
             quitRequested = true;
-            quitting?.Invoke();
+            Messages.Raise(quitting);
         }
     }
 
