@@ -13,9 +13,12 @@ namespace UnityEngine
     {
         static GameObject prefabHolder;
 
+        static List<(MethodInfo m, RuntimeInitializeLoadType when)> afterLoad;
+
         // Runs the [RuntimeInitializeOnLoadMethod] methods of the game's assemblies (all loaded assemblies that use
-        // UnityEngine when none is given): BeforeSceneLoad ones, then loads the first scene, then the others.
-        public static void Iniciar(string primeraEscena, params Assembly[] juego)
+        // UnityEngine when none is given): BeforeSceneLoad ones now, the others once the first scene has loaded
+        // (primeraEscena, loaded at once, or else the first scene the host or the game loads).
+        public static void Iniciar(string primeraEscena = null, params Assembly[] juego)
         {
             var methods = new List<(MethodInfo m, RuntimeInitializeLoadType when)>();
             foreach (var asm in juego.Length > 0 ? juego : GameAssemblies())
@@ -24,7 +27,16 @@ namespace UnityEngine
                         if (m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>() is RuntimeInitializeOnLoadMethodAttribute a)
                             methods.Add((m, a.loadType));
             RunInitializers(methods, RuntimeInitializeLoadType.BeforeSceneLoad);
-            SceneManager.LoadNow(primeraEscena, LoadSceneMode.Single);
+            afterLoad = methods;
+            if (primeraEscena != null) SceneManager.LoadNow(primeraEscena, LoadSceneMode.Single);
+        }
+
+        // Called by SceneManager after each load: the first one after Iniciar runs the AfterSceneLoad methods.
+        internal static void SceneLoaded()
+        {
+            if (afterLoad is null) return;
+            var methods = afterLoad;
+            afterLoad = null;
             RunInitializers(methods, RuntimeInitializeLoadType.AfterSceneLoad);
         }
 
@@ -140,7 +152,7 @@ namespace UnityEngine
         static void Call(string message)
         {
             foreach (var mb in Lifecycle.behaviours.ToArray())
-                if (!mb.destroyed && mb.running && mb.started && Messages.Has(mb, message)) Messages.Send(mb, message);
+                if (!mb.destroyed && mb.running && mb.started) Messages.Send(mb, message);
         }
 
         static void TickMotors()

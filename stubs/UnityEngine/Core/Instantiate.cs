@@ -115,7 +115,8 @@ namespace UnityEngine
                 || t == typeof(Transform) || t == typeof(ScriptableObject) || t == typeof(GameObject) || t == typeof(object);
         }
 
-        // The engine's own classes copy all their fields (but for readonly ones a constructed clone already has);
+        // The engine's own classes copy all their fields (a constructed clone keeps its own readonly values, such as
+        // serial numbers);
         // the game's classes their serialized fields only.
         static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth, bool constructed)
         {
@@ -124,7 +125,7 @@ namespace UnityEngine
                 bool own = t.Assembly == engine;
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (own) { if (!(constructed && f.IsInitOnly)) f.SetValue(dst, CopyEngineValue(f.GetValue(src), map)); }
+                    if (own) { if (!(constructed && f.IsInitOnly && f.FieldType.IsValueType)) f.SetValue(dst, CopyEngineValue(f.GetValue(src), map)); }
                     else if (IsSerialized(f)) f.SetValue(dst, CopySerialized(f.GetValue(src), f.FieldType, map, depth));
                 }
             }
@@ -172,7 +173,8 @@ namespace UnityEngine
                 if (v is IList l) foreach (var item in l) r.Add(CopySerialized(item, et, map, depth));
                 return r;
             }
-            if (type.Assembly == engine) return CopyEngineValue(v, map);
+            if (type.Assembly == engine)
+                return v is null && !type.IsValueType && HasDefaultConstructor(type) ? Activator.CreateInstance(type, true) : CopyEngineValue(v, map);
             if (depth >= 10) return type.IsValueType ? Activator.CreateInstance(type) : null;
             var dst = type.IsValueType ? Activator.CreateInstance(type) : Activator.CreateInstance(type, true);
             if (v != null) CopyFields(v, dst, map, depth + 1, true);

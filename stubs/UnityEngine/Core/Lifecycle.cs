@@ -41,10 +41,8 @@ namespace UnityEngine
         {
             if (m is null) return null;
             try { return m.Invoke(target, m.GetParameters().Length == 1 ? new[] { arg } : null); }
-            catch (TargetInvocationException e) { Report(e.InnerException); return null; }
+            catch (Exception e) { Report(e); return null; }
         }
-
-        internal static bool Has(Object target, string name) { return Find(target.GetType(), name, false) != null; }
 
         // Calls each handler of an engine event; one that throws is logged and the others still run.
         internal static void Raise(Delegate handlers, params object[] args)

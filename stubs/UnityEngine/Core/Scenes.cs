@@ -128,6 +128,7 @@ namespace UnityEngine.SceneManagement
                 Lifecycle.EndDefer();
             }
             Messages.Raise(sceneLoaded, new Scene(data), mode);
+            EngineHost.SceneLoaded();
         }
 
         static Action FindBuilder(string path)
