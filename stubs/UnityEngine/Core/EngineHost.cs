@@ -1,7 +1,7 @@
 // Not part of Unity: the stand-in engine's API for the host program and the tests, and the frame loop that Unity's
-// player runs. A frame: FixedUpdate steps (each followed by Physics2D.Step and WaitForFixedUpdate coroutines),
-// Start, Update, Invoke timers, coroutines, engine components' TickMotor, LateUpdate, WaitForEndOfFrame coroutines,
-// deferred destroys and a pending scene load.
+// player runs. A frame: the keyboard snapshot, FixedUpdate steps (each followed by Physics2D.Step and
+// WaitForFixedUpdate coroutines), Start, Update, Invoke timers, coroutines, engine components' TickMotor, LateUpdate,
+// WaitForEndOfFrame coroutines, deferred destroys and a pending scene load.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -105,6 +105,7 @@ namespace UnityEngine
 
         static void Frame(float dt)
         {
+            Input.AvanzarFrame();
             Time.frameCount++;
             Time.unscaledDeltaTime = dt;
             Time.unscaledTimeD += dt;

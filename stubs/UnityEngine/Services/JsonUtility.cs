@@ -163,7 +163,9 @@ namespace UnityEngine
                 return arr;
             }
             if (e.ValueKind != JsonValueKind.Object) return previo;
-            var obj = previo ?? Activator.CreateInstance(t, true);
+            // A class without a parameterless constructor is made without one, as Unity's serializer does.
+            var obj = previo ?? (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t));
             LeerCampos(e, obj);
             return obj;
         }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's PlayerPrefs: ints, floats and strings by key, kept in a JSON file in the working folder
-// (PlayerPrefs.json, or the file named by SHADOWBRAWLERS_PREFS). Loaded on first use, written by Save.
+// (PlayerPrefs.json, or the file named by SHADOWBRAWLERS_PREFS). Loaded on first use, written by Save and when the game quits.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,6 +11,8 @@ namespace UnityEngine
     {
         static string archivo = Environment.GetEnvironmentVariable("SHADOWBRAWLERS_PREFS") is string e && e.Length > 0 ? e : "PlayerPrefs.json";
         static Dictionary<string, object> datos;
+
+        static PlayerPrefs() { Application.quitting += Save; }
 
         static Dictionary<string, object> Datos
         {

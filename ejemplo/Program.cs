@@ -1,0 +1,104 @@
+// The host: starts Shadow Brawlers on the engine stand-in and plays it from typed commands, one a line, at 60 fps.
+// The game's log lines are printed as they come; lines the host adds start with "~".
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Rewired;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+public static class Programa
+{
+	static readonly Dictionary<int, int> pads = new Dictionary<int, int>();
+
+	public static void Main()
+	{
+		SceneManager.sceneLoaded += (escena, modo) => Console.WriteLine($"~ escena cargada: {escena.path} ({modo})");
+		Transicion.AlIniciar.AddListener(() => Console.WriteLine("~ transicion: AlIniciar"));
+		Transicion.AlFadeOut.AddListener(() => Console.WriteLine("~ transicion: AlFadeOut"));
+		Transicion.AlTerminarCarga.AddListener(() => Console.WriteLine("~ transicion: AlTerminarCarga"));
+		Transicion.AlFadeIn.AddListener(() => Console.WriteLine("~ transicion: AlFadeIn"));
+
+		Escenas.Iniciar();
+		string linea;
+		while (!EngineHost.Terminado && (linea = Console.ReadLine()) != null)
+		{
+			if (linea.Trim().Length == 0 || linea.TrimStart().StartsWith("#")) continue;
+			Console.WriteLine("> " + linea.Trim());
+			try { Ejecutar(linea.Split(' ', StringSplitOptions.RemoveEmptyEntries)); }
+			catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+			{
+				Console.WriteLine("~ no entiendo: " + linea.Trim());
+			}
+		}
+		// Closing the window: the game quits (and PlayerPrefs are saved).
+		Application.Quit();
+		Console.WriteLine("~ fin");
+	}
+
+	static void Ejecutar(string[] p)
+	{
+		switch (p[0])
+		{
+			case "esperar": Escenas.Esperar(float.Parse(p[1], CultureInfo.InvariantCulture)); break;
+			case "tecla": Escenas.Tecla(Enum.Parse<KeyCode>(p[1], true)); break;
+			case "mantener": Input.EstablecerTecla(Enum.Parse<KeyCode>(p[1], true), true); Escenas.Frames(1); break;
+			case "soltar": Input.EstablecerTecla(Enum.Parse<KeyCode>(p[1], true), false); Escenas.Frames(1); break;
+			case "pad": Pad(int.Parse(p[1]), p[2], p.Length > 3 ? p[3] : null); break;
+			case "ver": Ver(); break;
+			case "prefs":
+				foreach (var kv in PlayerPrefs.Valores.OrderBy(kv => kv.Key))
+					Console.WriteLine($"~ {kv.Key} = {Convert.ToString(kv.Value, CultureInfo.InvariantCulture)}");
+				break;
+			case "escena": SceneManager.LoadScene(p[1]); Escenas.Frames(1); break;
+			default: throw new FormatException();
+		}
+	}
+
+	// pad <jugador> conectar|desconectar|<accion> [valor]: an action without a value is pressed for one frame.
+	static void Pad(int jugador, string que, string valor)
+	{
+		if (que == "conectar")
+		{
+			pads[jugador] = ReInput.Anfitrion.ConectarPad(jugador);
+			Escenas.Frames(1);
+			return;
+		}
+		if (que == "desconectar")
+		{
+			ReInput.Anfitrion.DesconectarPad(pads[jugador]);
+			pads.Remove(jugador);
+			Escenas.Frames(1);
+			return;
+		}
+		var campo = typeof(InputActions).GetField(que) ?? throw new ArgumentException(que);
+		int accion = (int)campo.GetValue(null);
+		if (!ReInput.Anfitrion.Accion(jugador, accion, valor == null ? 1f : float.Parse(valor, CultureInfo.InvariantCulture)))
+		{
+			Console.WriteLine($"~ el jugador {jugador} no tiene pad con {que}");
+			return;
+		}
+		Escenas.Frames(1);
+		if (valor == null)
+		{
+			ReInput.Anfitrion.Accion(jugador, accion, 0f);
+			Escenas.Frames(1);
+		}
+	}
+
+	// What the screen would show: the scene, the texts (">" marks a menu's selected option), players and brawlers.
+	static void Ver()
+	{
+		Console.WriteLine($"~ escena: {SceneManager.GetActiveScene().path}");
+		var elegidas = Object.FindObjectsOfType<MenuGenerico>().Where(m => m.enabled).Select(m => m.OpcionSeleccionada).ToList();
+		var textos = Object.FindObjectsOfType<Text>().Where(t => t.enabled)
+			.Select(t => (elegidas.Contains(t.GetComponentInParent<TemplateOpcion>()) ? "> " : "") + t.text);
+		Console.WriteLine("~ textos: " + string.Join(" | ", textos));
+		var jugadores = Jugador.Todes.Select(j => $"{j.name} (color {(int)j.Color}, {j.Puntos} puntos)");
+		Console.WriteLine("~ jugadores: " + string.Join(", ", jugadores));
+		Console.WriteLine("~ brawlers vivos: " + ShadowBrawler.Todos.Count(b => b));
+	}
+}

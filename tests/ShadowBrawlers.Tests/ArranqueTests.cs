@@ -1,0 +1,27 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("Juego")]
+public class ArranqueTests
+{
+	[Fact]
+	public void ElArranqueRegistraLosControlesDespiertaLosObjetosYLeeLaConfiguracionGuardada()
+	{
+		// The keyboard and pad types registered before the first scene, so Controles.Init made one of each.
+		Assert.Equal(1 + Escenas.Jugadores.Length, Controles.Todos.Count);
+		Assert.Single(Controles.Todos.OfType<InputTeclado>());
+		Assert.Equal(Enumerable.Range(0, Escenas.Jugadores.Length),
+			Controles.Todos.OfType<InputRewiredPad>().Select(c => c.Player.id).OrderBy(id => id));
+
+		Assert.NotNull(Desbloqueatron.Q);
+		Assert.NotNull(PaletasDeColores.Actual);
+		Assert.Same(Recursos.Lista, Navegacion.ListaDeEscenas);
+		Assert.Equal("english", Traductor.Actual.id);
+		Assert.NotNull(SteamScript.Instance.AchievementsDic);
+
+		// The music volume saved in the earlier run reaches the mixer.
+		Assert.True(Recursos.MixerMusica.audioMixer.GetFloat("Volumen", out float db));
+		Assert.Equal(20f * Mathf.Log(JuegoIniciado.VolumenMusicaGuardado), db, 3);
+	}
+}

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[Collection("Juego")]
+public class PortadaTests
+{
+	[Fact]
+	public void LaIntroLlegaALaPortadaVersusCargaSuMenuTrasLaBarridaYQuitTermina()
+	{
+		Assert.Equal(Recursos.Intro, SceneManager.GetActiveScene().path);
+		Escenas.Esperar(2f);
+		Assert.Equal(Recursos.Portada, SceneManager.GetActiveScene().path);
+
+		var menu = Object.FindObjectOfType<MenuPrincipal>();
+		Assert.Equal("Solo", menu.OpcionSeleccionada.Nombre);
+		Escenas.Tecla(KeyCode.DownArrow);
+		Assert.Equal("Versus", menu.OpcionSeleccionada.Nombre);
+
+		var eventos = new List<string>();
+		UnityAction iniciar = () => eventos.Add("AlIniciar"), fadeOut = () => eventos.Add("AlFadeOut"),
+			carga = () => eventos.Add("AlTerminarCarga"), fadeIn = () => eventos.Add("AlFadeIn");
+		UnityAction<Scene, LoadSceneMode> cargada = (escena, modo) => eventos.Add(escena.path);
+		Transicion.AlIniciar.AddListener(iniciar);
+		Transicion.AlFadeOut.AddListener(fadeOut);
+		Transicion.AlTerminarCarga.AddListener(carga);
+		Transicion.AlFadeIn.AddListener(fadeIn);
+		SceneManager.sceneLoaded += cargada;
+		Escenas.Tecla(KeyCode.Return);
+		Escenas.Esperar(2f);
+		Transicion.AlIniciar.RemoveListener(iniciar);
+		Transicion.AlFadeOut.RemoveListener(fadeOut);
+		Transicion.AlTerminarCarga.RemoveListener(carga);
+		Transicion.AlFadeIn.RemoveListener(fadeIn);
+		SceneManager.sceneLoaded -= cargada;
+		Assert.Equal(new[] { "AlIniciar", "AlFadeOut", Recursos.MenuVersus, "AlTerminarCarga", "AlFadeIn" }, eventos);
+		Assert.Equal(Recursos.MenuVersus, SceneManager.GetActiveScene().path);
+
+		// Back on the title, up from Solo wraps to Quit; accepting it ends the game.
+		SceneManager.LoadScene(Recursos.Portada);
+		Escenas.Frames(2);
+		menu = Object.FindObjectOfType<MenuPrincipal>();
+		Escenas.Tecla(KeyCode.UpArrow);
+		Assert.Equal("Quit", menu.OpcionSeleccionada.Nombre);
+		Escenas.Tecla(KeyCode.Return);
+		Escenas.Esperar(2f);
+		Assert.True(EngineHost.Terminado);
+	}
+}
