@@ -8,7 +8,7 @@ using Xunit;
 public class PortadaTests
 {
 	[Fact]
-	public void LaIntroLlegaALaPortadaVersusCargaSuMenuTrasLaBarridaYQuitTermina()
+	public void LaIntroLlegaALaPortadaVersusCargaSuMenuTrasLaBarridaInactivaVuelveALaIntroYQuitTermina()
 	{
 		Assert.Equal(Recursos.Intro, SceneManager.GetActiveScene().path);
 		Escenas.Esperar(2f);
@@ -38,9 +38,14 @@ public class PortadaTests
 		Assert.Equal(new[] { "AlIniciar", "AlFadeOut", Recursos.MenuVersus, "AlTerminarCarga", "AlFadeIn" }, eventos);
 		Assert.Equal(Recursos.MenuVersus, SceneManager.GetActiveScene().path);
 
-		// Back on the title, up from Solo wraps to Quit; accepting it ends the game.
+		// Back on the title and left idle, Desbloqueatron returns to the intro, which lands on the title again.
 		SceneManager.LoadScene(Recursos.Portada);
-		Escenas.Frames(2);
+		Escenas.Esperar(Desbloqueatron.Q.tiempoDeEsperaIntroAuto + 1f);
+		Assert.Equal(Recursos.Intro, Navegacion.UltimoCargado);
+		Escenas.Esperar(2f);
+		Assert.Equal(Recursos.Portada, SceneManager.GetActiveScene().path);
+
+		// Up from Solo wraps to Quit; accepting it ends the game.
 		menu = Object.FindObjectOfType<MenuPrincipal>();
 		Escenas.Tecla(KeyCode.UpArrow);
 		Assert.Equal("Quit", menu.OpcionSeleccionada.Nombre);
