@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
 
-public static class Escenas
+public static partial class Escenas
 {
 	public const float Dt = 1f / 60f;
 
@@ -44,7 +44,8 @@ public static class Escenas
 		EngineHost.RegistrarEscena(Recursos.Boot, Boot);
 		EngineHost.RegistrarEscena(Recursos.Intro, Intro);
 		EngineHost.RegistrarEscena(Recursos.Portada, Portada);
-		EngineHost.RegistrarEscena(Recursos.MenuVersus, Camara);
+		EngineHost.RegistrarEscena(Recursos.MenuVersus, MenuVersus);
+		EngineHost.RegistrarEscena(Recursos.JoinRoom, Camara);
 		EngineHost.RegistrarEscena(Recursos.MenuSolo, Camara);
 		EngineHost.RegistrarEscena(Recursos.Opciones, Camara);
 		EngineHost.RegistrarEscena(Recursos.Creditos, Camara);
@@ -82,9 +83,21 @@ public static class Escenas
 		configuracion.mixerMusicaGlobal = Recursos.MixerMusica;
 		configuracion.mixerSfxGlobal = Recursos.MixerSonido;
 		configuracion.mixerAmbientGlobal = Recursos.MixerAmbiente;
+		configuracion.templatesDeOpciones = Recursos.Templates;
+		configuracion.libreriaAudios = Recursos.AudiosMenu;
+		Recursos.Campo(configuracion.audioMenus, "audioMover", "Menu.Mover");
+		Recursos.Campo(configuracion.audioMenus, "audioAccept", "Menu.Aceptar");
+		Recursos.Campo(configuracion.audioMenus, "audioBack", "Menu.Volver");
+		Recursos.Campo(configuracion.audioMenus, "audioCambioModo", "Menu.CambioModo");
+		configuracion.popUp = new ConfiguracionShadowBrawlers.PopUpWrapper();
+		Recursos.Campo(configuracion.popUp, "prefabPopUp", Recursos.PrefabPopUp);
+		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();
-		new GameObject("Desbloqueatron").AddComponent<Desbloqueatron>().tiempoDeEsperaIntroAuto = 30f;
+		var desbloqueatron = new GameObject("Desbloqueatron").AddComponent<Desbloqueatron>();
+		desbloqueatron.tiempoDeEsperaIntroAuto = 30f;
+		desbloqueatron.logroCasiHacker = "CASI_HACKER";
+		desbloqueatron.logroWorldZero = "WORLD_ZERO";
 		new GameObject("Paletas").AddComponent<PaletasDeColores>().paletas.Add(Recursos.Paleta);
 
 		var steam = new GameObject("Steam");

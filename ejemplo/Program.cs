@@ -94,9 +94,23 @@ public static class Programa
 	{
 		Console.WriteLine($"~ escena: {SceneManager.GetActiveScene().path}");
 		var elegidas = Object.FindObjectsOfType<MenuGenerico>().Where(m => m.enabled).Select(m => m.OpcionSeleccionada).ToList();
-		var textos = Object.FindObjectsOfType<Text>().Where(t => t.enabled)
-			.Select(t => (elegidas.Contains(t.GetComponentInParent<TemplateOpcion>()) ? "> " : "") + t.text);
+		// An option shows as "name = value" while it is shown (a hidden option is a disabled TemplateOpcion).
+		// A menu's options in their order in the hierarchy, after the other texts.
+		var textos = new List<string>();
+		var opciones = new List<TemplateOpcion>();
+		foreach (var t in Object.FindObjectsOfType<Text>().Where(t => t.enabled))
+		{
+			var opcion = t.GetComponentInParent<TemplateOpcion>();
+			if (opcion == null) textos.Add(t.text);
+			else if (opcion.enabled && !opciones.Contains(opcion)) opciones.Add(opcion);
+		}
+		foreach (var grupo in opciones.GroupBy(o => o.transform.parent))
+			foreach (var opcion in grupo.OrderBy(o => o.transform.GetSiblingIndex()))
+				textos.Add((elegidas.Contains(opcion) ? "> " : "") + opcion.Nombre +
+					(string.IsNullOrEmpty(opcion.DisplayValor) ? "" : " = " + opcion.DisplayValor));
 		Console.WriteLine("~ textos: " + string.Join(" | ", textos));
+		if (Partida.Actual)
+			Console.WriteLine($"~ partida: {Partida.ModoDeJuego.id}, {Partida.PuntajeGanador} puntos para ganar");
 		var jugadores = Jugador.Todes.Select(j => $"{j.name} (color {(int)j.Color}, {j.Puntos} puntos)");
 		Console.WriteLine("~ jugadores: " + string.Join(", ", jugadores));
 		Console.WriteLine("~ brawlers vivos: " + ShadowBrawler.Todos.Count(b => b));

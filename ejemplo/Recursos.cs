@@ -6,7 +6,7 @@ using UnityEngine.Audio;
 using UnityEngine.UI;
 using UnityEngine.Video;
 
-public static class Recursos
+public static partial class Recursos
 {
 	public const string Boot = "Assets/Scenes/Boot.unity";
 	public const string Intro = "Assets/Scenes/Intro.unity";
@@ -46,6 +46,7 @@ public static class Recursos
 			ClipIntro = new VideoClip { name = "Intro", length = 1.5 };
 
 			PrefabTransicion = ConstruirTransicion();
+			ConstruirVersus();
 		});
 	}
 

@@ -4,12 +4,23 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-[Collection("Juego")]
+[Collection("Juego hasta salir")]
 public class PortadaTests
 {
+	readonly JuegoIniciado juego;
+
+	public PortadaTests(JuegoIniciado juego)
+	{
+		this.juego = juego;
+	}
+
 	[Fact]
 	public void LaIntroLlegaALaPortadaVersusCargaSuMenuTrasLaBarridaInactivaVuelveALaIntroYQuitTermina()
 	{
+		// The boot led to the intro; the other tests have run since, so the intro is loaded again.
+		Assert.Equal(Recursos.Intro, juego.EscenaTrasArranque);
+		SceneManager.LoadScene(Recursos.Intro);
+		Escenas.Frames(1);
 		Assert.Equal(Recursos.Intro, SceneManager.GetActiveScene().path);
 		Escenas.Esperar(2f);
 		Assert.Equal(Recursos.Portada, SceneManager.GetActiveScene().path);

@@ -117,7 +117,7 @@ public class ControlRondaLadron : ControlRonda {
 
 		nuevaOpcion = Instantiate(ConfiguracionShadowBrawlers.TemplateOpcion.toggleOnOff, padre);
 		nuevaOpcion.Nombre = Traductor.Actual[PrepararKeyParaTraducir(cantidadCristalesParaGanar.Key)];
-		nuevaOpcion.Iniciar(()=>HayCristalFinal, val=>{ if(val) cantidadCristalesParaGanar.Int = 0; else cantidadCristalesParaGanar.Reset();});
+		nuevaOpcion.Iniciar(()=>HayCristalFinal, val=>{ if(val) cantidadCristalesParaGanar.Reset(); else cantidadCristalesParaGanar.Int = 0;});
 		lista.Add(nuevaOpcion);
 
 		nuevaOpcion = Instantiate(ConfiguracionShadowBrawlers.TemplateOpcion.toggleOnOff, padre);
