@@ -1,4 +1,5 @@
 // Starts the game as Unity's player would, and builds each scene the game loads: one builder per scene path.
+using System.Linq;
 using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
@@ -45,7 +46,8 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Recursos.Intro, Intro);
 		EngineHost.RegistrarEscena(Recursos.Portada, Portada);
 		EngineHost.RegistrarEscena(Recursos.MenuVersus, MenuVersus);
-		EngineHost.RegistrarEscena(Recursos.JoinRoom, Camara);
+		EngineHost.RegistrarEscena(Recursos.JoinRoom, SalaDeUnion);
+		EngineHost.RegistrarEscena(Recursos.Precombate, Camara);
 		EngineHost.RegistrarEscena(Recursos.MenuSolo, Camara);
 		EngineHost.RegistrarEscena(Recursos.Opciones, Camara);
 		EngineHost.RegistrarEscena(Recursos.Creditos, Camara);
@@ -84,7 +86,8 @@ public static partial class Escenas
 		configuracion.mixerSfxGlobal = Recursos.MixerSonido;
 		configuracion.mixerAmbientGlobal = Recursos.MixerAmbiente;
 		configuracion.templatesDeOpciones = Recursos.Templates;
-		configuracion.libreriaAudios = Recursos.AudiosMenu;
+		configuracion.libreriaAudios = Recursos.Audios;
+		Recursos.ConfigurarPersonajes(configuracion);
 		Recursos.Campo(configuracion.audioMenus, "audioMover", "Menu.Mover");
 		Recursos.Campo(configuracion.audioMenus, "audioAccept", "Menu.Aceptar");
 		Recursos.Campo(configuracion.audioMenus, "audioBack", "Menu.Volver");
@@ -96,8 +99,9 @@ public static partial class Escenas
 		new GameObject("TimeManager").AddComponent<TimeManager>();
 		var desbloqueatron = new GameObject("Desbloqueatron").AddComponent<Desbloqueatron>();
 		desbloqueatron.tiempoDeEsperaIntroAuto = 30f;
-		desbloqueatron.logroCasiHacker = "CASI_HACKER";
-		desbloqueatron.logroWorldZero = "WORLD_ZERO";
+		// Each achievement the Desbloqueatron unlocks has an id: its field's name without "logro".
+		foreach (var campo in typeof(Desbloqueatron).GetFields().Where(c => c.Name.StartsWith("logro") && c.FieldType == typeof(string)))
+			campo.SetValue(desbloqueatron, campo.Name.Substring("logro".Length));
 		new GameObject("Paletas").AddComponent<PaletasDeColores>().paletas.Add(Recursos.Paleta);
 
 		var steam = new GameObject("Steam");

@@ -114,5 +114,17 @@ public static class Programa
 		var jugadores = Jugador.Todes.Select(j => $"{j.name} (color {(int)j.Color}, {j.Puntos} puntos)");
 		Console.WriteLine("~ jugadores: " + string.Join(", ", jugadores));
 		Console.WriteLine("~ brawlers vivos: " + ShadowBrawler.Todos.Count(b => b));
+		foreach (var b in ShadowBrawler.Todos.Where(b => b))
+			Console.WriteLine($"~ brawler de {(b.Jugador ? b.Jugador.name : "nadie")}: color {(int)b.Color}, equipo {b.Equipo}, " +
+				$"en {Posicion(b.Position)}, arma {(b.Arma ? b.Arma.Id : "ninguna")}, {(b.HaySuelo ? "en el suelo" : "en el aire")}");
+		foreach (var f in Fantasmin.fantasmines.Where(f => f.Value))
+			Console.WriteLine($"~ fantasma de {f.Key.name} en {Posicion(f.Value.transform.position)}");
+		foreach (var c in NinjaMuerto.cadaveres.Where(c => c.Value))
+			Console.WriteLine($"~ cadaver de {c.Key.name} en {Posicion(c.Value.transform.position)}");
+	}
+
+	static string Posicion(Vector3 p)
+	{
+		return string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00})", p.x, p.y);
 	}
 }

@@ -7,17 +7,19 @@ using UnityEngine.UI;
 public static partial class Recursos
 {
 	public const string JoinRoom = "Assets/Scenes/JoinRoom.unity";
+	public const string Precombate = "Assets/Scenes/Precombate.unity";
 
 	public static List<DescriptorModoJuego> Modos;
 	public static List<Mundo> Mundos;
 	public static ConfiguracionShadowBrawlers.TemplatesDeOpciones Templates;
-	public static LibreriaAudio AudiosMenu;
+	public static LibreriaAudio Audios;
 	public static PopUpGenerico PrefabPopUp;
 	public static MenuAvisoConfirmar AvisoReplay;
 
 	static void ConstruirVersus()
 	{
 		Lista.joinroom = JoinRoom;
+		Lista.precombate = Precombate;
 		Modos = new List<DescriptorModoJuego>
 		{
 			Modo<ControlRondaHeadhunters>("headhunters", false),
@@ -25,6 +27,7 @@ public static partial class Recursos
 			Modo<ControlRondaLadron>("ladron", false),
 			Modo<ControlRondaPortaluz>("portaluz", true),
 		};
+		Modos[1].menuModoWarning = Modos[2].menuModoWarning = Escenas.AvisoPocosJugadores();
 		Mundos = new List<Mundo> { Mundo("bosque", false), Mundo("templo", false), Mundo("volcan", true) };
 		Campo(Lista, "mundos", Mundos);
 
@@ -34,8 +37,8 @@ public static partial class Recursos
 			toggleOnOff = Toggle(EngineHost.NuevoPrefab("ToggleOnOff"), "Opcion"),
 		};
 
-		AudiosMenu = ScriptableObject.CreateInstance<LibreriaAudio>();
-		AudiosMenu.audios = new[] { Sonido("Mover"), Sonido("Aceptar"), Sonido("Volver"), Sonido("CambioModo") };
+		Audios = ScriptableObject.CreateInstance<LibreriaAudio>();
+		Audios.audios = new[] { Sonido("Menu", "Mover"), Sonido("Menu", "Aceptar"), Sonido("Menu", "Volver"), Sonido("Menu", "CambioModo") };
 
 		PrefabPopUp = ConstruirPopUp();
 		AvisoReplay = ConstruirAvisoReplay();
@@ -67,11 +70,6 @@ public static partial class Recursos
 			paletas = new int[0],
 			bloqueadoPorDefecto = bloqueado,
 		};
-	}
-
-	static AudioMivoro Sonido(string nombre)
-	{
-		return new AudioMivoro { name = nombre, categoria = "Menu", clips = new[] { new AudioClip { name = nombre, length = 0.2f } } };
 	}
 
 	// An option of a menu: its name text and, for a text option, its value text.

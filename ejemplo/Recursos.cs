@@ -1,5 +1,6 @@
 // The assets that Unity's project would hold, built once in code: the scene list, a palette, the music library,
 // the mixers, the intro clip and the Transicion prefab. Only what the boot and the title menu read.
+using System;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -47,6 +48,7 @@ public static partial class Recursos
 
 			PrefabTransicion = ConstruirTransicion();
 			ConstruirVersus();
+			ConstruirPersonajes();
 		});
 	}
 
@@ -82,6 +84,13 @@ public static partial class Recursos
 	// Sets a private [SerializeField] field, as Unity's loading of a scene or prefab does.
 	public static void Campo(object objeto, string nombre, object valor)
 	{
-		objeto.GetType().GetField(nombre, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(objeto, valor);
+		for (var tipo = objeto.GetType(); tipo != null; tipo = tipo.BaseType)
+		{
+			var campo = tipo.GetField(nombre, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			if (campo == null) continue;
+			campo.SetValue(objeto, valor);
+			return;
+		}
+		throw new MissingFieldException(objeto.GetType().Name, nombre);
 	}
 }

@@ -107,12 +107,13 @@ namespace UnityEngine
             }
         }
 
-        public bool GetBool(string name) { return booleanos.TryGetValue(name, out bool v) && v; }
-        public void SetBool(string name, bool value) { booleanos[name] = value; }
-        public float GetFloat(string name) { return flotantes.TryGetValue(name, out float v) ? v : 0f; }
-        public void SetFloat(string name, float value) { flotantes[name] = value; }
-        public void SetInteger(string name, int value) { enteros[name] = value; }
-        public void SetTrigger(string name) { booleanos[name] = true; }
+        // a missing name (a parameter the controller lacks) is no error, as in Unity
+        public bool GetBool(string name) { return booleanos.TryGetValue(name ?? "", out bool v) && v; }
+        public void SetBool(string name, bool value) { booleanos[name ?? ""] = value; }
+        public float GetFloat(string name) { return flotantes.TryGetValue(name ?? "", out float v) ? v : 0f; }
+        public void SetFloat(string name, float value) { flotantes[name ?? ""] = value; }
+        public void SetInteger(string name, int value) { enteros[name ?? ""] = value; }
+        public void SetTrigger(string name) { booleanos[name ?? ""] = true; }
         public void SetLayerWeight(int layerIndex, float weight) { pesosCapas[layerIndex] = weight; }
 
         public void StartRecording(int frameCount) { grabacion = AnimatorRecorderMode.Record; }
@@ -120,6 +121,7 @@ namespace UnityEngine
 
         static string SinCapa(string nombre)
         {
+            nombre = nombre ?? "";
             return nombre.StartsWith(CapaBase) ? nombre.Substring(CapaBase.Length) : nombre;
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity's 2D joints and effectors: they keep their settings (no joint or effector forces are
-// simulated); a slider joint reports its limit state from where its two anchors stand along its axis.
+// simulated); a hinge joint with no connected body holds its body in place; a slider joint reports its limit
+// state from where its two anchors stand along its axis.
 using System;
 
 namespace UnityEngine
@@ -61,8 +62,10 @@ namespace UnityEngine
         public float frequency { get { return frecuencia; } set { frecuencia = value; } }
     }
 
+    // Pinned to the world (no connected body), it holds its body where it was when enabled.
     public class HingeJoint2D : AnchoredJoint2D
     {
+        internal Vector2? fijado;
     }
 
     public class SliderJoint2D : AnchoredJoint2D

@@ -208,6 +208,14 @@ namespace UnityEngine
             else if (velAngular != 0f && !rotacionFija) rotation = rotation + velAngular * dt;
             moverA = null;
             rotarA = null;
+            HingeJoint2D bisagra = GetComponent<HingeJoint2D>();
+            if (bisagra != null && bisagra.enabled && bisagra.connectedBody == null)
+            {
+                if (!bisagra.fijado.HasValue) bisagra.fijado = position;
+                position = bisagra.fijado.Value;
+                vel = Vector2.zero;
+            }
+            else if (bisagra != null) bisagra.fijado = null;
         }
     }
 }

@@ -1,0 +1,137 @@
+// The brawler and what it needs: the physics layers, the brawler prefab with its katana and shield, the ghost,
+// the corpse, two skins, the blank VFX its paths instantiate and the sounds they play.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static partial class Recursos
+{
+	// The layers of the host's levels (no names: the game asks for none of these by name).
+	public const int CapaSolidos = 9, CapaPasables = 10, CapaPersonajes = 11, CapaAtaques = 12, CapaCadaveres = 13;
+
+	public static ShadowBrawler PrefabShadowBrawler;
+	public static ArmaMultiflex Katana;
+	public static NinjaMuerto Cadaver;
+	public static List<Skin> Skins;
+	public static VfxBasico VfxMuerte;
+
+	static void ConstruirPersonajes()
+	{
+		// Brawlers pass through each other and through the attacks; corpses only meet the floor.
+		Physics2D.IgnoreLayerCollision(CapaPersonajes, CapaPersonajes);
+		Physics2D.IgnoreLayerCollision(CapaCadaveres, CapaPersonajes);
+		Physics2D.IgnoreLayerCollision(CapaCadaveres, CapaCadaveres);
+		Physics2D.IgnoreLayerCollision(CapaAtaques, CapaSolidos);
+		Physics2D.IgnoreLayerCollision(CapaAtaques, CapaPasables);
+
+		VfxMuerte = Vfx("Runa");
+		Katana = ConstruirKatana();
+		Cadaver = ConstruirCadaver();
+		Skins = new List<Skin> { Skin("kunoichi"), Skin("ronin") };
+		PrefabShadowBrawler = ConstruirShadowBrawler();
+		Audios.audios = Audios.audios.Concat(new[] { Sonido("Personaje", "Saltar"), Sonido("Personaje", "Aterrizar") }).ToArray();
+	}
+
+	// The values ConfiguracionShadowBrawlers hands on to the brawler's code.
+	public static void ConfigurarPersonajes(ConfiguracionShadowBrawlers configuracion)
+	{
+		configuracion.layerMaskSolidos = 1 << CapaSolidos;
+		configuracion.layerMaskPasables = 1 << CapaPasables;
+		configuracion.filtroAtacables = new ContactFilter2D { useLayerMask = true, layerMask = 1 << CapaPersonajes, useTriggers = true };
+		configuracion.prefabShadowBrawler = PrefabShadowBrawler;
+		configuracion.ninjaMuerto = Cadaver;
+		configuracion.vfxMuerteMayor = VfxMuerte;
+		configuracion.vfxMuerteMenor = VfxMuerte;
+		configuracion.listaDeArmas = new List<Arma> { Katana };
+		configuracion.listaDeSkins = Skins;
+	}
+
+	public static VfxBasico Vfx(string nombre)
+	{
+		return EngineHost.NuevoPrefab("Vfx " + nombre).AddComponent<VfxBasico>();
+	}
+
+	static AudioMivoro Sonido(string categoria, string nombre)
+	{
+		return new AudioMivoro { name = nombre, categoria = categoria, clips = new[] { new AudioClip { name = nombre, length = 0.2f } } };
+	}
+
+	// The melee weapon: a short-lived trigger box in front of the brawler, lethal.
+	static ArmaMultiflex ConstruirKatana()
+	{
+		var ataque = EngineHost.NuevoPrefab("AtaqueKatana");
+		ataque.layer = CapaAtaques;
+		ataque.transform.localPosition = new Vector3(0.45f, 0f, 0f);
+		var caja = ataque.AddComponent<BoxCollider2D>();
+		caja.isTrigger = true;
+		caja.size = new Vector2(0.7f, 0.6f);
+		ataque.AddComponent<Ataque>();
+
+		var go = EngineHost.NuevoPrefab("Katana");
+		var katana = go.AddComponent<ArmaMultiflex>();
+		Campo(katana, "id", "katana");
+		katana.Nombre = "armas/katana";
+		katana.prefabAtaque = ataque.GetComponent<Ataque>();
+		return katana;
+	}
+
+	// A corpse: a small body that falls, bounces and rests on the floor.
+	static NinjaMuerto ConstruirCadaver()
+	{
+		var go = EngineHost.NuevoPrefab("NinjaMuerto");
+		go.layer = CapaCadaveres;
+		go.AddComponent<Rigidbody2D>();
+		go.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.3f);
+		var cadaver = go.AddComponent<NinjaMuerto>();
+		cadaver.layersPiso = (1 << CapaSolidos) | (1 << CapaPasables);
+		return cadaver;
+	}
+
+	// A skin: its animator (a blank sprite) and its portrait.
+	static Skin Skin(string id)
+	{
+		var animador = EngineHost.NuevoPrefab("Skin " + id);
+		animador.AddComponent<SpriteRenderer>();
+		var perfil = EngineHost.NuevoPrefab("Perfil " + id);
+		perfil.AddComponent<SpriteRenderer>();
+		return new Skin { id = id, Nombre = id, Animator = animador.AddComponent<Animator>(), perfilSkin = perfil.AddComponent<PerfilSkin>() };
+	}
+
+	static ShadowBrawler ConstruirShadowBrawler()
+	{
+		var go = EngineHost.NuevoPrefab("ShadowBrawler");
+		go.layer = CapaPersonajes;
+		go.AddComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.7f);
+		var brawler = go.AddComponent<ShadowBrawler>();
+		go.GetComponent<Rigidbody2D>().freezeRotation = true;
+		go.AddComponent<Atacable>();
+		go.AddComponent<Visible>();
+		go.AddComponent<MivoroAgarraItems>();
+		go.AddComponent<ShadowBrawlerAnimator>();
+		go.AddComponent<EfectosJugador>();
+		var audio = go.AddComponent<ShadowBrawlerAudio>();
+		audio.saltar = "Personaje.Saltar";
+		audio.aterrizar = "Personaje.Aterrizar";
+		brawler.armaInicial = Katana;
+		brawler.habilidadDefensivaInicial = ConstruirEscudo();
+		brawler.VfxMorir = Vfx("Morir");
+
+		var fantasma = EngineHost.NuevoPrefab("Fantasmin");
+		fantasma.AddComponent<SpriteRenderer>();
+		brawler.FantasminPrefab = fantasma.AddComponent<Fantasmin>();
+		return brawler;
+	}
+
+	// The shield the brawler raises when it appears: an attackable box around it that blocks one hit.
+	static EscudoMultiflex ConstruirEscudo()
+	{
+		var escudo = EngineHost.NuevoPrefab("Escudo");
+		escudo.layer = CapaPersonajes;
+		var caja = escudo.AddComponent<BoxCollider2D>();
+		caja.isTrigger = true;
+		caja.size = new Vector2(0.8f, 0.9f);
+		var habilidad = EngineHost.NuevoPrefab("EscudoMultiflex").AddComponent<EscudoMultiflex>();
+		habilidad.prefabEscudo = escudo.AddComponent<Atacable>();
+		return habilidad;
+	}
+}
