@@ -7,27 +7,10 @@ using Xunit;
 [Collection("Juego")]
 public class MenuVersusTests
 {
-	static MenuModoVersus AbrirMenuVersus(int modo)
-	{
-		PlayerPrefs.SetInt("MenuModoVersus.seleccionActual", modo);
-		SceneManager.LoadScene(Recursos.Portada);
-		Escenas.Frames(1);
-		Escenas.Tecla(KeyCode.DownArrow);
-		Escenas.Tecla(KeyCode.Return);
-		Escenas.Esperar(2f);
-		Assert.Equal(Recursos.MenuVersus, SceneManager.GetActiveScene().path);
-		return Object.FindObjectOfType<MenuModoVersus>();
-	}
-
-	static void Teclas(KeyCode tecla, int veces)
-	{
-		for (int i = 0; i < veces; i++) Escenas.Tecla(tecla);
-	}
-
 	[Fact]
 	public void CambiaDeModoCambiaYReiniciaUnaOpcionEIniciaLaPartidaEnLaSalaDeUnion()
 	{
-		var menu = AbrirMenuVersus(0);
+		var menu = Sala.AbrirMenuVersus(0);
 		Assert.Equal("Headhunters", menu.textoNombre.text);
 
 		// The next mode's card slides in, the old one goes, the texts cross-fade and the choice is saved.
@@ -43,18 +26,18 @@ public class MenuVersusTests
 		Escenas.Tecla(KeyCode.H);
 		var config = menu.menuConfigPrefab;
 		Assert.True(config.Activo);
-		Teclas(KeyCode.DownArrow, 4);
+		Sala.Teclas(KeyCode.DownArrow, 4);
 		Assert.Equal("Points to win", config.OpcionSeleccionada.Nombre);
 		Escenas.Tecla(KeyCode.RightArrow);
 		Assert.Equal("105", config.OpcionSeleccionada.DisplayValor);
 		Assert.Equal(105, PlayerPrefs.GetInt("ControlRondaMataMata.puntajeParaGanar"));
-		Teclas(KeyCode.UpArrow, 6);
+		Sala.Teclas(KeyCode.UpArrow, 6);
 		Assert.Equal("Reset", config.OpcionSeleccionada.Nombre);
 		Escenas.Tecla(KeyCode.Return);
 		Assert.Equal(100, mataMata.PuntajeParaGanar);
 
 		// Start: the match of the shown mode outlives the load of the join room.
-		Teclas(KeyCode.DownArrow, 2);
+		Sala.Teclas(KeyCode.DownArrow, 2);
 		Assert.Equal("Start", config.OpcionSeleccionada.Nombre);
 		Escenas.Tecla(KeyCode.Return);
 		Escenas.Esperar(2f);
@@ -68,7 +51,7 @@ public class MenuVersusTests
 	[Fact]
 	public void ElCarruselDaLaVueltaYUnModoBloqueadoNoSeInicia()
 	{
-		var menu = AbrirMenuVersus(0);
+		var menu = Sala.AbrirMenuVersus(0);
 		Escenas.Tecla(KeyCode.LeftArrow);
 		Escenas.Esperar(1f);
 		Assert.Equal(3, MenuModoVersus.SeleccionActual);
@@ -89,7 +72,7 @@ public class MenuVersusTests
 	[Fact]
 	public void ContinuarSinMundosHabilitadosSeRechaza()
 	{
-		var menu = AbrirMenuVersus(0);
+		var menu = Sala.AbrirMenuVersus(0);
 		int rechazos = 0;
 		UnityEngine.Events.UnityAction rechazo = () => rechazos++;
 		MenuModoVersus.AlAceptarSinMundos.AddListener(rechazo);
@@ -103,7 +86,7 @@ public class MenuVersusTests
 		Escenas.Tecla(KeyCode.RightArrow);
 		Escenas.Tecla(KeyCode.Return);
 		Assert.False(Recursos.Mundos[0].Habilitado || Recursos.Mundos[1].Habilitado);
-		Teclas(KeyCode.RightArrow, 2);
+		Sala.Teclas(KeyCode.RightArrow, 2);
 		Assert.Equal("Continue", mundos.OpcionSeleccionada.Nombre);
 		Escenas.Tecla(KeyCode.Return);
 		Escenas.Esperar(2f);
