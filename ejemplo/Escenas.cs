@@ -47,6 +47,7 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Recursos.Portada, Portada);
 		EngineHost.RegistrarEscena(Recursos.MenuVersus, MenuVersus);
 		EngineHost.RegistrarEscena(Recursos.JoinRoom, SalaDeUnion);
+		EngineHost.RegistrarEscena(Prototipo, EscenaPrototipo);
 		EngineHost.RegistrarEscena(Recursos.Precombate, Camara);
 		EngineHost.RegistrarEscena(Recursos.MenuSolo, Camara);
 		EngineHost.RegistrarEscena(Recursos.Opciones, Camara);

@@ -120,7 +120,7 @@ public class MovimientoSi : MonoBehaviour {
             for (int i = cantContactos - 1; i >= 0; i--) {//Comportamiento por cada contacto
                 if (!FiltroPiso.IsFilteringNormalAngle(contactos[i].normal)) {//Es suelo?
                     if (contactos[i].normalImpulse != 0) {
-                        velocidadHeredada = contactos[i].rigidbody.GetPointVelocity(contactos[i].point);
+                        if (contactos[i].rigidbody) velocidadHeredada = contactos[i].rigidbody.GetPointVelocity(contactos[i].point);
                         haySuelo = true;
                     }
                 } else if (FiltroTecho.IsFilteringNormalAngle(contactos[i].normal)) {//Es pared
