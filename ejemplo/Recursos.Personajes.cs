@@ -108,7 +108,9 @@ public static partial class Recursos
 		go.AddComponent<Visible>();
 		go.AddComponent<MivoroAgarraItems>();
 		go.AddComponent<ShadowBrawlerAnimator>();
-		go.AddComponent<EfectosJugador>();
+		var efectos = go.AddComponent<EfectosJugador>();
+		efectos.efectoSaltar = Vfx("Saltar");
+		efectos.efectoAterrizar = Vfx("Aterrizar");
 		var audio = go.AddComponent<ShadowBrawlerAudio>();
 		audio.saltar = "Personaje.Saltar";
 		audio.aterrizar = "Personaje.Aterrizar";

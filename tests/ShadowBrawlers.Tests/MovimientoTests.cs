@@ -1,4 +1,6 @@
+using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // Job 13: in the join room the keyboard's brawler runs, jumps, lands, grabs a wall and drops through the platform.
@@ -49,6 +51,23 @@ public class MovimientoTests
 		Input.EstablecerTecla(KeyCode.A, false);
 		Escenas.Esperar(1f);
 		Assert.Equal(piso, brawler.Position.y, 2);
+		Sala.Cerrar();
+	}
+
+	[Fact]
+	public void EnElPrototipoElBrawlerDeProtoBotCorreSaltaYAtacaSolo()
+	{
+		Random.InitState(3);
+		SceneManager.LoadScene(Escenas.Prototipo);
+		Escenas.Frames(2);
+		var brawler = ShadowBrawler.Todos.Single(b => b && b.Jugador.name == "Jugador Bot");
+		int saltos = 0, ataques = 0;
+		brawler.AlSaltar.AddListener(() => saltos++);
+		brawler.AlAtacar.AddListener(() => ataques++);
+		var inicio = brawler.Position;
+		Escenas.Esperar(5f);
+		Assert.True(saltos > 0 && ataques > 0);
+		Assert.NotEqual(inicio.x, brawler.Position.x);
 		Sala.Cerrar();
 	}
 }
