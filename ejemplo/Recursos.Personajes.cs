@@ -46,9 +46,22 @@ public static partial class Recursos
 		configuracion.listaDeSkins = Skins;
 	}
 
+	static RuntimeAnimatorController animacionVfx;
+
+	// A blank effect: it plays its half-second clip, whose end event (FinalizarClip) removes it.
 	public static VfxBasico Vfx(string nombre)
 	{
-		return EngineHost.NuevoPrefab("Vfx " + nombre).AddComponent<VfxBasico>();
+		if (animacionVfx == null)
+		{
+			var clip = new AnimationClip { name = "Vfx", length = 0.5f };
+			EngineHost.EventoDeAnimacion(clip, clip.length, "FinalizarClip");
+			animacionVfx = new RuntimeAnimatorController { animationClips = new[] { clip } };
+		}
+		var go = EngineHost.NuevoPrefab("Vfx " + nombre);
+		go.AddComponent<Animator>().runtimeAnimatorController = animacionVfx;
+		var vfx = go.AddComponent<VfxBasico>();
+		vfx.AnimacionDefault = "Vfx";
+		return vfx;
 	}
 
 	static AudioMivoro Sonido(string categoria, string nombre)

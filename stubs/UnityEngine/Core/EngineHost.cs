@@ -95,6 +95,9 @@ namespace UnityEngine
             return go;
         }
 
+        // An animation event: when a state playing the clip passes that time, the method is called on its object.
+        public static void EventoDeAnimacion(AnimationClip clip, float tiempo, string funcion) { clip.eventos.Add((tiempo, funcion)); }
+
         public static bool Terminado { get { return Application.quitRequested; } }
 
         // Advances n frames of dt seconds each (stops early once the game quits).

@@ -1,7 +1,8 @@
 // Stand-in for Unity's Animator: keeps its parameters (bool, float, int, trigger) and layer weights, and a
 // current state set by Play / PlayInFixedTime whose time advances each frame (scaled or unscaled, times
 // speed). A state lasts the length of the controller's clip of the same name; without one it counts as
-// finished (normalizedTime 1) one frame after it starts. No state machine or transitions are evaluated.
+// finished (normalizedTime 1) one frame after it starts. The clip's events fire as its time passes them.
+// No state machine or transitions are evaluated.
 using System.Collections.Generic;
 using UnityEngine.Playables;
 
@@ -125,13 +126,20 @@ namespace UnityEngine
             return nombre.StartsWith(CapaBase) ? nombre.Substring(CapaBase.Length) : nombre;
         }
 
+        // the controller's clip named like the state, if any
+        AnimationClip Clip(string nombre)
+        {
+            if (controlador == null || controlador.animationClips == null) return null;
+            foreach (AnimationClip clip in controlador.animationClips)
+                if (clip != null && clip.name == nombre) return clip;
+            return null;
+        }
+
         // length of the controller's clip named like the state; 0 when there is none
         float Duracion(string nombre)
         {
-            if (controlador == null || controlador.animationClips == null) return 0f;
-            foreach (AnimationClip clip in controlador.animationClips)
-                if (clip != null && clip.name == nombre) return clip.length;
-            return 0f;
+            AnimationClip clip = Clip(nombre);
+            return clip != null ? clip.length : 0f;
         }
 
         void Empezar(string nombre, float segundos)
@@ -180,7 +188,12 @@ namespace UnityEngine
 
         void Avanzar(float dt)
         {
+            float antes = tiempo;
             tiempo += dt * velocidad;
+            AnimationClip clip = Clip(estado);
+            if (clip != null && dispararEventos)
+                foreach (var (t, funcion) in clip.eventos.ToArray())
+                    if (t > antes && t <= tiempo || t == 0f && antes == 0f && tiempo > 0f) gameObject.EnviarMensaje(funcion, null);
             if (dt * velocidad != 0f) cuadros++;
             if (grafo.IsValid()) grafo.Avanzar(dt * velocidad);
         }
