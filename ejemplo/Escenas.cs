@@ -49,6 +49,7 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Recursos.JoinRoom, SalaDeUnion);
 		EngineHost.RegistrarEscena(Prototipo, EscenaPrototipo);
 		EngineHost.RegistrarEscena(Recursos.Precombate, Camara);
+		RegistrarNiveles();
 		EngineHost.RegistrarEscena(Recursos.MenuSolo, Camara);
 		EngineHost.RegistrarEscena(Recursos.Opciones, Camara);
 		EngineHost.RegistrarEscena(Recursos.Creditos, Camara);
@@ -89,6 +90,7 @@ public static partial class Escenas
 		configuracion.templatesDeOpciones = Recursos.Templates;
 		configuracion.libreriaAudios = Recursos.Audios;
 		Recursos.ConfigurarPersonajes(configuracion);
+		Recursos.ConfigurarPartida(configuracion);
 		Recursos.Campo(configuracion.audioMenus, "audioMover", "Menu.Mover");
 		Recursos.Campo(configuracion.audioMenus, "audioAccept", "Menu.Aceptar");
 		Recursos.Campo(configuracion.audioMenus, "audioBack", "Menu.Volver");

@@ -110,7 +110,15 @@ public static class Programa
 					(string.IsNullOrEmpty(opcion.DisplayValor) ? "" : " = " + opcion.DisplayValor));
 		Console.WriteLine("~ textos: " + string.Join(" | ", textos));
 		if (Partida.Actual)
-			Console.WriteLine($"~ partida: {Partida.ModoDeJuego.id}, {Partida.PuntajeGanador} puntos para ganar");
+			Console.WriteLine($"~ partida: {Partida.ModoDeJuego.id}, {Partida.PuntajeGanador} puntos para ganar, ronda {Partida.Actual.NumeroDeRonda}");
+		if (Partida.ronda)
+		{
+			var luces = Object.FindObjectsOfType<Luz2D>();
+			var items = Object.FindObjectsOfType<Item>().Where(i => i.enabled)
+				.Select(i => $"{(i.Arma ? i.Arma.Id : i.PowerUp ? i.PowerUp.Id : "?")} en {Posicion(i.transform.position)}");
+			Console.WriteLine($"~ nivel: luces encendidas {luces.Count(l => l.enabled)} de {luces.Length}, " +
+				$"trampas {Object.FindObjectsOfType<Trampa>().Length}, items: {string.Join(", ", items)}");
+		}
 		var jugadores = Jugador.Todes.Select(j => $"{j.name} (color {(int)j.Color}, {j.Puntos} puntos)");
 		Console.WriteLine("~ jugadores: " + string.Join(", ", jugadores));
 		Console.WriteLine("~ brawlers vivos: " + ShadowBrawler.Todos.Count(b => b));

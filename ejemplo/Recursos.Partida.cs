@@ -1,0 +1,87 @@
+// What the rounds instantiate: the weapon and power-up items of the Pateame points, the floating points, the
+// round-start and item effects, Headhunters' saw and the first-time tip of each mode.
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Recursos
+{
+	public static Item ItemArma, ItemPowerUp;
+	public static MuestraPuntos PrefabMuestraPuntos;
+	public static MenuPausa PrefabPausa;
+
+	static void ConstruirPartida()
+	{
+		ItemArma = Item("ItemArma", global::Item.Clase.Arma);
+		ItemPowerUp = Item("ItemPowerUp", global::Item.Clase.PowerUp);
+
+		var muestra = EngineHost.NuevoPrefab("MuestraPuntos");
+		PrefabMuestraPuntos = muestra.AddComponent<MuestraPuntos>();
+		PrefabMuestraPuntos.texto = Hijo(muestra, "Texto").AddComponent<Text>();
+
+		// Headhunters' saw: a neutral, lethal attack that stays ten seconds where it appears.
+		var sierra = EngineHost.NuevoPrefab("Sierra");
+		sierra.layer = CapaAtaques;
+		var circulo = sierra.AddComponent<CircleCollider2D>();
+		circulo.isTrigger = true;
+		circulo.radius = 0.4f;
+		var ataque = sierra.AddComponent<Ataque>();
+		ataque.esLetal = true;
+		ataque.Duracion = 10f;
+		var headhunters = (ControlRondaHeadhunters)Modos[0].Ronda;
+		headhunters.Peligro = headhunters.PeligroIgnoraPasables = sierra;
+		headhunters.vfxSierraSpawn = Vfx("SierraSpawn");
+
+		PrefabPausa = ConstruirPausa();
+
+		foreach (var modo in Modos)
+		{
+			var tip = new GameObject("Tip " + modo.id, typeof(RectTransform));
+			tip.transform.SetParent(EngineHost.ContenedorDePrefabs.transform, false);
+			modo.popupTip = tip.AddComponent<PopupContenido>();
+			modo.popupTip.titulo = "tips/titulo";
+			modo.popupTip.subtitulo = modo.Explicacion;
+		}
+	}
+
+	public static void ConfigurarPartida(ConfiguracionShadowBrawlers configuracion)
+	{
+		configuracion.prefabArmaAgarrable = ItemArma;
+		configuracion.prefabPowerUpAgarrable = ItemPowerUp;
+		configuracion.muestraPuntos = PrefabMuestraPuntos;
+		configuracion.menuDePausa = PrefabPausa;
+		configuracion.vfxInicioDeRonda = Vfx("InicioDeRonda");
+		configuracion.powerUpsConfig.vfxAparecePowerUp = Vfx("AparecePowerUp");
+		configuracion.powerUpsConfig.vfxPowerUpFlash = Vfx("PowerUpFlash");
+	}
+
+	// The pause menu a round enables: its options show when a player pauses.
+	static MenuPausa ConstruirPausa()
+	{
+		var go = EngineHost.NuevoPrefab("MenuPausa");
+		go.AddComponent<Canvas>();
+		var pausa = go.AddComponent<MenuPausa>();
+		pausa.resume = BotonOculto(go, "Resume");
+		pausa.restart = BotonOculto(go, "Restart");
+		pausa.join = BotonOculto(go, "Join");
+		pausa.menu = BotonOculto(go, "Main menu");
+		return pausa;
+	}
+
+	static TemplateOpcion BotonOculto(GameObject menu, string nombre)
+	{
+		var boton = Opcion(Hijo(menu, nombre), nombre, TemplateOpcion.Tipo.Boton);
+		boton.gameObject.SetActive(false);
+		return boton;
+	}
+
+	// An item waiting on the floor to be picked up: it comes out (enabled) when the round's effect ends.
+	static Item Item(string nombre, Item.Clase clase)
+	{
+		var go = EngineHost.NuevoPrefab(nombre);
+		go.AddComponent<CircleCollider2D>().isTrigger = true;
+		var item = go.AddComponent<Item>();
+		Campo(item, "clase", clase);
+		item.enabled = false;
+		return item;
+	}
+}
