@@ -73,4 +73,19 @@ public class HeadhuntersTests
 		Recursos.Mundos[0].Reset();
 		Assert.Equal(Recursos.Mundos[1].niveles.OrderBy(n => n), ListaDeEscenas.urnaDisponible.OrderBy(n => n));
 	}
+
+	[Fact]
+	public void SinLucesNiTrampasElNivelCargadoLasApagaYLasQuita()
+	{
+		PlayerPrefs.SetInt("ControlRondaHeadhunters.lucesOn", 0);
+		PlayerPrefs.SetInt("ControlRonda.conTrampas", 0);
+		EmpezarHeadhunters(0, 1);
+		PlayerPrefs.DeleteKey("ControlRondaHeadhunters.lucesOn");
+		PlayerPrefs.DeleteKey("ControlRonda.conTrampas");
+		var luces = Object.FindObjectsOfType<Luz2D>();
+		Assert.NotEmpty(luces);
+		Assert.All(luces, l => Assert.False(l.enabled));
+		Assert.Empty(Object.FindObjectsOfType<Trampa>());
+		Sala.Cerrar();
+	}
 }
