@@ -48,7 +48,7 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Recursos.MenuVersus, MenuVersus);
 		EngineHost.RegistrarEscena(Recursos.JoinRoom, SalaDeUnion);
 		EngineHost.RegistrarEscena(Prototipo, EscenaPrototipo);
-		EngineHost.RegistrarEscena(Recursos.Precombate, Camara);
+		EngineHost.RegistrarEscena(Recursos.Precombate, Precombate);
 		EngineHost.RegistrarEscena(Recursos.MenuSolo, Camara);
 		EngineHost.RegistrarEscena(Recursos.Opciones, Camara);
 		EngineHost.RegistrarEscena(Recursos.Creditos, Camara);
@@ -95,6 +95,8 @@ public static partial class Escenas
 		Recursos.Campo(configuracion.audioMenus, "audioCambioModo", "Menu.CambioModo");
 		configuracion.popUp = new ConfiguracionShadowBrawlers.PopUpWrapper();
 		Recursos.Campo(configuracion.popUp, "prefabPopUp", Recursos.PrefabPopUp);
+		configuracion.popUp.popUpQuitarPrecombate = QuitarPrecombate();
+		configuracion.menuDePausa = MenuDePausa();
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();

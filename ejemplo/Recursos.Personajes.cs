@@ -87,14 +87,15 @@ public static partial class Recursos
 		return cadaver;
 	}
 
-	// A skin: its animator (a blank sprite) and its portrait.
+	// A skin: its animator (a blank sprite), its portrait and the effect of its brawler teleporting out.
 	static Skin Skin(string id)
 	{
 		var animador = EngineHost.NuevoPrefab("Skin " + id);
 		animador.AddComponent<SpriteRenderer>();
 		var perfil = EngineHost.NuevoPrefab("Perfil " + id);
 		perfil.AddComponent<SpriteRenderer>();
-		return new Skin { id = id, Nombre = id, Animator = animador.AddComponent<Animator>(), perfilSkin = perfil.AddComponent<PerfilSkin>() };
+		return new Skin { id = id, Nombre = id, Animator = animador.AddComponent<Animator>(), perfilSkin = perfil.AddComponent<PerfilSkin>(),
+			TeleportOut = Vfx("TeleportOut " + id) };
 	}
 
 	static ShadowBrawler ConstruirShadowBrawler()

@@ -84,10 +84,11 @@ static class Sala
 		return ShadowBrawler.Todos.FirstOrDefault(b => b && b.Jugador == jugador);
 	}
 
-	// Back to no match and no players, the pad gone.
+	// Back to no match and no players, the pad gone (once the players are: losing a player's pad pauses the game).
 	public static void Cerrar(int pad = -1)
 	{
 		Partida.Cerrar();
+		Escenas.Frames(1);
 		if (pad >= 0) ReInput.Anfitrion.DesconectarPad(pad);
 		Escenas.Frames(2);
 	}

@@ -176,7 +176,8 @@ namespace UnityEngine
             if (type.Assembly == engine)
                 return v is null && !type.IsValueType && HasDefaultConstructor(type) ? Activator.CreateInstance(type, true) : CopyEngineValue(v, map);
             if (depth >= 10) return type.IsValueType ? Activator.CreateInstance(type) : null;
-            var dst = type.IsValueType ? Activator.CreateInstance(type) : Activator.CreateInstance(type, true);
+            // Without a parameterless constructor Unity's serializer makes the object without running one.
+            var dst = type.IsValueType || HasDefaultConstructor(type) ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
             if (v != null) CopyFields(v, dst, map, depth + 1, true);
             return dst;
         }
