@@ -1,6 +1,6 @@
 // The warm-up: the join room's walls and one-way platform over a floor with a pit on the left (the kill zone
-// below it), the bell against the right wall, and EscenaPrecombate with its "Jugador N" label; and the
-// "disable warm-up?" question it asks from the seventh warm-up on.
+// below it), the bell against the right wall, and EscenaPrecombate with its "Jugador N" label; the pause menu it
+// enables; and the "disable warm-up?" question it asks from the seventh warm-up on.
 using UnityEngine;
 using UnityEngine.UI;
 
