@@ -48,7 +48,7 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Recursos.MenuVersus, MenuVersus);
 		EngineHost.RegistrarEscena(Recursos.JoinRoom, SalaDeUnion);
 		EngineHost.RegistrarEscena(Prototipo, EscenaPrototipo);
-		EngineHost.RegistrarEscena(Recursos.Precombate, Camara);
+		EngineHost.RegistrarEscena(Recursos.Precombate, Precombate);
 		RegistrarNiveles();
 		EngineHost.RegistrarEscena(Recursos.MenuSolo, Camara);
 		EngineHost.RegistrarEscena(Recursos.Opciones, Camara);
@@ -97,6 +97,7 @@ public static partial class Escenas
 		Recursos.Campo(configuracion.audioMenus, "audioCambioModo", "Menu.CambioModo");
 		configuracion.popUp = new ConfiguracionShadowBrawlers.PopUpWrapper();
 		Recursos.Campo(configuracion.popUp, "prefabPopUp", Recursos.PrefabPopUp);
+		configuracion.popUp.popUpQuitarPrecombate = QuitarPrecombate();
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();

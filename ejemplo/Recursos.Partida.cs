@@ -54,11 +54,12 @@ public static partial class Recursos
 		configuracion.powerUpsConfig.vfxPowerUpFlash = Vfx("PowerUpFlash");
 	}
 
-	// The pause menu a round enables: its options show when a player pauses.
+	// The pause menu a round enables: its options show when a player pauses. Its canvas starts off (resuming
+	// waits for it to be off, which in Unity its animation does).
 	static MenuPausa ConstruirPausa()
 	{
 		var go = EngineHost.NuevoPrefab("MenuPausa");
-		go.AddComponent<Canvas>();
+		go.AddComponent<Canvas>().enabled = false;
 		var pausa = go.AddComponent<MenuPausa>();
 		pausa.resume = BotonOculto(go, "Resume");
 		pausa.restart = BotonOculto(go, "Restart");

@@ -84,11 +84,15 @@ static class Sala
 		return ShadowBrawler.Todos.FirstOrDefault(b => b && b.Jugador == jugador);
 	}
 
-	// Back to no match and no players, the pad gone.
+	// Back to no match and no players, the pad gone (once the players are: losing a player's pad pauses the game),
+	// no popup open and no wipe under way.
 	public static void Cerrar(int pad = -1)
 	{
+		foreach (var popup in Object.FindObjectsOfType<PopUpGenerico>()) popup.Cerrar();
 		Partida.Cerrar();
+		Escenas.Frames(1);
 		if (pad >= 0) ReInput.Anfitrion.DesconectarPad(pad);
+		for (int i = 0; i < 300 && Transicion.Activa; i++) Escenas.Frames(1);
 		Escenas.Frames(2);
 	}
 }
