@@ -48,6 +48,8 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Recursos.MenuVersus, MenuVersus);
 		EngineHost.RegistrarEscena(Recursos.JoinRoom, SalaDeUnion);
 		EngineHost.RegistrarEscena(Prototipo, EscenaPrototipo);
+		EngineHost.RegistrarEscena(Recursos.Puntaje, Puntaje);
+		EngineHost.RegistrarEscena(Recursos.Resultados, Resultados);
 		EngineHost.RegistrarEscena(Recursos.Precombate, Camara);
 		RegistrarNiveles();
 		EngineHost.RegistrarEscena(Recursos.MenuSolo, Camara);
@@ -97,11 +99,14 @@ public static partial class Escenas
 		Recursos.Campo(configuracion.audioMenus, "audioCambioModo", "Menu.CambioModo");
 		configuracion.popUp = new ConfiguracionShadowBrawlers.PopUpWrapper();
 		Recursos.Campo(configuracion.popUp, "prefabPopUp", Recursos.PrefabPopUp);
+		configuracion.popUp.popUpRematch = Recursos.PopUpRematch;
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();
+		new GameObject("ContadorMedallas").AddComponent<ContadorMedallas>();
 		var desbloqueatron = new GameObject("Desbloqueatron").AddComponent<Desbloqueatron>();
 		desbloqueatron.tiempoDeEsperaIntroAuto = 30f;
+		desbloqueatron.logrosPartidas = new string[0];
 		// Each achievement the Desbloqueatron unlocks has an id: its field's name without "logro".
 		foreach (var campo in typeof(Desbloqueatron).GetFields().Where(c => c.Name.StartsWith("logro") && c.FieldType == typeof(string)))
 			campo.SetValue(desbloqueatron, campo.Name.Substring("logro".Length));

@@ -119,8 +119,16 @@ public static class Programa
 			Console.WriteLine($"~ nivel: luces encendidas {luces.Count(l => l.enabled)} de {luces.Length}, " +
 				$"trampas {Object.FindObjectsOfType<Trampa>().Length}, items: {string.Join(", ", items)}");
 		}
-		var jugadores = Jugador.Todes.Select(j => $"{j.name} (color {(int)j.Color}, {j.Puntos} puntos)");
+		var jugadores = Jugador.Todes.Select(j => $"{j.name} (color {(int)j.Color}, {j.Puntos} puntos, antes {j.PuntosPrevios})");
 		Console.WriteLine("~ jugadores: " + string.Join(", ", jugadores));
+		// The scoreboard's towers (the winner's lit) and the results' rows.
+		foreach (var t in Object.FindObjectsOfType<TorreDePuntos>())
+			Console.WriteLine($"~ torre de {string.Join(" y ", t.Jugadores.Select(j => j ? j.name : "nadie"))}: {t.Texto.text} puntos, " +
+				string.Format(CultureInfo.InvariantCulture, "altura {0:0.00}", t.SpriteTorre.size.y) + (t.luzTriunfo.activeSelf ? ", gana" : ""));
+		var resultados = Object.FindObjectOfType<PantallaResultados>();
+		foreach (var f in Object.FindObjectsOfType<ResultadosPremio>())
+			Console.WriteLine($"~ fila de {(f.transform.parent == resultados.rectGanadoresStats ? "ganador" : "perdedor")}: " +
+				$"{f.Kills} kills, {f.Muertes} muertes, {f.Puntos} puntos");
 		Console.WriteLine("~ brawlers vivos: " + ShadowBrawler.Todos.Count(b => b));
 		foreach (var b in ShadowBrawler.Todos.Where(b => b))
 			Console.WriteLine($"~ brawler de {(b.Jugador ? b.Jugador.name : "nadie")}: color {(int)b.Color}, equipo {b.Equipo}, " +

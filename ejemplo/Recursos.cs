@@ -50,6 +50,7 @@ public static partial class Recursos
 			ConstruirVersus();
 			ConstruirPersonajes();
 			ConstruirPartida();
+			ConstruirPuntaje();
 		});
 	}
 

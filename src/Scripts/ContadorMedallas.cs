@@ -78,7 +78,7 @@ public class ContadorMedallas : MonoBehaviour
     }
     void MuertoShadowBrawler(Ataque a, ShadowBrawler sb)
     {
-        if (a.ShadowBrawler && a.ShadowBrawler.Jugador) //Count Killer Kills
+        if (a && a.ShadowBrawler && a.ShadowBrawler.Jugador) //Count Killer Kills
         {
             Kills.Sumar(a.ShadowBrawler.Jugador);
             killsEnPuntaje.Sumar(a.ShadowBrawler.Jugador);

@@ -98,6 +98,12 @@ namespace UnityEngine
         // An animation event: when a state playing the clip passes that time, the method is called on its object.
         public static void EventoDeAnimacion(AnimationClip clip, float tiempo, string funcion) { clip.eventos.Add((tiempo, funcion)); }
 
+        // The objects a timeline's activation track turns on when the director plays it (left on after it stops).
+        public static void PistaDeActivacion(Playables.PlayableDirector director, params GameObject[] objetos)
+        {
+            director.activaciones = objetos;
+        }
+
         public static bool Terminado { get { return Application.quitRequested; } }
 
         // Advances n frames of dt seconds each (stops early once the game quits).

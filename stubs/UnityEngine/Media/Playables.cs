@@ -1,7 +1,8 @@
 // Stand-in for Unity's Playables: a graph holds outputs and clip playables; each playable has a time and,
 // once given a duration, is done when its time reaches it; a graph is done when every playable its outputs
 // play is done. An Animator's graph advances with the Animator. PlayableDirector plays a timeline of a
-// given duration: its time advances each frame while playing and holds at the end.
+// given duration: its time advances each frame while playing and holds at the end; the objects the host bound
+// to its activation track (EngineHost.PistaDeActivacion) turn on when it plays.
 using System.Collections.Generic;
 
 namespace UnityEngine.Playables
@@ -118,6 +119,7 @@ namespace UnityEngine.Playables
     public class PlayableDirector : Behaviour
     {
         [SerializeField] private double duracion;
+        [SerializeField] internal GameObject[] activaciones = new GameObject[0];
         private double tiempo;
         private bool reproduciendo;
 
@@ -138,6 +140,8 @@ namespace UnityEngine.Playables
         internal override void TickMotor()
         {
             if (!reproduciendo) return;
+            foreach (GameObject go in activaciones)
+                if (go && !go.activeSelf) go.SetActive(true);
             tiempo = System.Math.Min(tiempo + Time.deltaTime, duracion);
         }
     }
