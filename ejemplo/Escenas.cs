@@ -49,6 +49,8 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Recursos.JoinRoom, SalaDeUnion);
 		EngineHost.RegistrarEscena(Prototipo, EscenaPrototipo);
 		EngineHost.RegistrarEscena(Recursos.Precombate, Precombate);
+		EngineHost.RegistrarEscena(Recursos.Puntaje, Puntaje);
+		EngineHost.RegistrarEscena(Recursos.Resultados, Resultados);
 		RegistrarNiveles();
 		EngineHost.RegistrarEscena(Recursos.MenuSolo, Camara);
 		EngineHost.RegistrarEscena(Recursos.Opciones, Camara);
@@ -98,11 +100,14 @@ public static partial class Escenas
 		configuracion.popUp = new ConfiguracionShadowBrawlers.PopUpWrapper();
 		Recursos.Campo(configuracion.popUp, "prefabPopUp", Recursos.PrefabPopUp);
 		configuracion.popUp.popUpQuitarPrecombate = QuitarPrecombate();
+		configuracion.popUp.popUpRematch = Recursos.PopUpRematch;
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();
+		new GameObject("ContadorMedallas").AddComponent<ContadorMedallas>();
 		var desbloqueatron = new GameObject("Desbloqueatron").AddComponent<Desbloqueatron>();
 		desbloqueatron.tiempoDeEsperaIntroAuto = 30f;
+		desbloqueatron.logrosPartidas = new string[0];
 		// Each achievement the Desbloqueatron unlocks has an id: its field's name without "logro".
 		foreach (var campo in typeof(Desbloqueatron).GetFields().Where(c => c.Name.StartsWith("logro") && c.FieldType == typeof(string)))
 			campo.SetValue(desbloqueatron, campo.Name.Substring("logro".Length));

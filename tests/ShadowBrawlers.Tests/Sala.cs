@@ -84,10 +84,11 @@ static class Sala
 		return ShadowBrawler.Todos.FirstOrDefault(b => b && b.Jugador == jugador);
 	}
 
-	// Back to no match and no players, the pad gone (once the players are: losing a player's pad pauses the game),
-	// no popup open and no wipe under way.
+	// Back to no match and no players, the pad gone (once the players and the pause are: losing a player's pad
+	// pauses the game), no popup open and no wipe under way.
 	public static void Cerrar(int pad = -1)
 	{
+		MenuPausa.PausaHabilitada = false;
 		foreach (var popup in Object.FindObjectsOfType<PopUpGenerico>()) popup.Cerrar();
 		Partida.Cerrar();
 		Escenas.Frames(1);
