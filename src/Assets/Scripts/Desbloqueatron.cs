@@ -564,7 +564,7 @@ public class Desbloqueatron : MonoBehaviour
                 }
                 else if (MenuPausa.pausado)
                 {
-                    ultimaActividadJoystickRealtime[j] += Time.time;
+                    ultimaActividadJoystickRealtime[j] = Time.time;
                 }
             }
 
@@ -960,7 +960,7 @@ public class Desbloqueatron : MonoBehaviour
         {
             enRonda = false;
             float tr = Time.unscaledTime - tiempoInicio;
-            float tp = Time.time - tiempoInicio;
+            float tp = Time.unscaledTime - tiempoInicio;
             if (Q.tiempoLightningRound >= tr)
             {
                 Achievements.Unlock(Q.logroLightningRound);
