@@ -111,6 +111,7 @@ public static partial class Escenas
 		// Each achievement the Desbloqueatron unlocks has an id: its field's name without "logro".
 		foreach (var campo in typeof(Desbloqueatron).GetFields().Where(c => c.Name.StartsWith("logro") && c.FieldType == typeof(string)))
 			campo.SetValue(desbloqueatron, campo.Name.Substring("logro".Length));
+		Recursos.ConfigurarDesbloqueos(configuracion, desbloqueatron);
 		new GameObject("Paletas").AddComponent<PaletasDeColores>().paletas.Add(Recursos.Paleta);
 
 		var steam = new GameObject("Steam");

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Rewired;
+using Steamworks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -54,6 +55,7 @@ public static class Programa
 					Console.WriteLine($"~ {kv.Key} = {Convert.ToString(kv.Value, CultureInfo.InvariantCulture)}");
 				break;
 			case "escena": SceneManager.LoadScene(p[1]); Escenas.Frames(1); break;
+			case "logros": Logros(); break;
 			default: throw new FormatException();
 		}
 	}
@@ -137,6 +139,20 @@ public static class Programa
 			Console.WriteLine($"~ fantasma de {f.Key.name} en {Posicion(f.Value.transform.position)}");
 		foreach (var c in NinjaMuerto.cadaveres.Where(c => c.Value))
 			Console.WriteLine($"~ cadaver de {c.Key.name} en {Posicion(c.Value.transform.position)}");
+		// What a round offers to unlock (the bell, a skin's capsule) and the players' skins.
+		foreach (var a in Object.FindObjectsOfType<Atacable>().Where(a => a.enabled && a.name.StartsWith(Recursos.Campana.name + "(")))
+			Console.WriteLine($"~ campana en {Posicion(a.transform.position)}");
+		foreach (var c in Object.FindObjectsOfType<CapsulaSkin>().Where(c => c.enabled))
+			Console.WriteLine($"~ capsula en {Posicion(c.transform.position)}");
+		if (Jugador.Count > 0)
+			Console.WriteLine("~ skins: " + string.Join(", ", Jugador.Todes.Select(j => $"{j.name} {(j.Skin != null ? j.Skin.id : "ninguna")}")));
+	}
+
+	// The achievements Steam reports earned, of those the game lists.
+	static void Logros()
+	{
+		var logrados = Achievements.LogrosMivoro.Select(l => l.serverIDS[0]).Where(id => SteamUserStats.GetAchievement(id, out bool logrado) && logrado);
+		Console.WriteLine("~ logros: " + string.Join(", ", logrados));
 	}
 
 	static string Posicion(Vector3 p)

@@ -1,7 +1,11 @@
-// Stand-in for Steamworks.NET: one local user signed in to this app, whose achievements are kept in memory.
+// Stand-in for Steamworks.NET: one local user signed in to this app. The achievements the user has earned are kept,
+// as Steam keeps them, from one run to the next: in Steam.json beside PlayerPrefs' file (the working folder, or the
+// folder of the file SHADOWBRAWLERS_PREFS names), read on first use and written when they are stored or reset.
 // Results come as callbacks: they are queued here and SteamManager's Update delivers them to each Callback<T>.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 
 namespace Steamworks
 {
@@ -13,10 +17,12 @@ namespace Steamworks
 		internal class Logro
 		{
 			public string nombre, descripcion;
-			public bool logrado;
 		}
 
 		internal static readonly Dictionary<string, Logro> logros = new Dictionary<string, Logro>();
+		static string archivo = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(
+			Environment.GetEnvironmentVariable("SHADOWBRAWLERS_PREFS") is string e && e.Length > 0 ? e : "PlayerPrefs.json")), "Steam.json");
+		static HashSet<string> logrados;
 		internal static readonly List<string> sinGuardar = new List<string>();
 		internal static readonly List<object> registrados = new List<object>();
 		static readonly Queue<Action> callbacks = new Queue<Action>();
@@ -24,6 +30,33 @@ namespace Steamworks
 		public static void DefinirLogro(string id, string nombre, string descripcion)
 		{
 			logros[id] = new Logro { nombre = nombre, descripcion = descripcion };
+		}
+
+		// The file the user's achievements are kept in; UsarArchivo uses (and reads) another.
+		public static string Archivo => archivo;
+
+		public static void UsarArchivo(string path)
+		{
+			archivo = path;
+			logrados = null;
+		}
+
+		// The ids of the achievements the user has earned.
+		public static IReadOnlyCollection<string> Logrados => Conjunto;
+
+		internal static HashSet<string> Conjunto
+		{
+			get
+			{
+				if (logrados == null)
+					logrados = new HashSet<string>(File.Exists(archivo) ? JsonSerializer.Deserialize<string[]>(File.ReadAllText(archivo)) : new string[0]);
+				return logrados;
+			}
+		}
+
+		internal static void Guardar()
+		{
+			File.WriteAllText(archivo, JsonSerializer.Serialize(Conjunto));
 		}
 
 		// A fresh start: no achievements, nothing queued, no callbacks registered.
@@ -66,18 +99,21 @@ namespace Steamworks
 
 		public static bool StoreStats()
 		{
+			SteamAnfitrion.Guardar();
 			foreach (string id in SteamAnfitrion.sinGuardar)
 				SteamAnfitrion.Encolar(new UserAchievementStored_t { m_nGameID = SteamAnfitrion.AppId, m_rgchAchievementName = id });
 			SteamAnfitrion.sinGuardar.Clear();
 			return true;
 		}
 
+		// As Steam does, the reset is stored at once.
 		public static bool ResetAllStats(bool bAchievementsToo)
 		{
 			if (bAchievementsToo)
 			{
-				foreach (SteamAnfitrion.Logro l in SteamAnfitrion.logros.Values) l.logrado = false;
+				SteamAnfitrion.Conjunto.Clear();
 				SteamAnfitrion.sinGuardar.Clear();
+				SteamAnfitrion.Guardar();
 			}
 			return true;
 		}
@@ -85,19 +121,15 @@ namespace Steamworks
 		// False for an achievement the app does not define.
 		public static bool SetAchievement(string pchName)
 		{
-			if (!SteamAnfitrion.logros.TryGetValue(pchName, out SteamAnfitrion.Logro l)) return false;
-			if (!l.logrado)
-			{
-				l.logrado = true;
-				SteamAnfitrion.sinGuardar.Add(pchName);
-			}
+			if (!SteamAnfitrion.logros.ContainsKey(pchName)) return false;
+			if (SteamAnfitrion.Conjunto.Add(pchName)) SteamAnfitrion.sinGuardar.Add(pchName);
 			return true;
 		}
 
 		public static bool GetAchievement(string pchName, out bool pbAchieved)
 		{
-			bool existe = SteamAnfitrion.logros.TryGetValue(pchName, out SteamAnfitrion.Logro l);
-			pbAchieved = existe && l.logrado;
+			bool existe = SteamAnfitrion.logros.ContainsKey(pchName);
+			pbAchieved = existe && SteamAnfitrion.Conjunto.Contains(pchName);
 			return existe;
 		}
 

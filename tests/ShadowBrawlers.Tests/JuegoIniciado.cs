@@ -50,6 +50,7 @@ public class JuegoIniciado : IDisposable
 		PlayerPrefs.SetFloat(new ConfiguracionShadowBrawlers.ValoresConfigurablesWrapper().volumenMusica.Key, VolumenMusicaGuardado);
 		PlayerPrefs.Save();
 		PlayerPrefs.UsarArchivo(Prefs);
+		Steamworks.SteamAnfitrion.UsarArchivo(Prefs + ".steam");
 		Escenas.Iniciar();
 		Escenas.Frames(1);
 		escenaTrasArranque = SceneManager.GetActiveScene().path;
@@ -58,5 +59,6 @@ public class JuegoIniciado : IDisposable
 	public void Dispose()
 	{
 		File.Delete(Prefs);
+		File.Delete(Prefs + ".steam");
 	}
 }

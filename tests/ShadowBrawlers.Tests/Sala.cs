@@ -85,13 +85,17 @@ static class Sala
 	}
 
 	// Back to no match and no players, the pad gone (once the players and the pause are: losing a player's pad
-	// pauses the game), no popup open and no wipe under way.
+	// pauses the game), no popup open, no wipe under way and no progress toward an unlock (the stats of matches,
+	// rounds and time played, overall and per world, count from zero again).
 	public static void Cerrar(int pad = -1)
 	{
 		MenuPausa.PausaHabilitada = false;
 		foreach (var popup in Object.FindObjectsOfType<PopUpGenerico>()) popup.Cerrar();
 		Partida.Cerrar();
 		Escenas.Frames(1);
+		foreach (var clave in PlayerPrefs.Valores.Keys.Where(c => c.StartsWith("Stats.") || c.StartsWith("Mundo.Tiempo.") ||
+			c.StartsWith("Mundo.Rondas.") || c.StartsWith("Mundo.UltimoDesbloqueo")).ToList())
+			PlayerPrefs.DeleteKey(clave);
 		if (pad >= 0) ReInput.Anfitrion.DesconectarPad(pad);
 		for (int i = 0; i < 300 && Transicion.Activa; i++) Escenas.Frames(1);
 		Escenas.Frames(2);
