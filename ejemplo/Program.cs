@@ -129,14 +129,55 @@ public static class Programa
 		foreach (var f in Object.FindObjectsOfType<ResultadosPremio>())
 			Console.WriteLine($"~ fila de {(f.transform.parent == resultados.rectGanadoresStats ? "ganador" : "perdedor")}: " +
 				$"{f.Kills} kills, {f.Muertes} muertes, {f.Puntos} puntos");
-		Console.WriteLine("~ brawlers vivos: " + ShadowBrawler.Todos.Count(b => b));
-		foreach (var b in ShadowBrawler.Todos.Where(b => b))
+		// (A brawler killed while the replay records is kept hidden for it: not alive.)
+		var vivos = ShadowBrawler.Todos.Where(b => b && b.gameObject.activeInHierarchy).ToList();
+		Console.WriteLine("~ brawlers vivos: " + vivos.Count);
+		foreach (var b in vivos)
 			Console.WriteLine($"~ brawler de {(b.Jugador ? b.Jugador.name : "nadie")}: color {(int)b.Color}, equipo {b.Equipo}, " +
 				$"en {Posicion(b.Position)}, arma {(b.Arma ? b.Arma.Id : "ninguna")}, {(b.HaySuelo ? "en el suelo" : "en el aire")}");
 		foreach (var f in Fantasmin.fantasmines.Where(f => f.Value))
 			Console.WriteLine($"~ fantasma de {f.Key.name} en {Posicion(f.Value.transform.position)}");
 		foreach (var c in NinjaMuerto.cadaveres.Where(c => c.Value))
 			Console.WriteLine($"~ cadaver de {c.Key.name} en {Posicion(c.Value.transform.position)}");
+		// The pause: by whom (a control with no player, or every control when a pad was lost), the menu's colour,
+		// the portrait and team stamp, the time scale; the instant replay: recording, or the moment it plays (its
+		// zoom and focus) and its speed.
+		var pausa = Object.FindObjectOfType<MenuPausa>();
+		if (MenuPausa.pausado && pausa)
+		{
+			var control = MenuPausa.ControlQuePauso;
+			string quien = control && control.name.StartsWith("auto control") ? "todos los controles (pad perdido)"
+				: MenuPausa.JugadorQuePauso ? MenuPausa.JugadorQuePauso.name : "un control sin jugador (" + (control ? control.name : "?") + ")";
+			var perfil = pausa.containerPerfil ? pausa.containerPerfil.GetComponentInChildren<PerfilSkin>() : null;
+			Console.WriteLine($"~ pausa: por {quien}, menu en {ColorDe(pausa.colorear[0].color)}" +
+				(perfil ? $", retrato {perfil.name.Replace("Perfil ", "").Replace("(Clone)", "")} en {ColorDe(perfil.Color)}" : "") +
+				(pausa.TeamStampShow ? ", sello de equipo" : "") + $", escala de tiempo {Numero(Time.timeScale)}");
+		}
+		else if (MenuPausa.PausaHabilitada)
+			Console.WriteLine($"~ pausa: no, escala de tiempo {Numero(Time.timeScale)}");
+		var replay = InstantReplay.InstantReplay.Activa;
+		if (replay && replay.enabled) Console.WriteLine("~ replay: grabando");
+		else if (replay)
+		{
+			var momento = ZoomManager.Estados.LastOrDefault(z => !z.Interrumpido && z.UnscaledTime && z.Identificador != "");
+			var foco = momento?.ObjetivoFoco ? momento.ObjetivoFoco.GetComponent<ShadowBrawler>() : null;
+			Console.WriteLine("~ replay: " + (momento == null ? "entre momentos" : $"momento \"{momento.Identificador}\", zoom {Numero(momento.FactorZoom)}" +
+				(momento.ObjetivoFoco ? $" sobre {(foco && foco.Jugador ? "el brawler de " + foco.Jugador.name : momento.ObjetivoFoco.name)} en {Posicion(momento.ObjetivoFoco.position)}" : "")) +
+				$", velocidad {Numero(replay.timeScaleDeReplay)}, escala de tiempo {Numero(Time.timeScale)}");
+		}
+	}
+
+	// A player's colour by its index, or the light's.
+	static string ColorDe(Color c)
+	{
+		for (int i = 0; i < PaletasDeColores.JugadorCount; i++)
+			if (PaletasDeColores.Jugador(i) == c) return "color " + i;
+		return c == PaletasDeColores.Luz ? "luz" : "blanco";
+	}
+
+	static string Numero(float x)
+	{
+		return x.ToString("0.##", CultureInfo.InvariantCulture);
 	}
 
 	static string Posicion(Vector3 p)

@@ -1,5 +1,6 @@
 // What the rounds instantiate: the weapon and power-up items of the Pateame points, the floating points, the
 // round-start and item effects, Headhunters' saw and the first-time tip of each mode.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -54,17 +55,29 @@ public static partial class Recursos
 		configuracion.powerUpsConfig.vfxPowerUpFlash = Vfx("PowerUpFlash");
 	}
 
-	// The pause menu a round enables: its options show when a player pauses. Its canvas starts off (resuming
-	// waits for it to be off, which in Unity its animation does).
+	// The pause menu a round enables: its options show when a player pauses, over its background, in the pausing
+	// player's colour (its frame and the options' names) with that player's portrait; a control with no player
+	// gets Join, whose skin and colour show in the portrait with the team stamp when it joins a team. Options opens
+	// the options menu. Its canvas starts off (resuming waits for it to be off, which in Unity its animation does).
 	static MenuPausa ConstruirPausa()
 	{
 		var go = EngineHost.NuevoPrefab("MenuPausa");
 		go.AddComponent<Canvas>().enabled = false;
 		var pausa = go.AddComponent<MenuPausa>();
+		pausa.fondo = Hijo(go, "Fondo").AddComponent<Image>();
 		pausa.resume = BotonOculto(go, "Resume");
 		pausa.restart = BotonOculto(go, "Restart");
+		pausa.options = BotonOculto(go, "Options");
 		pausa.join = BotonOculto(go, "Join");
 		pausa.menu = BotonOculto(go, "Main menu");
+		pausa.opcionesPrefab = ConstruirOpcionesDeLaPausa();
+		pausa.colorear = new[] { Hijo(go, "Marco").AddComponent<Image>() };
+		pausa.colorearText = new[] { pausa.resume, pausa.restart, pausa.options, pausa.join, pausa.menu }
+			.Select(o => o.GetComponentsInChildren<Text>(true)[0]).ToArray();
+		pausa.containerPerfil = (RectTransform)new GameObject("Perfil", typeof(RectTransform)).transform;
+		pausa.containerPerfil.SetParent(go.transform, false);
+		pausa.teamStamp = Hijo(go, "TeamStamp").AddComponent<Animator>();
+		pausa.teamStamp.gameObject.SetActive(false);
 		return pausa;
 	}
 

@@ -51,6 +51,7 @@ public static partial class Recursos
 			ConstruirPersonajes();
 			ConstruirPartida();
 			ConstruirPuntaje();
+			ConstruirReplay();
 		});
 	}
 
@@ -59,14 +60,16 @@ public static partial class Recursos
 		return new AudioMixerGroup { name = nombre, audioMixer = new AudioMixer { name = nombre } };
 	}
 
-	// The wipe: a general and an aimed sweep (Animators without clips: a state ends one frame after it starts)
-	// and the image that covers everything while the scene changes.
+	// The wipe: a general and an aimed sweep (Animators without clips: a state ends one frame after it starts; in
+	// unscaled time, as the wipe also runs from the pause) and the image that covers everything while the scene
+	// changes.
 	static Transicion ConstruirTransicion()
 	{
 		var go = EngineHost.NuevoPrefab("Transicion");
 		var t = go.AddComponent<Transicion>();
 		t.barridaGeneral = Hijo(go, "BarridaGeneral").AddComponent<Animator>();
 		t.barridaApuntada = Hijo(go, "BarridaApuntada").AddComponent<Animator>();
+		t.barridaGeneral.updateMode = t.barridaApuntada.updateMode = AnimatorUpdateMode.UnscaledTime;
 		t.barridaApuntadaTransform = t.barridaApuntada.transform;
 		t.luzTapaTodo = Hijo(go, "LuzTapaTodo").AddComponent<Image>();
 		t.inState = "BarridaIn";

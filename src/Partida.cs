@@ -616,7 +616,7 @@ public class Partida : MonoBehaviour
             {
                 if(Jugador.Count == 2)
                 {
-                    color = (int)Jugador.Todes[Random.Range(0, 1)].Color;
+                    color = (int)Jugador.Todes[Random.Range(0, 2)].Color;
                 }
                 else if(Jugador.Todes[0].Color == Jugador.Todes[1].Color)
                 {

@@ -7,10 +7,12 @@ using Xunit;
 [Collection("Juego")]
 public class HeadhuntersTests
 {
-	// Players joined as the game joins them (one control each, a colour per team), then the match started.
+	// Players joined as the game joins them (one control each, a colour per team), then the match started (the
+	// replay off: a round's end goes straight on).
 	static Jugador[] EmpezarHeadhunters(params int[] equipos)
 	{
 		Random.InitState(5);
+		ConfiguracionShadowBrawlers.ReplayActivo = false;
 		Partida.Actual = Recursos.Modos[0];
 		Recursos.Modos[0].yaMostroTip = true;
 		var jugadores = equipos.Select((e, i) => Partida.JoinJugadorDefault(Controles.Todos[i], null, e, false)).ToArray();

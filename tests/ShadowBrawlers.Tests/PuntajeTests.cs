@@ -8,9 +8,11 @@ using Xunit;
 public class PuntajeTests
 {
 	// The keyboard and a pad join in the join room and the match starts (as the warm-up ends it); with these points
-	// the keyboard's brawler strikes the pad's down (J) (+10): the round ends and the scoreboard comes.
+	// the keyboard's brawler strikes the pad's down (J) (+10): the round ends and the scoreboard comes (the replay
+	// off: straight on).
 	static (Jugador teclado, Jugador pad, int idPad) RondaGanadaPorElTeclado(float teclado, float pad)
 	{
+		ConfiguracionShadowBrawlers.ReplayActivo = false;
 		Sala.Abrir();
 		var t = Sala.TecladoListo();
 		var p = Sala.PadListo(1, out int idPad);

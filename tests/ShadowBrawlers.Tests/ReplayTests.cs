@@ -1,0 +1,103 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Replay = InstantReplay.InstantReplay;
+
+// Job 22, the instant replay: a round's kill marked and played again at its end, the replay menu's skip, slow and
+// rewind, and a round without it.
+[Collection("Juego")]
+public class ReplayTests
+{
+	// With the replay on or off (the versus set-up's option) the keyboard's brawler strikes the pad's down (J), the
+	// last of the other team: the round ends.
+	static (int idPad, GameObject victima) RondaConMuerte(bool conReplay)
+	{
+		ConfiguracionShadowBrawlers.ReplayActivo = conReplay;
+		var (t, p, idPad) = PausaTests.Ronda();
+		Assert.Equal(conReplay, Replay.Activa && Replay.Activa.enabled);
+		var a = Sala.Brawler(t);
+		var v = Sala.Brawler(p);
+		v.transform.position = a.Position + Vector3.right * 0.6f;
+		a.DireccionAccion = Vector2.right;
+		Escenas.Tecla(KeyCode.J);
+		Escenas.Esperar(0.2f);
+		return (idPad, v.gameObject);
+	}
+
+	// Waits (up to 4 s) for the replay to play the kill: its zoom on the victim.
+	static EstadoZoom Momento(GameObject victima)
+	{
+		for (int i = 0; i < 240; i++, Escenas.Frames(1))
+		{
+			var zoom = ZoomManager.Estados.FirstOrDefault(z => !z.Interrumpido && z.Identificador == "Muerte en deathmatch");
+			if (zoom != null && Replay.Activa && !Replay.Activa.enabled) return zoom;
+		}
+		return null;
+	}
+
+	static void Cerrar(int idPad)
+	{
+		ConfiguracionShadowBrawlers.ReplayActivo = false;
+		Sala.Cerrar(idPad);
+	}
+
+	[Fact]
+	public void UnaRondaConReplayReproduceSuMuerteMarcadaYSigueAlPuntaje()
+	{
+		var (idPad, victima) = RondaConMuerte(true);
+		Assert.False(victima.activeSelf);
+		var momento = Momento(victima);
+		Assert.Same(victima.transform, momento.ObjetivoFoco);
+		Assert.NotNull(Object.FindObjectOfType<MenuReplay>());
+		Assert.Equal(0f, Time.timeScale);
+		// The struck brawler stands again, as it did before the blow.
+		Assert.True(victima.activeSelf);
+		Escenas.Esperar(4f);
+		Assert.Equal(Recursos.Puntaje, SceneManager.GetActiveScene().path);
+		Cerrar(idPad);
+	}
+
+	// Holding camouflage (I) slows it to 0.1, holding dash (left shift) rewinds it at -0.5, start skips it.
+	[Fact]
+	public void ElMenuDeReplayRalentizaRebobinaYSalta()
+	{
+		var (idPad, victima) = RondaConMuerte(true);
+		Momento(victima);
+		Input.EstablecerTecla(KeyCode.I, true);
+		Escenas.Esperar(1f);
+		Assert.Equal(0.1f, Replay.Activa.timeScaleDeReplay);
+		Sala.Mantener(KeyCode.I, 0f);
+		Assert.Equal(1f, Replay.Activa.timeScaleDeReplay);
+
+		// Past the blow the victim is gone; rewinding brings it back.
+		for (int i = 0; i < 180 && victima.activeSelf; i++) Escenas.Frames(1);
+		Assert.False(victima.activeSelf);
+		Input.EstablecerTecla(KeyCode.LeftShift, true);
+		Escenas.Esperar(0.5f);
+		Assert.Equal(-0.5f, Replay.Activa.timeScaleDeReplay);
+		Assert.True(victima.activeSelf);
+		Sala.Mantener(KeyCode.LeftShift, 0f);
+
+		Escenas.Tecla(KeyCode.Return);
+		Escenas.Esperar(0.5f);
+		Assert.Equal(Recursos.Puntaje, SceneManager.GetActiveScene().path);
+		Cerrar(idPad);
+	}
+
+	// With the replay off the round goes straight on to the scoreboard; from the round's end on pause is refused.
+	[Fact]
+	public void SinReplayLaRondaSigueDerechoAlPuntaje()
+	{
+		var (idPad, victima) = RondaConMuerte(false);
+		Assert.Null(Replay.Activa);
+		Assert.False(victima);
+		Escenas.Tecla(KeyCode.Escape);
+		Assert.False(MenuPausa.pausado);
+		Escenas.Esperar(3f);
+		Assert.Equal(Recursos.Puntaje, SceneManager.GetActiveScene().path);
+		Assert.Null(Object.FindObjectOfType<MenuReplay>());
+		Assert.False(MenuPausa.PausaHabilitada);
+		Cerrar(idPad);
+	}
+}
