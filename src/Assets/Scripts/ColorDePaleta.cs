@@ -46,7 +46,7 @@ public class ColorDePaleta : MonoBehaviour, InstantReplay.IInstantReplayKeep
         {
             pSysMainModulo = pSys.main;
             ParticleSystem.MinMaxGradient c = pSysMainModulo.startColor;
-            c.colorMax = c.colorMax.ColorAlfa(img ? img.color.a : 1f);
+            c.colorMax = ((UnityEngine.Color)color).ColorAlfa(c.colorMax.a);
             pSysMainModulo.startColor = c;
         }
     }

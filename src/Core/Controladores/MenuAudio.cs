@@ -31,7 +31,7 @@ public class MenuAudio : MenuGenerico
 	int VolumenAmbiente
 	{
 		get => Mathf.FloorToInt( ConfiguracionShadowBrawlers.ValoresConfigurables.VolumenAmbiente * cantidadBarritasAmbiente);
-		set => ConfiguracionShadowBrawlers.ValoresConfigurables.volumenAmbiente.Float = (float)value / cantidadBarritasAmbiente;
+		set => ConfiguracionShadowBrawlers.ValoresConfigurables.VolumenAmbiente = (float)value / cantidadBarritasAmbiente;
 	}
 
 	private void Awake()
@@ -43,7 +43,7 @@ public class MenuAudio : MenuGenerico
 				musica = Instantiate( musica, contenedorOpciones );
 			}
 
-			musica.Iniciar( () => VolumenMusica, (valor) => VolumenMusica = valor, cantidadBarritasMusica );
+			musica.Iniciar( () => VolumenMusica, (valor) => VolumenMusica = valor, cantidadBarritasMusica, false );
 			opciones.Add( musica );
 		}
 
@@ -54,7 +54,7 @@ public class MenuAudio : MenuGenerico
 				sonido = Instantiate( sonido, contenedorOpciones );
 			}
 
-			sonido.Iniciar( () => VolumenSonido, (valor) => VolumenSonido = valor, cantidadBarritasSonido );
+			sonido.Iniciar( () => VolumenSonido, (valor) => VolumenSonido = valor, cantidadBarritasSonido, false );
 			opciones.Add( sonido );
 		}
 
@@ -65,7 +65,7 @@ public class MenuAudio : MenuGenerico
 				ambiente = Instantiate( ambiente, contenedorOpciones );
 			}
 
-			ambiente.Iniciar( () => VolumenAmbiente, (valor) => VolumenAmbiente = valor, cantidadBarritasAmbiente );
+			ambiente.Iniciar( () => VolumenAmbiente, (valor) => VolumenAmbiente = valor, cantidadBarritasAmbiente, false );
 			opciones.Add( ambiente );
 		}
 

@@ -48,7 +48,7 @@ public class MenuPaletas : MenuGenerico {
         ControlEventos.AlArriba.AddListener(MostrarPaleta);
 
         if(!CiclaPaletas || !tildeCiclaPaletas)
-            IndexOpcionSeleccionada = paletaInicial + 1;
+            IndexOpcionSeleccionada = paletaInicial + (opciclapaletas ? 1 : 0);
     }
 
     private void MostrarPaleta()

@@ -240,7 +240,7 @@ public class MenuGraficos : MenuGenerico
             foreach (Traductor.String str in textoFullscreen)
                 strs.Add(str);
 
-            pantallaCompleta.Iniciar(() => { return PantallaCompleta; }, (int valor) => { PantallaCompleta = valor; }, 1, 0, CantFullscreens, true, () => NombreFullScreen);
+            pantallaCompleta.Iniciar(() => { return PantallaCompleta; }, (int valor) => { PantallaCompleta = valor; }, 1, 0, CantFullscreens - 1, true, () => NombreFullScreen);
             opciones.Add(pantallaCompleta);
         }
 
