@@ -53,7 +53,7 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Recursos.Resultados, Resultados);
 		RegistrarNiveles();
 		EngineHost.RegistrarEscena(Recursos.MenuSolo, Camara);
-		EngineHost.RegistrarEscena(Recursos.Opciones, Camara);
+		EngineHost.RegistrarEscena(Recursos.Opciones, Opciones);
 		EngineHost.RegistrarEscena(Recursos.Creditos, Camara);
 		EngineHost.Iniciar(Recursos.Boot, typeof(Controles).Assembly);
 	}
@@ -101,6 +101,7 @@ public static partial class Escenas
 		Recursos.Campo(configuracion.popUp, "prefabPopUp", Recursos.PrefabPopUp);
 		configuracion.popUp.popUpQuitarPrecombate = QuitarPrecombate();
 		configuracion.popUp.popUpRematch = Recursos.PopUpRematch;
+		Recursos.ConfigurarOpciones(configuracion);
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();
@@ -111,7 +112,7 @@ public static partial class Escenas
 		// Each achievement the Desbloqueatron unlocks has an id: its field's name without "logro".
 		foreach (var campo in typeof(Desbloqueatron).GetFields().Where(c => c.Name.StartsWith("logro") && c.FieldType == typeof(string)))
 			campo.SetValue(desbloqueatron, campo.Name.Substring("logro".Length));
-		new GameObject("Paletas").AddComponent<PaletasDeColores>().paletas.Add(Recursos.Paleta);
+		new GameObject("Paletas").AddComponent<PaletasDeColores>().paletas.AddRange(new[] { Recursos.Paleta, Recursos.PaletaNoche });
 
 		var steam = new GameObject("Steam");
 		steam.AddComponent<SteamManager>();

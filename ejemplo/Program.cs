@@ -137,6 +137,26 @@ public static class Programa
 			Console.WriteLine($"~ fantasma de {f.Key.name} en {Posicion(f.Value.transform.position)}");
 		foreach (var c in NinjaMuerto.cadaveres.Where(c => c.Value))
 			Console.WriteLine($"~ cadaver de {c.Key.name} en {Posicion(c.Value.transform.position)}");
+		// The options: the mixers' volumes, the palette and the language; with the graphics menu, the screen and the
+		// camera's post-processing; with a prompt shown, the last control used and which prompts it shows.
+		if (Object.FindObjectOfType<MenuOpciones>())
+		{
+			var mezcladores = new[] { ConfiguracionShadowBrawlers.AudioMixerMusicaGlobal, ConfiguracionShadowBrawlers.AudioMixerSfxGlobal,
+				ConfiguracionShadowBrawlers.AudioMixerAmbientGlobal }.Select(m => m.audioMixer.GetFloat("Volumen", out float db)
+				? string.Format(CultureInfo.InvariantCulture, "{0} {1:0.00} dB", m.name, db) : m.name + " sin volumen");
+			Console.WriteLine("~ mezcladores: " + string.Join(", ", mezcladores));
+			Console.WriteLine($"~ paleta: {PaletasDeColores.Actual.NombreVisible} ({PaletasDeColores.IndiceActual}), idioma: {Traductor.Actual.id}");
+		}
+		if (Object.FindObjectOfType<MenuGraficos>())
+		{
+			var post = Object.FindObjectOfType<UnityEngine.PostProcessing.PostProcessingBehaviour>();
+			Console.WriteLine($"~ pantalla: {Screen.width}x{Screen.height} {Screen.fullScreenMode}, postprocesado {(post ? post.enabled ? "on" : "off" : "ninguno")}");
+		}
+		var aviso = Object.FindObjectOfType<VariacionPorTeclado>();
+		if (aviso)
+			Console.WriteLine($"~ controles: el ultimo usado {(Controles.Dominante ? Controles.Dominante.name : "ninguno")}, avisos de {(aviso.Teclado ? "teclado" : "pad")}");
+		foreach (var c in Controles.Todos.Where(c => c && (c.MotorIzquierdo != 0 || c.MotorDerecho != 0)))
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "~ motores de {0}: izquierdo {1:0.00}, derecho {2:0.00}", c.name, c.MotorIzquierdo, c.MotorDerecho));
 	}
 
 	static string Posicion(Vector3 p)
