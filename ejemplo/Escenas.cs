@@ -53,7 +53,7 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Recursos.Resultados, Resultados);
 		RegistrarNiveles();
 		EngineHost.RegistrarEscena(Recursos.MenuSolo, Camara);
-		EngineHost.RegistrarEscena(Recursos.Opciones, Camara);
+		EngineHost.RegistrarEscena(Recursos.Opciones, Opciones);
 		EngineHost.RegistrarEscena(Recursos.Creditos, Camara);
 		EngineHost.Iniciar(Recursos.Boot, typeof(Controles).Assembly);
 	}
@@ -102,6 +102,7 @@ public static partial class Escenas
 		configuracion.popUp.popUpQuitarPrecombate = QuitarPrecombate();
 		configuracion.popUp.popUpRematch = Recursos.PopUpRematch;
 		Recursos.ConfigurarReplay(configuracion);
+		Recursos.ConfigurarOpciones(configuracion);
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();
@@ -113,7 +114,7 @@ public static partial class Escenas
 		foreach (var campo in typeof(Desbloqueatron).GetFields().Where(c => c.Name.StartsWith("logro") && c.FieldType == typeof(string)))
 			campo.SetValue(desbloqueatron, campo.Name.Substring("logro".Length));
 		Recursos.ConfigurarDesbloqueos(configuracion, desbloqueatron);
-		new GameObject("Paletas").AddComponent<PaletasDeColores>().paletas.Add(Recursos.Paleta);
+		new GameObject("Paletas").AddComponent<PaletasDeColores>().paletas.AddRange(new[] { Recursos.Paleta, Recursos.PaletaNoche });
 
 		var steam = new GameObject("Steam");
 		steam.AddComponent<SteamManager>();

@@ -70,7 +70,7 @@ public static partial class Recursos
 		pausa.options = BotonOculto(go, "Options");
 		pausa.join = BotonOculto(go, "Join");
 		pausa.menu = BotonOculto(go, "Main menu");
-		pausa.opcionesPrefab = ConstruirOpcionesDeLaPausa();
+		pausa.opcionesPrefab = PrefabOpciones;
 		pausa.colorear = new[] { Hijo(go, "Marco").AddComponent<Image>() };
 		pausa.colorearText = new[] { pausa.resume, pausa.restart, pausa.options, pausa.join, pausa.menu }
 			.Select(o => o.GetComponentsInChildren<Text>(true)[0]).ToArray();

@@ -24,15 +24,4 @@ public static partial class Recursos
 		configuracion.instantReplay = PrefabReplay;
 		configuracion.menuDeReplay = PrefabMenuReplay;
 	}
-
-	// The options menu as the pause opens it: its language option, and back closes it (AlCerrar), which brings the
-	// pause back. The options menu's own submenus belong to the options.
-	static MenuOpciones ConstruirOpcionesDeLaPausa()
-	{
-		var go = EngineHost.NuevoPrefab("MenuOpciones");
-		var opciones = go.AddComponent<MenuOpciones>();
-		opciones.AlCerrar = new UnityEvent();
-		opciones.idioma = Opcion(Hijo(go, "Idioma"), "Language", TemplateOpcion.Tipo.Texto);
-		return opciones;
-	}
 }
