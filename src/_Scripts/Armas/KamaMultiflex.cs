@@ -151,7 +151,7 @@ public class KamaMultiflex : ArmaMultiflex
             rbKama.isKinematic = true;
             if(vfxVolver)
             {
-                Vector3 direc = ultimaPosicionSB - (Vector2)kamaDropPrefab.transform.position;
+                Vector3 direc = ultimaPosicionSB - (Vector2)kamaDropeada.position;
 
                 if (ShadowBrawler)
                 {

@@ -105,6 +105,9 @@ namespace UnityEngine
                 co.waitingFor = y;
                 co.resumeFrame = Time.frameCount + 1;
                 if (y is WaitForSeconds w) co.resumeTime = Time.timeD + w.seconds;
+                // waiting coroutines resume in the order they began to wait
+                all.Remove(co);
+                all.Add(co);
                 return;
             }
         }

@@ -9,7 +9,6 @@ public class Flecha : Ataque
     public float VelocidadRotaApagada = 360 * 4;
     private float velocidadOriginal;
     public bool Peligrosa = true;
-    private List<Collider2D> ignorados = new List<Collider2D>();
     private List<Ataque> ataquesIgnorados = new List<Ataque>();
     public float tiempoInocuaDeflecta = 0.3f;
     public float tiempoVolverBloqueado = 0.25f;
@@ -181,7 +180,7 @@ public class Flecha : Ataque
                                 // ignoramos el componenente
                                 StartCoroutine(IgnorarCollider(hits[i].collider, 0.5f));
                                 if (atacable)
-                                    atacableAhora.RecibirAtaque(atacable);
+                                    atacableAhora.RecibirAtaque(this);
                             }
                             else
                             {
@@ -353,9 +352,9 @@ public class Flecha : Ataque
 
     public IEnumerator IgnorarCollider(Collider2D col, float tiempo)
     {
-        ignorados.Add(col);
+        colliderIgnorados.Add(col);
         yield return new WaitForSeconds(tiempo);
-        ignorados.Remove(col);
+        colliderIgnorados.Remove(col);
     }
 
     public LayerMask LayersIgnorados
