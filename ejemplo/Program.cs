@@ -137,6 +137,36 @@ public static class Programa
 			Console.WriteLine($"~ fantasma de {f.Key.name} en {Posicion(f.Value.transform.position)}");
 		foreach (var c in NinjaMuerto.cadaveres.Where(c => c.Value))
 			Console.WriteLine($"~ cadaver de {c.Key.name} en {Posicion(c.Value.transform.position)}");
+		// Weapons and abilities: each brawler's shield and dash with what is going on (charge, shield up, the state
+		// its animator holds, hyper-dash), the projectiles, the dropped kamas and the decoys.
+		foreach (var b in ShadowBrawler.Todos.Where(b => b))
+		{
+			var estado = b.GetComponentsInChildren<SpriteCarga>().Where(c => c.Visible)
+				.Select(c => string.Format(CultureInfo.InvariantCulture, "carga {0:0.00}", c.Carga)).ToList();
+			if (b.HabilidadDefensiva && b.HabilidadDefensiva.proteccionActiva != null) estado.Add("escudo arriba");
+			var animador = b.GetComponent<ShadowBrawlerAnimator>();
+			if (animador.Animator.GetBool(animador.bPausa))
+				estado.AddRange(new[] { animador.aEscudo, animador.aDash, animador.aAturdido }
+					.Where(a => animador.Animator.GetCurrentAnimatorStateInfo(0).IsName(a)).Select(a => "animacion " + a));
+			if (b.GetComponentsInChildren<VfxBasico>().Any(v => v.name.StartsWith("Vfx HyperDash"))) estado.Add("hyperdash");
+			if (b.invulnerable) estado.Add("invulnerable");
+			if (b.Aturdido) estado.Add("aturdido");
+			if (b.visibleColoreado) estado.Add("pintado");
+			Console.WriteLine($"~ habilidades de {(b.Jugador ? b.Jugador.name : "nadie")}: " +
+				$"{(b.HabilidadDefensiva ? b.HabilidadDefensiva.GetType().Name : "ninguna")}, " +
+				$"{(b.HabilidadMovilidad ? b.HabilidadMovilidad.GetType().Name : "ninguna")}" +
+				(b.PowerUps.Count > 0 ? ", power-ups " + string.Join(" ", b.PowerUps.Select(p => p.Id)) : "") +
+				(estado.Count > 0 ? "; " + string.Join(", ", estado) : ""));
+		}
+		foreach (var f in Object.FindObjectsOfType<Flecha>())
+			Console.WriteLine($"~ proyectil {f.name.Replace("(Clone)", "")} de {(f.jugador ? f.jugador.name : "nadie")} " +
+				$"en {Posicion(f.Position)}, {(f.Interrumpido ? "detenido" : "en vuelo")}");
+		foreach (var k in Object.FindObjectsOfType<ColorAgrupado>().Where(k => k.name.StartsWith("KamaCaida")))
+			Console.WriteLine($"~ kama caida en {Posicion(k.transform.position)}, color " +
+				string.Join("", Jugador.Todes.Where(j => (Color)j.Color == k.Color).Select(j => (int)j.Color)));
+		foreach (var d in Object.FindObjectsOfType<DecoyBailarin>())
+			Console.WriteLine($"~ señuelo de {(d.Creador ? d.Creador.Jugador.name : "nadie")} en {Posicion(d.transform.position)}" +
+				(d.Animator && d.Animator.GetBool(d.variableBailaAnim) ? ", bailando" : ""));
 	}
 
 	static string Posicion(Vector3 p)

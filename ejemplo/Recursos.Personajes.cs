@@ -1,4 +1,4 @@
-// The brawler and what it needs: the physics layers, the brawler prefab with its katana and shield, the ghost,
+// The brawler and what it needs: the physics layers, the brawler prefab with its katana, shield and dash, the ghost,
 // the corpse, two skins, the blank VFX its paths instantiate and the sounds they play.
 using System.Collections.Generic;
 using System.Linq;
@@ -32,12 +32,13 @@ public static partial class Recursos
 		Audios.audios = Audios.audios.Concat(new[] { Sonido("Personaje", "Saltar"), Sonido("Personaje", "Aterrizar") }).ToArray();
 	}
 
-	// The values ConfiguracionShadowBrawlers hands on to the brawler's code.
+	// The values ConfiguracionShadowBrawlers hands on to the brawler's code. Attacks find brawlers, other attacks
+	// (a clash) and solid ground (where arrows stop).
 	public static void ConfigurarPersonajes(ConfiguracionShadowBrawlers configuracion)
 	{
 		configuracion.layerMaskSolidos = 1 << CapaSolidos;
 		configuracion.layerMaskPasables = 1 << CapaPasables;
-		configuracion.filtroAtacables = new ContactFilter2D { useLayerMask = true, layerMask = 1 << CapaPersonajes, useTriggers = true };
+		configuracion.filtroAtacables = new ContactFilter2D { useLayerMask = true, layerMask = (1 << CapaPersonajes) | (1 << CapaAtaques) | (1 << CapaSolidos), useTriggers = true };
 		configuracion.prefabShadowBrawler = PrefabShadowBrawler;
 		configuracion.ninjaMuerto = Cadaver;
 		configuracion.vfxMuerteMayor = VfxMuerte;
@@ -69,7 +70,8 @@ public static partial class Recursos
 		return new AudioMivoro { name = nombre, categoria = categoria, clips = new[] { new AudioClip { name = nombre, length = 0.2f } } };
 	}
 
-	// The melee weapon: a short-lived trigger box in front of the brawler, lethal.
+	// The melee weapon: a short-lived trigger box in front of the brawler, lethal; another attack that meets it
+	// (it is attackable) interrupts it. Two cuts make a combo, and a dash cuts too.
 	static ArmaMultiflex ConstruirKatana()
 	{
 		var ataque = EngineHost.NuevoPrefab("AtaqueKatana");
@@ -78,13 +80,16 @@ public static partial class Recursos
 		var caja = ataque.AddComponent<BoxCollider2D>();
 		caja.isTrigger = true;
 		caja.size = new Vector2(0.7f, 0.6f);
-		ataque.AddComponent<Ataque>();
+		ataque.AddComponent<Atacable>();
+		ataque.AddComponent<Ataque>().interrumpible = true;
 
 		var go = EngineHost.NuevoPrefab("Katana");
-		var katana = go.AddComponent<ArmaMultiflex>();
+		var katana = go.AddComponent<KatanaMultiflex>();
 		Campo(katana, "id", "katana");
 		katana.Nombre = "armas/katana";
-		katana.prefabAtaque = ataque.GetComponent<Ataque>();
+		katana.prefabsAtaqueCombo = new[] { ataque.GetComponent<Ataque>(), ataque.GetComponent<Ataque>() };
+		katana.atacaCuandoDashea = true;
+		katana.ataqueDash = ataque.GetComponent<Ataque>();
 		return katana;
 	}
 
@@ -121,7 +126,12 @@ public static partial class Recursos
 		go.AddComponent<Atacable>();
 		go.AddComponent<Visible>();
 		go.AddComponent<MivoroAgarraItems>();
-		go.AddComponent<ShadowBrawlerAnimator>();
+		// The states the brawler's shield, dash and stun play on its animator, held while "pausa" is on.
+		var animador = go.AddComponent<ShadowBrawlerAnimator>();
+		animador.aEscudo = "Escudo";
+		animador.aDash = "Dash";
+		animador.aAturdido = "Aturdido";
+		animador.bPausa = "pausa";
 		var efectos = go.AddComponent<EfectosJugador>();
 		efectos.efectoSaltar = Vfx("Saltar");
 		efectos.efectoAterrizar = Vfx("Aterrizar");
@@ -130,6 +140,7 @@ public static partial class Recursos
 		audio.aterrizar = "Personaje.Aterrizar";
 		brawler.armaInicial = Katana;
 		brawler.habilidadDefensivaInicial = ConstruirEscudo();
+		brawler.habilidadMovilidadInicial = ConstruirDash();
 		brawler.VfxMorir = Vfx("Morir");
 
 		var fantasma = EngineHost.NuevoPrefab("Fantasmin");
@@ -138,7 +149,8 @@ public static partial class Recursos
 		return brawler;
 	}
 
-	// The shield the brawler raises when it appears: an attackable box around it that blocks one hit.
+	// The shield the brawler raises when it appears and with its shield key: an attackable box around it that
+	// blocks one hit; once down it comes back after a cooldown.
 	static EscudoMultiflex ConstruirEscudo()
 	{
 		var escudo = EngineHost.NuevoPrefab("Escudo");
@@ -148,6 +160,7 @@ public static partial class Recursos
 		caja.size = new Vector2(0.8f, 0.9f);
 		var habilidad = EngineHost.NuevoPrefab("EscudoMultiflex").AddComponent<EscudoMultiflex>();
 		habilidad.prefabEscudo = escudo.AddComponent<Atacable>();
+		habilidad.cooldownEstatico = 1f;
 		return habilidad;
 	}
 }

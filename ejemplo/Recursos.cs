@@ -49,6 +49,7 @@ public static partial class Recursos
 			PrefabTransicion = ConstruirTransicion();
 			ConstruirVersus();
 			ConstruirPersonajes();
+			ConstruirArmas();
 			ConstruirPartida();
 			ConstruirPuntaje();
 		});
