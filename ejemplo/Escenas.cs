@@ -103,6 +103,7 @@ public static partial class Escenas
 		configuracion.popUp.popUpRematch = Recursos.PopUpRematch;
 		Recursos.ConfigurarReplay(configuracion);
 		Recursos.ConfigurarOpciones(configuracion);
+		Recursos.ConfigurarArmas(configuracion);
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();
