@@ -22,6 +22,7 @@ public static partial class Escenas
 		var menu = go.AddComponent<MenuPuntaje>();
 		menu.TorrePuntosPrefab = Recursos.TorrePuntos;
 		menu.prefabAtaque = Recursos.AtaqueDuelo;
+		menu.musicaShowdown = "showdown";
 		menu.ContainerTorres = (RectTransform)new GameObject("Torres", typeof(RectTransform)).transform;
 		menu.ContainerTorres.SetParent(go.transform, false);
 		menu.ContainerTorres.position = new Vector3(0f, -2.5f, 0f);

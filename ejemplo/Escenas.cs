@@ -55,6 +55,7 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Recursos.MenuSolo, Camara);
 		EngineHost.RegistrarEscena(Recursos.Opciones, Camara);
 		EngineHost.RegistrarEscena(Recursos.Creditos, Camara);
+		EngineHost.RegistrarEscena(Escenario, EscenaEscenario);
 		EngineHost.Iniciar(Recursos.Boot, typeof(Controles).Assembly);
 	}
 
@@ -101,6 +102,7 @@ public static partial class Escenas
 		Recursos.Campo(configuracion.popUp, "prefabPopUp", Recursos.PrefabPopUp);
 		configuracion.popUp.popUpQuitarPrecombate = QuitarPrecombate();
 		configuracion.popUp.popUpRematch = Recursos.PopUpRematch;
+		Recursos.ConfigurarSonido(configuracion);
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();

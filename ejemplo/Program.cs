@@ -137,6 +137,77 @@ public static class Programa
 			Console.WriteLine($"~ fantasma de {f.Key.name} en {Posicion(f.Value.transform.position)}");
 		foreach (var c in NinjaMuerto.cadaveres.Where(c => c.Value))
 			Console.WriteLine($"~ cadaver de {c.Key.name} en {Posicion(c.Value.transform.position)}");
+		VerTiempoYSonido();
+		VerEscenario();
+	}
+
+	// The time scale and the states asking for it, the camera in the level and its zoom, the mixers, the music and
+	// sounds playing and the effects shown.
+	static void VerTiempoYSonido()
+	{
+		var estados = TimeManager.Estados.Where(e => !e.Eliminar).Select(e => $"{(e.Identificador == "" ? "sin nombre" : e.Identificador)} {N(e.timescale)}").ToList();
+		Console.WriteLine($"~ tiempo: escala {N(Time.timeScale)}, paso fijo {Time.fixedDeltaTime.ToString("0.0000", CultureInfo.InvariantCulture)}" +
+			(estados.Count > 0 ? ", estados: " + string.Join(", ", estados) : ""));
+		var camara = Camera.main;
+		if (camara)
+		{
+			var nivel = ZoomManager.LimitesDeNivel;
+			var zooms = ZoomManager.Estados.Where(e => !e.Eliminar).Select(e => $"{e.Identificador} x{N(e.FactorZoom)}").ToList();
+			Console.WriteLine($"~ camara: tamaño {N(camara.orthographicSize)} en {Posicion(camara.transform.position)}, " +
+				$"nivel {Posicion(new Vector2(nivel.xMin, nivel.yMin))} a {Posicion(new Vector2(nivel.xMax, nivel.yMax))}" +
+				(zooms.Count > 0 ? ", zoom: " + string.Join(", ", zooms) : ""));
+		}
+		Console.WriteLine("~ mezcla: " + string.Join(", ", new[] { Recursos.MixerMusica, Recursos.MixerSonido, Recursos.MixerAmbiente }.Select(m =>
+			$"{m.name} {(m.audioMixer.GetFloat("Volumen", out float v) ? N(v) + " dB" : "-")}{(m.audioMixer.GetFloat("Pitch", out float p) ? " tono " + N(p) : "")}")));
+		var musica = MusicPool.audioSources.Where(a => a && a.isPlaying).Select(Sonando).ToList();
+		if (musica.Count > 0) Console.WriteLine("~ musica: " + string.Join(", ", musica));
+		var pool = Object.FindObjectOfType<AudioPool>();
+		// A sound heard from several sources at once shows once, with how many.
+		var sonidos = pool ? pool.GetComponentsInChildren<AudioSource>().Where(a => a.isPlaying).GroupBy(a => (EngineHost.UltimoDisparo(a) ?? a.clip)?.name)
+			.Select(g => Sonando(g.First()) + (g.Count() > 1 ? " x" + g.Count() : "") + " en " + Posicion(g.First().transform.position)).ToList() : null;
+		if (sonidos != null && sonidos.Count > 0) Console.WriteLine("~ sonidos: " + string.Join(", ", sonidos));
+		var efectos = Object.FindObjectsOfType<VfxBasico>().Select(v => $"{v.name.Replace("(Clone)", "")} en {Posicion(v.transform.position)}" + (v.pool > 0 ? " (pool)" : "")).ToList();
+		if (efectos.Count > 0) Console.WriteLine("~ efectos: " + string.Join(", ", efectos));
+	}
+
+	static string Sonando(AudioSource a)
+	{
+		var clip = EngineHost.UltimoDisparo(a) ?? a.clip;
+		return $"{(clip ? clip.name : "?")} (volumen {N(a.volume)}, tono {N(a.pitch)}{(a.outputAudioMixerGroup ? ", " + a.outputAudioMixerGroup.name : "")})";
+	}
+
+	// The stage pieces: the water's highest wave and last splash, the moving platform, the door's angle, how much of
+	// its height the squash box keeps, the slow-motion zone, who passed the waypoint, the shards and the helpers.
+	static void VerEscenario()
+	{
+		foreach (var agua in Object.FindObjectsOfType<AguaResponsiva>())
+		{
+			float ola = agua.GetComponent<MeshFilter>().mesh.vertices.Where((v, i) => i % 2 == 0).Max(v => Mathf.Abs(v.y - agua.alto));
+			Console.WriteLine($"~ agua en {Posicion(agua.transform.position)}: ola {ola.ToString("0.000", CultureInfo.InvariantCulture)}, " +
+				$"salpicadura en {Posicion(agua.salpica.transform.position)}");
+		}
+		foreach (var p in Object.FindObjectsOfType<PlataformaMovil>())
+			Console.WriteLine($"~ plataforma movil en {Posicion(p.transform.position)}");
+		foreach (var r in Object.FindObjectsOfType<Rotator>())
+			Console.WriteLine($"~ {r.name}: {N(r.transform.eulerAngles.z)} grados");
+		foreach (var c in Object.FindObjectsOfType<Squashable>())
+			Console.WriteLine($"~ caja aplastable: alto {N(c.GetComponentsInChildren<Transform>().First(t => t.name.StartsWith("Squashable Sprite")).localScale.y)}");
+		foreach (var t in Object.FindObjectsOfType<TimeScaleTrigger>())
+			Console.WriteLine($"~ camara lenta {N(t.timeScale)}: {(t.enabled ? "activa" : "quieta")}");
+		foreach (var w in Object.FindObjectsOfType<Waypoint>())
+			Console.WriteLine("~ waypoint: pasaron " + string.Join(", ", Jugador.Todes.Where(j => w[j]).Select(j => j.name)));
+		var piezas = Object.FindObjectsOfType<ObjetoReactivo>().Select(o => Posicion(o.transform.position)).ToList();
+		if (piezas.Count > 0) Console.WriteLine("~ piezas en " + string.Join(", ", piezas));
+		var antorcha = Object.FindObjectsOfType<ActivarUnoRandom>().SelectMany(a => a.paraActivar.Where(g => g.activeSelf)).Select(g => g.name);
+		var campana = Object.FindObjectsOfType<GanchosDeAnimationClip>().Select(g => g.name + " sonando");
+		var orbes = Object.FindObjectsOfType<FlashearMovePosition>().Select(f => $"{f.name} en {Posicion(f.transform.position)}");
+		var utileria = antorcha.Concat(campana).Concat(orbes).ToList();
+		if (utileria.Count > 0) Console.WriteLine("~ utileria: " + string.Join(", ", utileria) + ", barrida hacia " + Posicion(Transicion.PosOut));
+	}
+
+	static string N(float x)
+	{
+		return x.ToString("0.00", CultureInfo.InvariantCulture);
 	}
 
 	static string Posicion(Vector3 p)

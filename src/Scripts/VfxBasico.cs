@@ -317,8 +317,8 @@ public class VfxBasico : MonoBehaviour
     {
         ControlTrack cont = ControlTrack;
         transform.SetParent(parent);
-        transform.localPosition = locPos;
-        transform.localRotation = locRot;
+        transform.position = locPos;
+        transform.rotation = locRot;
         transform.localScale = locScal;
         gameObject.SetActive(true);
     }

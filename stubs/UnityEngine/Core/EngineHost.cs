@@ -104,6 +104,9 @@ namespace UnityEngine
             director.activaciones = objetos;
         }
 
+        // The clip a source is playing with PlayOneShot, while it sounds (Unity does not say; the host shows what is heard).
+        public static AudioClip UltimoDisparo(AudioSource fuente) { return fuente.Disparo(); }
+
         public static bool Terminado { get { return Application.quitRequested; } }
 
         // Advances n frames of dt seconds each (stops early once the game quits).

@@ -98,6 +98,7 @@ namespace UnityEngine
         internal static void Sync(Component c)
         {
             if (deferDepth > 0) { deferred.Add(c.gameObject); return; }
+            if (c is Animator animador) animador.SegunActividad();
             if (!(c is MonoBehaviour mb) || mb.destroyed) return;
             var go = mb.gameObject;
             if (go.activeInHierarchy && !mb.awoken)

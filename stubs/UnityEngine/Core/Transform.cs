@@ -131,6 +131,8 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, parentRef)) return;
+            // a transform cannot go under itself or under one of its own children: the hierarchy stays as it is
+            if (p is not null && p.IsChildOf(this)) return;
             Vector3 wp = position, ws = lossyScale;
             Quaternion wr = rotation;
             SceneData scene = root.gameObject.sceneData;

@@ -2,7 +2,7 @@
 // current state set by Play / PlayInFixedTime whose time advances each frame (scaled or unscaled, times
 // speed). A state lasts the length of the controller's clip of the same name; without one it counts as
 // finished (normalizedTime 1) one frame after it starts. The clip's events fire as its time passes them.
-// No state machine or transitions are evaluated.
+// Turned off, it forgets its state. No state machine or transitions are evaluated.
 using System.Collections.Generic;
 using UnityEngine.Playables;
 
@@ -68,6 +68,7 @@ namespace UnityEngine
         private float tiempo;      // seconds into the current state
         private int cuadros;       // frames since the current state started
         private float inicioNormalizado;   // starting point of a state without a clip
+        private bool activo;               // on (enabled, object active) when last synced
 
         // a new controller starts again from its default state
         public RuntimeAnimatorController runtimeAnimatorController
@@ -149,6 +150,15 @@ namespace UnityEngine
             tiempo = d > 0f ? segundos : 0f;
             cuadros = 0;
             inicioNormalizado = 0f;
+        }
+
+        // Turned off (disabled or its object inactive) it forgets its state, as Unity's does by default: on again,
+        // it starts from its default state.
+        internal void SegunActividad()
+        {
+            bool ahora = enabled && gameObject.activeInHierarchy;
+            if (activo && !ahora) Empezar("", 0f);
+            activo = ahora;
         }
 
         // replays from the start unless that state is already playing

@@ -50,6 +50,7 @@ namespace UnityEngine
         private bool sonando;
         private double inicio;          // dsp time the clip starts (or started)
         private double finDisparos;     // dsp time the last one-shot ends
+        private AudioClip ultimoDisparo;    // the clip of the last one-shot
 
         public AudioClip clip { get { return clipFuente; } set { clipFuente = value; } }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get { return grupo; } set { grupo = value; } }
@@ -82,6 +83,12 @@ namespace UnityEngine
             }
         }
 
+        // the one-shot sounding now, if any (EngineHost.UltimoDisparo)
+        internal AudioClip Disparo()
+        {
+            return isPlaying && AudioSettings.dspTime < finDisparos ? ultimoDisparo : null;
+        }
+
         public void Play()
         {
             PlayScheduled(AudioSettings.dspTime);
@@ -96,6 +103,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip)
         {
             if (clip == null) return;
+            ultimoDisparo = clip;
             double ahora = AudioSettings.dspTime;
             finDisparos = System.Math.Max(finDisparos, ahora + Duracion(clip));
         }

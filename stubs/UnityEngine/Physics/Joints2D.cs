@@ -1,6 +1,7 @@
 // Stand-in for Unity's 2D joints and effectors: they keep their settings (no joint or effector forces are
 // simulated); a hinge joint with no connected body holds its body in place; a slider joint reports its limit
-// state from where its two anchors stand along its axis.
+// state from where its two anchors stand along its axis, and one with a connected body keeps the two bodies on
+// its axis and within its limits, its motor pushing along the axis with up to its maximum force.
 using System;
 
 namespace UnityEngine
@@ -91,14 +92,76 @@ namespace UnityEngine
                 if (!usarLimites) return JointLimitState2D.Inactive;
                 const float holgura = 0.005f;
                 if (Mathf.Abs(limites.max - limites.min) < 2f * holgura) return JointLimitState2D.EqualLimits;
-                Vector3 desde = transform.TransformPoint(anchor);
-                Vector3 hasta = connectedBody != null ? connectedBody.transform.TransformPoint(connectedAnchor) : (Vector3)connectedAnchor;
-                float rad = (transform.eulerAngles.z + angulo) * Mathf.Deg2Rad;
-                float traslacion = Vector2.Dot((Vector2)(hasta - desde), new Vector2(Mathf.Cos(rad), Mathf.Sin(rad)));
+                float traslacion = Vector2.Dot(Separacion(), Eje());
                 if (traslacion <= limites.min + holgura) return JointLimitState2D.LowerLimit;
                 if (traslacion >= limites.max - holgura) return JointLimitState2D.UpperLimit;
                 return JointLimitState2D.Inactive;
             }
+        }
+
+        // from the anchor to the connected anchor, in the world
+        Vector2 Separacion()
+        {
+            Vector3 desde = transform.TransformPoint(anchor);
+            Vector3 hasta = connectedBody != null ? connectedBody.transform.TransformPoint(connectedAnchor) : (Vector3)connectedAnchor;
+            return hasta - desde;
+        }
+
+        Vector2 Eje()
+        {
+            float rad = (transform.eulerAngles.z + angulo) * Mathf.Deg2Rad;
+            return new Vector2(Mathf.Cos(rad), Mathf.Sin(rad));
+        }
+
+        bool Activa(out Rigidbody2D a, out Rigidbody2D b)
+        {
+            a = GetComponent<Rigidbody2D>();
+            b = connectedBody;
+            if (!enabled || !gameObject.activeInHierarchy || a == null || b == null || !b.gameObject.activeInHierarchy) return false;
+            // as Unity does when the joint starts: the connected anchor where the anchor stands
+            if (autoConfigureConnectedAnchor)
+            {
+                connectedAnchor = b.transform.InverseTransformPoint(transform.TransformPoint(anchor));
+                autoConfigureConnectedAnchor = false;
+            }
+            return true;
+        }
+
+        // Before the bodies move: the motor's force along the axis, the connected body one way and this body the other.
+        internal void Empujar()
+        {
+            if (!usarMotor || !Activa(out Rigidbody2D a, out Rigidbody2D b)) return;
+            Vector2 u = Eje();
+            float falta = motorJunta.motorSpeed - Vector2.Dot(b.velocity - a.velocity, u);
+            if (falta == 0f) return;
+            Vector2 f = u * (Mathf.Sign(falta) * motorJunta.maxMotorTorque);
+            b.AddForce(f, ForceMode2D.Force);
+            a.AddForce(-f, ForceMode2D.Force);
+        }
+
+        // After they move: the bodies back on the axis and within the limits, without the velocity that left them.
+        internal void Sujetar()
+        {
+            if (!Activa(out Rigidbody2D a, out Rigidbody2D b)) return;
+            float pa = a.bodyType == RigidbodyType2D.Dynamic ? 1f / a.mass : 0f;
+            float pb = b.bodyType == RigidbodyType2D.Dynamic ? 1f / b.mass : 0f;
+            if (pa + pb == 0f) return;
+            Vector2 u = Eje();
+            Vector2 d = Separacion();
+            float t = Vector2.Dot(d, u);
+            float tLimitada = usarLimites ? Mathf.Clamp(t, limites.min, limites.max) : t;
+            Vector2 correccion = u * tLimitada - d;
+            b.position += correccion * (pb / (pa + pb));
+            a.position -= correccion * (pa / (pa + pb));
+            Vector2 v = b.velocity - a.velocity;
+            Vector2 quitar = v - u * Vector2.Dot(v, u);
+            b.velocity -= quitar * (pb / (pa + pb));
+            a.velocity += quitar * (pa / (pa + pb));
+            // at a limit, each body stops going further past it
+            float lado = t >= limites.max ? 1f : t <= limites.min ? -1f : 0f;
+            if (!usarLimites || lado == 0f) return;
+            if (Vector2.Dot(b.velocity, u) * lado > 0f) b.velocity -= u * Vector2.Dot(b.velocity, u);
+            if (Vector2.Dot(a.velocity, u) * lado < 0f) a.velocity -= u * Vector2.Dot(a.velocity, u);
         }
     }
 

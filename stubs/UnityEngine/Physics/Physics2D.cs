@@ -1,7 +1,8 @@
 // Stand-in for Unity's Physics2D: ray, line, box and circle casts and overlaps over the axis-aligned shapes
 // of the enabled colliders of active objects (layer masks, ContactFilter2D, trigger setting), the ignore
-// lists, and Step, which the engine loop calls each fixed step: it moves the bodies, pushes dynamic bodies
-// out of solid colliders (taking away the velocity into them) and sends OnCollision*2D / OnTrigger*2D.
+// lists, and Step, which the engine loop calls each fixed step: it moves the bodies (held by their slider
+// joints), pushes dynamic bodies out of solid colliders (taking away the velocity into them) and sends
+// OnCollision*2D / OnTrigger*2D.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -238,7 +239,10 @@ namespace UnityEngine
             List<Rigidbody2D> cuerpos = new List<Rigidbody2D>();
             foreach (Rigidbody2D rb in Object.Vivos<Rigidbody2D>())
                 if (rb.simulated && rb.gameObject.activeInHierarchy) cuerpos.Add(rb);
+            List<SliderJoint2D> deslizantes = new List<SliderJoint2D>(Object.Vivos<SliderJoint2D>());
+            foreach (SliderJoint2D j in deslizantes) j.Empujar();
             foreach (Rigidbody2D rb in cuerpos) rb.Integrar(dt);
+            foreach (SliderJoint2D j in deslizantes) j.Sujetar();
 
             List<Collider2D> cols = Activos();
             int n = cols.Count;
