@@ -36,6 +36,7 @@ public class TiempoSonidoEscenarioTests
 	public void LaUltimaMuerteCongelaRalentizaYAcercaLaCamaraHastaQueTodoVuelve()
 	{
 		Random.InitState(5);
+		ConfiguracionShadowBrawlers.ReplayActivo = false;
 		Partida.Actual = Recursos.Modos[0];
 		Recursos.Modos[0].yaMostroTip = true;
 		var j = new[] { 0, 1 }.Select(e => Partida.JoinJugadorDefault(Controles.Todos[e], null, e, false)).ToArray();
@@ -63,11 +64,11 @@ public class TiempoSonidoEscenarioTests
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(2.5f, Camera.main.orthographicSize, 2);
 
-		// The zoom ends before the scoreboard, which opens with the whole level in view.
+		// The zoom holds until the round leaves the level: the scoreboard opens with no zoom, the whole level in view.
 		Escenas.Esperar(1.2f);
-		Assert.Equal(5f, Camera.main.orthographicSize, 2);
-		Escenas.Esperar(1.5f);
 		Assert.Equal(Recursos.Puntaje, SceneManager.GetActiveScene().path);
+		Assert.Empty(ZoomManager.Estados);
+		Assert.Equal(5f, Camera.main.orthographicSize, 2);
 		Assert.Equal(Vector3.zero, Camera.main.transform.position);
 		Sala.Cerrar();
 	}
