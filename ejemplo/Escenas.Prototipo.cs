@@ -42,6 +42,7 @@ public static partial class Escenas
 		animada.transform.position = new Vector3(-5f, 1f, 0f);
 		Bloque("Saliente", Vector2.zero, new Vector2(2f, 0.2f), Recursos.CapaSolidos).transform.SetParent(animada.transform, false);
 		animada.AddComponent<AnimacionFisica>();
+		Recursos.HerramientasDelPrototipo(prueba);
 	}
 
 	// A falling box the size of a brawler, standing on the floor.

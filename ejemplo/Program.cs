@@ -224,6 +224,29 @@ public static class Programa
 		foreach (var d in Object.FindObjectsOfType<DecoyBailarin>())
 			Console.WriteLine($"~ señuelo de {(d.Creador ? d.Creador.Jugador.name : "nadie")} en {Posicion(d.transform.position)}" +
 				(d.Animator && d.Animator.GetBool(d.variableBailaAnim) ? ", bailando" : ""));
+		// The raffle: the participants left, the animation shown and, once found, the winner.
+		var sorteo = Object.FindObjectOfType<RaffleLink>();
+		if (sorteo)
+		{
+			var animacion = new[] { sorteo.errorAnim, sorteo.buscandoAnim, sorteo.encontradoAnim }
+				.FirstOrDefault(a => sorteo.animatorControl.GetCurrentAnimatorStateInfo(0).IsName(a));
+			var nombres = sorteo.grupo?.participantes?.Select(p => p.alias).ToList();
+			Console.WriteLine($"~ sorteo: participantes {(nombres?.Count > 0 ? string.Join(", ", nombres) : "ninguno")}, " +
+				$"animacion {animacion ?? "ninguna"}" + (animacion == sorteo.encontradoAnim ? ", gana " + sorteo.textAlias.text : ""));
+		}
+		// The developer tools: the collider overlay and the debug lines shown, the target frame rate, what a key turns
+		// off and on, the post-processing effects, a replay made full.
+		int lineas = EngineHost.LineasDeDepuracion;
+		bool vista = Object.FindObjectOfType<ShowMeColliderQA>();
+		if (vista || lineas > 0 || Partida.ronda)
+			Console.WriteLine($"~ depuracion: vista de colliders {(vista ? "si" : "no")}, {lineas} lineas" +
+				(Application.targetFrameRate > 0 ? $", fps objetivo {Application.targetFrameRate}" : ""));
+		foreach (var a in Object.FindObjectsOfType<PrenderApagarAlgo>().Where(a => a.quien))
+			Console.WriteLine($"~ {a.Tecla} prende y apaga {a.quien.name}: {(a.quien.activeSelf ? "prendido" : "apagado")}");
+		foreach (var perfil in Object.FindObjectsOfType<PrenderApagarGlow>().Select(g => g.Efectos).Where(e => e).Distinct())
+			Console.WriteLine($"~ postprocesado {perfil.name}: bloom {(perfil.bloom.enabled ? "si" : "no")}, viñeta {(perfil.vignette.enabled ? "si" : "no")}");
+		if (replay && replay.FullReplay)
+			Console.WriteLine("~ replay completo: " + (replay.enabled ? "graba la ronda entera" : "reproduce todo lo grabado"));
 	}
 
 	// The achievements Steam reports earned, of those the game lists.

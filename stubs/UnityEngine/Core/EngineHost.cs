@@ -1,5 +1,6 @@
 // Not part of Unity: the stand-in engine's API for the host program and the tests, and the frame loop that Unity's
-// player runs. A frame: the keyboard snapshot, FixedUpdate steps (each followed by Physics2D.Step and
+// player runs. A frame: the keyboard snapshot, the debug lines whose time is up taken away and the answers to the web
+// requests sent before it, FixedUpdate steps (each followed by Physics2D.Step and
 // WaitForFixedUpdate coroutines), Start, Update, Invoke timers, coroutines, engine components' TickMotor, LateUpdate,
 // WaitForEndOfFrame coroutines, deferred destroys and a pending scene load.
 using System;
@@ -106,6 +107,9 @@ namespace UnityEngine
 
         public static bool Terminado { get { return Application.quitRequested; } }
 
+        // How many debug lines (Debug.DrawLine) are shown now.
+        public static int LineasDeDepuracion { get { return Debug.LineasMostradas; } }
+
         // Advances n frames of dt seconds each (stops early once the game quits).
         public static void AvanzarFrames(int n, float dt)
         {
@@ -123,6 +127,8 @@ namespace UnityEngine
             double end = Time.timeD + scaled;
             Time.timeD = end;
             Time.deltaTime = scaled;
+            Debug.QuitarLineasVencidas();
+            Networking.UnityWebRequest.Responder();
 
             RunStarts();
             while (Time.fixedDeltaTime > 0f && Time.fixedTimeD + Time.fixedDeltaTime <= end + 1e-7)
