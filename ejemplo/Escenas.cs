@@ -101,6 +101,7 @@ public static partial class Escenas
 		Recursos.Campo(configuracion.popUp, "prefabPopUp", Recursos.PrefabPopUp);
 		configuracion.popUp.popUpQuitarPrecombate = QuitarPrecombate();
 		configuracion.popUp.popUpRematch = Recursos.PopUpRematch;
+		Recursos.ConfigurarModos(configuracion);
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();

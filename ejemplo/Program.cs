@@ -137,6 +137,24 @@ public static class Programa
 			Console.WriteLine($"~ fantasma de {f.Key.name} en {Posicion(f.Value.transform.position)}");
 		foreach (var c in NinjaMuerto.cadaveres.Where(c => c.Value))
 			Console.WriteLine($"~ cadaver de {c.Key.name} en {Posicion(c.Value.transform.position)}");
+		// The modes: MataMata's chains of victims, the thief with his stolen and standing crystals, the light's carrier.
+		if (Partida.ronda && Partida.ronda is ControlRondaMataMata)
+			foreach (var c in Privado<Dictionary<Jugador, List<Jugador>>>(Partida.ronda, "matados").Where(c => c.Key && c.Value.Count > 0))
+				Console.WriteLine($"~ cadena de {c.Key.name}: {string.Join(", ", c.Value.Select(j => j.name))}");
+		if (Partida.ronda && Partida.ronda is ControlRondaLadron ladron && Privado<Jugador>(ladron, "jugadorActual"))
+			Console.WriteLine($"~ ladron: {Privado<Jugador>(ladron, "jugadorActual").name}, robados {Privado<int>(ladron, "cristalesRobados")} de " +
+				$"{ladron.CantidadCristalesParaGanar}, cristales: {string.Join(", ", Object.FindObjectsOfType<JaulaMonstruo>().Where(c => c.enabled).Select(c => Posicion(c.transform.position)).DefaultIfEmpty("ninguno"))}");
+		if (Partida.ronda && Partida.ronda is ControlRondaPortaluz portaluz && portaluz.LuzPortada && portaluz.LuzPortada.gameObject.activeInHierarchy)
+		{
+			var portador = portaluz.LuzPortada.GetComponentInParent<ShadowBrawler>();
+			Console.WriteLine($"~ luz en {Posicion(portaluz.LuzPortada.transform.position)}, " + (portador ? $"de {portador.Jugador.name}, " +
+				(portaluz.LuzPortada.Text == "" ? "" : $"faltan {portaluz.LuzPortada.Text}, ") + string.Format(CultureInfo.InvariantCulture, "carga {0:0.00}", portaluz.LuzPortada.Carga) : "libre"));
+		}
+	}
+
+	static T Privado<T>(object objeto, string campo)
+	{
+		return (T)objeto.GetType().GetField(campo, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(objeto);
 	}
 
 	static string Posicion(Vector3 p)

@@ -51,6 +51,7 @@ public static partial class Recursos
 			ConstruirPersonajes();
 			ConstruirPartida();
 			ConstruirPuntaje();
+			ConstruirModos();
 		});
 	}
 

@@ -399,7 +399,7 @@ public class ControlRondaMataMata : ControlRonda
         if (zoomAlFinal) 
             ZoomManager.Add(new EstadoZoom(target, -1, 
                 tiempoEntradaZoom));
-        yield return StartCoroutine(Partida.TerminarRondaDefault());
+        yield return StartCoroutine(Partida.TerminarRondaDefault(false));
         ZoomManager.Interrumpir();
         if (InstantReplay.InstantReplay.Activa)
             InstantReplay.InstantReplay.Activa

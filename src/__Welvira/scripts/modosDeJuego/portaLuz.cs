@@ -380,7 +380,7 @@ public class ControlRondaPortaluz : ControlRonda
 		if (zoomAlFinal)
 			ZoomManager.Add(new EstadoZoom(target, -1f, tiempoEntradaZoom) { seEliminaAlPerderObjeto = false });
 
-		yield return StartCoroutine(Partida.TerminarRondaDefault());
+		yield return StartCoroutine(Partida.TerminarRondaDefault(false));
 
 		if (target != null)
 			Transicion.PosIn = target.position;

@@ -166,6 +166,10 @@ public class ControlRondaLadron : ControlRonda {
 		jugadorActual = null;
 		personajeActual = null;
 		cristales.Clear();
+		if(!RepetirNivel){
+			posIniJugadores = null;
+			pateamesListaRandom.Clear();
+		}
 		StopAllCoroutines();
 		Transicion.AlFadeOut.RemoveListener(AlFadeOut);
 		if(porJugar.Count > 0){
@@ -237,11 +241,6 @@ public class ControlRondaLadron : ControlRonda {
 		foreach(Jugador j in Jugador.Todes){
 			if(j == jugadorActual) continue;
 			StartCoroutine(Partida.GenerarPersonajeDesdeAfuera(j, posIniJugadores[pos++], .25f, 0f, null));
-		}
-
-		if(!RepetirNivel){
-			posIniJugadores = null;
-			pateamesListaRandom.Clear();
 		}
 	}
 
