@@ -104,6 +104,7 @@ public static partial class Escenas
 		Recursos.ConfigurarReplay(configuracion);
 		Recursos.ConfigurarOpciones(configuracion);
 		Recursos.ConfigurarArmas(configuracion);
+		Recursos.ConfigurarModos(configuracion);
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();
