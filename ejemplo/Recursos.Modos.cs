@@ -63,14 +63,15 @@ public static partial class Recursos
 		return popUp;
 	}
 
-	// The light to carry: struck, it follows its carrier and shows the time left and the fill in his colour.
+	// The light to carry: struck, it follows its carrier and shows the time left and the fill in his colour. Carried at
+	// his centre, its circle stays above his feet (a shape of his body that sinks into a one-way platform drops him).
 	static LuzPortable ConstruirLuzPortable()
 	{
 		var go = EngineHost.NuevoPrefab("LuzPortable");
 		go.layer = CapaPersonajes;
 		var circulo = go.AddComponent<CircleCollider2D>();
 		circulo.isTrigger = true;
-		circulo.radius = 0.4f;
+		circulo.radius = 0.3f;
 		go.AddComponent<Atacable>();
 		go.AddComponent<Animator>();
 		go.AddComponent<ColorAgrupado>();

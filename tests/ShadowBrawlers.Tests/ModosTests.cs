@@ -9,10 +9,14 @@ public class ModosTests
 {
 	const int MataMata = 1, Ladron = 2, Portaluz = 3, Teclado = 8;
 
-	// Players joined as the game joins them (the given controls, a colour each), then the mode's match started.
-	static Jugador[] Empezar(int modo, params int[] controles)
+	// Players joined as the game joins them (the given controls, a colour each), then the mode's match started (the
+	// replay off unless asked: a round's end goes straight on, a brawler killed is gone).
+	static Jugador[] Empezar(int modo, params int[] controles) => Empezar(modo, false, controles);
+
+	static Jugador[] Empezar(int modo, bool conReplay, params int[] controles)
 	{
 		Random.InitState(5);
+		ConfiguracionShadowBrawlers.ReplayActivo = conReplay;
 		Partida.Actual = Recursos.Modos[modo];
 		Recursos.Modos[modo].yaMostroTip = true;
 		var jugadores = controles.Select((c, i) => Partida.JoinJugadorDefault(Controles.Todos[c], null, i, false)).ToArray();
@@ -184,6 +188,39 @@ public class ModosTests
 		Sala.Cerrar();
 	}
 
+	// With the replay on a killed brawler is kept hidden for the replay: the carrier killed stops scoring, his killer
+	// scores instead.
+	[Fact]
+	public void ConReplayElPortadorMuertoDejaDePuntuar()
+	{
+		var j = Empezar(Portaluz, true, 0, 1);
+		Escenas.Esperar(3f);
+		Golpear(Sala.Brawler(j[0]), Luz.transform.position);
+		Escenas.Esperar(1.2f);
+		Golpear(Sala.Brawler(j[1]), Sala.Brawler(j[0]).Position);
+		Assert.Same(Sala.Brawler(j[1]).transform, Luz.transform.parent);
+		float puntos = j[0].Puntos;
+		Escenas.Esperar(2.2f);
+		ConfiguracionShadowBrawlers.ReplayActivo = false;
+		Assert.Equal((puntos, 2f), (j[0].Puntos, j[1].Puntos));
+		Sala.Cerrar();
+	}
+
+	// Carried at his centre, the light does not drop its carrier through a one-way platform (one spans x = 1.8 on every
+	// level).
+	[Fact]
+	public void QuienLlevaLaLuzSeSostieneSobreUnaPlataforma()
+	{
+		var j = Empezar(Portaluz, 0, 1);
+		Escenas.Esperar(3f);
+		Golpear(Sala.Brawler(j[0]), Luz.transform.position);
+		Sala.Brawler(j[0]).transform.position = new Vector3(1.8f, 0f, 0f);
+		Escenas.Esperar(1f);
+		Assert.Same(Sala.Brawler(j[0]).transform, Luz.transform.parent);
+		Assert.Equal(-0.55f, Sala.Brawler(j[0]).Position.y, 2);
+		Sala.Cerrar();
+	}
+
 	// With the replay on, the end of a MataMata or Portaluz round opens the replay with its soft wipe, then goes on to
 	// the scoreboard with one wipe.
 	[Theory]
@@ -191,10 +228,8 @@ public class ModosTests
 	[InlineData(Portaluz)]
 	public void ConReplayElFinDeRondaMuestraElReplayYLuegoVaAlPuntaje(int modo)
 	{
-		var configuracion = Object.FindObjectOfType<ConfiguracionShadowBrawlers>();
-		configuracion.instantReplay = EngineHost.NuevoPrefab("InstantReplay").AddComponent<InstantReplay.InstantReplay>();
 		PlayerPrefs.SetFloat("portaLuz.tiempoParaGanar", 1f);
-		var j = Empezar(modo, 0, 1);
+		var j = Empezar(modo, true, 0, 1);
 		Escenas.Esperar(3f);
 		int suaves = 0, barridas = 0;
 		UnityEngine.Events.UnityAction suave = () => suaves++, barrida = () => barridas++;
@@ -202,7 +237,7 @@ public class ModosTests
 		Transicion.AlIniciar.AddListener(barrida);
 		Golpear(Sala.Brawler(j[0]), modo == MataMata ? Sala.Brawler(j[1]).Position : Luz.transform.position);
 		Escenas.Esperar(6.5f);
-		configuracion.instantReplay = null;
+		ConfiguracionShadowBrawlers.ReplayActivo = false;
 		Transicion.AlIniciarSuave.RemoveListener(suave);
 		Transicion.AlIniciar.RemoveListener(barrida);
 		PlayerPrefs.DeleteKey("portaLuz.tiempoParaGanar");
