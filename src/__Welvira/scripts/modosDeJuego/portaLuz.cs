@@ -313,7 +313,7 @@ public class ControlRondaPortaluz : ControlRonda
 		if (TiempoPreInicioTimer > 0)
 			yield return new WaitForSeconds(TiempoPreInicioTimer);
 
-		while (personaje && personaje == portadorDeLuz)
+		while (personaje)
 		{
 			tiempoAcumulado[personaje] += Time.deltaTime;
 
