@@ -108,6 +108,7 @@ public static partial class Escenas
 		Recursos.ConfigurarArmas(configuracion);
 		Recursos.ConfigurarSonido(configuracion);
 		Recursos.Depurador();
+		Recursos.ConfigurarModos(configuracion);
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();

@@ -57,6 +57,7 @@ public static partial class Recursos
 			ConstruirReplay();
 			ConstruirSonido();
 			ConstruirDepuracion();
+			ConstruirModos();
 		});
 	}
 
