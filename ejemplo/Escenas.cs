@@ -52,9 +52,10 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Recursos.Puntaje, Puntaje);
 		EngineHost.RegistrarEscena(Recursos.Resultados, Resultados);
 		RegistrarNiveles();
-		EngineHost.RegistrarEscena(Recursos.MenuSolo, Camara);
+		EngineHost.RegistrarEscena(Recursos.MenuSolo, MenuSolo);
 		EngineHost.RegistrarEscena(Recursos.Opciones, Opciones);
 		EngineHost.RegistrarEscena(Recursos.Creditos, Camara);
+		RegistrarSolo();
 		EngineHost.Iniciar(Recursos.Boot, typeof(Controles).Assembly);
 	}
 
@@ -104,6 +105,7 @@ public static partial class Escenas
 		Recursos.ConfigurarReplay(configuracion);
 		Recursos.ConfigurarOpciones(configuracion);
 		Recursos.ConfigurarArmas(configuracion);
+		Recursos.ConfigurarSolo(configuracion);
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();

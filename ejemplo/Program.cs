@@ -14,6 +14,7 @@ using Object = UnityEngine.Object;
 public static class Programa
 {
 	static readonly Dictionary<int, int> pads = new Dictionary<int, int>();
+	static float inicioNivel, finNivel = -1f;
 
 	public static void Main()
 	{
@@ -22,6 +23,8 @@ public static class Programa
 		Transicion.AlFadeOut.AddListener(() => Console.WriteLine("~ transicion: AlFadeOut"));
 		Transicion.AlTerminarCarga.AddListener(() => Console.WriteLine("~ transicion: AlTerminarCarga"));
 		Transicion.AlFadeIn.AddListener(() => Console.WriteLine("~ transicion: AlFadeIn"));
+		ControlRondaSinglePlayer.AlIniciarNivel.AddListener(r => (inicioNivel, finNivel) = (Time.time, -1f));
+		ControlRondaSinglePlayer.AlTerminarNivel.AddListener(r => finNivel = Time.time);
 
 		Escenas.Iniciar();
 		string linea;
@@ -224,6 +227,62 @@ public static class Programa
 		foreach (var d in Object.FindObjectsOfType<DecoyBailarin>())
 			Console.WriteLine($"~ señuelo de {(d.Creador ? d.Creador.Jugador.name : "nadie")} en {Posicion(d.transform.position)}" +
 				(d.Animator && d.Animator.GetBool(d.variableBailaAnim) ? ", bailando" : ""));
+		// Solo: the menu's level (locked or not) with its medals; in a level the crystals left, the time, each
+		// enemy's attention, the colour of its light and whether it is stunned, their attacks, the
+		// GloBot and the birds; the results popup's medals and buttons; Casa de Reyes' ring.
+		var menuSolo = Object.FindObjectOfType<MenuModoSingle>();
+		if (menuSolo)
+		{
+			var save = ModoSinglePlayer.GetSave(menuSolo.SeleccionActual);
+			int p = save.perfecto ? 1 : 0;
+			Console.WriteLine($"~ solo: nivel {menuSolo.SeleccionActual} de {Navegacion.ListaDeEscenas.CantidadSinglePlayer}" +
+				(menuSolo.ActualLockeado ? " (bloqueado)" : "") + ", medallas: " + Medallas(("completado", menuSolo.medallaCompletado, save.completado ? 1 + p : 0),
+				("invisible", menuSolo.medallaInvisible, save.invisible ? 1 + p : 0), ("cristales", menuSolo.medallaCodicia, save.codicia ? 1 + p : 0),
+				("a tiempo", menuSolo.medallaTiempo, save.aTiempo ? 1 + p : 0)) +
+				(menuSolo.padrePerfilSkin.GetComponentInChildren<PerfilSkin>() is PerfilSkin retrato ? $", retrato en {ColorDe(retrato.Color)}" : ""));
+		}
+		var rondaSolo = Object.FindObjectOfType<ControlRondaSinglePlayer>();
+		if (rondaSolo)
+		{
+			var cristales = Object.FindObjectsOfType<JaulaMonstruo>();
+			Console.WriteLine($"~ nivel solo {ModoSinglePlayer.EscenaActual}: cristales {cristales.Count(c => c.enabled)} de {cristales.Length} " +
+				$"(hacen falta {rondaSolo.CristalesNecesarios}), tiempo {Numero((finNivel >= 0f ? finNivel : Time.time) - inicioNivel)} de {Numero(rondaSolo.tiempoParaGanar)}");
+		}
+		foreach (var a in Object.FindObjectsOfType<Atencion>())
+		{
+			var luz = a.GetComponentInChildren<Luz2D>();
+			var bot = a.GetComponent<BotBasico>();
+			bool aturdido = bot ? bot.AturdidoInterno : a.GetComponent<PersonajeGenerico>().Aturdido;
+			string[] niveles = { "tranquila", "atenta", "alerta" };
+			var colores = new[] { ConfiguracionShadowBrawlers.ColorTranquiloEnemigos, ConfiguracionShadowBrawlers.ColorAtentoEnemigos, ConfiguracionShadowBrawlers.ColorAlertaEnemigos };
+			Console.WriteLine($"~ {a.name} en {Posicion(a.transform.position)}: atencion {a.Nivel} (carga {Numero(a.Carga)})" +
+				(luz ? ", luz " + niveles[Math.Max(0, Array.IndexOf(colores, luz.color))] : "") + (aturdido ? ", aturdido" : ""));
+		}
+		foreach (var at in Object.FindObjectsOfType<Ataque>().Where(x => x.enabled && x.Creador && !x.ShadowBrawler && !(x is Flecha)))
+			Console.WriteLine($"~ ataque {at.name.Replace("(Clone)", "")} de {at.Creador.name} en {Posicion(at.Position)}");
+		foreach (var g in Object.FindObjectsOfType<GloBot>())
+			Console.WriteLine($"~ GloBot en {Posicion(g.transform.position)}: {(g.Peligroso ? "peligroso" : "quieto")}, " +
+				$"del lado de {(g.GetComponent<Ataque>().jugador ? g.GetComponent<Ataque>().jugador.name : "nadie")}, " +
+				(Jugador.Todes.FirstOrDefault(j => (Color)j.Color == g.GetComponentInChildren<ColorAgrupado>().Color) is Jugador j ? "en el color de " + j.name : "en su color"));
+		if (Pajarito.todes.Count > 0)
+			Console.WriteLine($"~ pajaritos: {Pajarito.todes.Count(p => !p.Volando)} posados, {Pajarito.todes.Count(p => p.Volando)} volando");
+		var resultadosSolo = Object.FindObjectOfType<PopUpContenidoResultadosSingle>();
+		if (resultadosSolo)
+		{
+			var botones = resultadosSolo.GetComponentInParent<PopUpGenerico>().botones;
+			var r = resultadosSolo;
+			int p = r.Perfecto ? 1 : 0;
+			Console.WriteLine("~ resultados solo: medallas " + Medallas(("completado", r.animatorBasica, r.Complete ? 1 + p : 0),
+				("invisible", r.animatorSilencioso, r.Invisible ? 1 + p : 0), ("a tiempo", r.animatorRapido, r.ATiempo ? 1 + p : 0),
+				("cristales", r.animatorJaula, r.Desvalijado ? 1 + p : 0)) +
+				$"; start: {botones.StartString}, back: {(string.IsNullOrEmpty(botones.BackString) ? "nada" : botones.BackString)}");
+		}
+		var casa = Object.FindObjectOfType<CasaDeReyes>();
+		if (casa)
+		{
+			var grietas = casa.referenciaGrieta.transform.parent.GetComponentsInChildren<SpriteRenderer>();
+			Console.WriteLine($"~ casa de reyes: grietas encendidas {grietas.Count(g => g.color == (Color)casa.colorEncendido)} de {grietas.Length}");
+		}
 	}
 
 	// The achievements Steam reports earned, of those the game lists.
@@ -231,6 +290,12 @@ public static class Programa
 	{
 		var logrados = Achievements.LogrosMivoro.Select(l => l.serverIDS[0]).Where(id => SteamUserStats.GetAchievement(id, out bool logrado) && logrado);
 		Console.WriteLine("~ logros: " + string.Join(", ", logrados));
+	}
+
+	// Medals as a menu or popup shows them: 0 none, 1 won, 2 perfect; "-" when the level has no such medal.
+	static string Medallas(params (string nombre, Animator medalla, int nivel)[] medallas)
+	{
+		return string.Join(", ", medallas.Select(m => $"{m.nombre} {(m.medalla.gameObject.activeSelf ? m.nivel.ToString() : "-")}"));
 	}
 
 	// A player's colour by its index, or the light's.
