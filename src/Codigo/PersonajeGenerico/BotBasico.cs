@@ -613,7 +613,7 @@ public class BotBasico : PersonajeGenerico
         if (iconoCargaRuntime)
             iconoCargaRuntime.Visible = false;
 
-        var att = Instantiate(AtaquePrefabPre, transform.position, Mivoro.QuaternionEuler(objetivo - transform.position), AtaquePrefab.esDeRango ? null : transform);
+        var att = Instantiate(AtaquePrefabPre, transform.position, Mivoro.QuaternionEuler(objetivo - transform.position), AtaquePrefabPre.esDeRango ? null : transform);
         att.Creador = this;
         var contact = att.FiltroAtacable;
         contact.layerMask &= ~layersIgnorados;

@@ -179,7 +179,7 @@ public class ListaDeEscenas : ScriptableObject {
             ConstruirDataSinglePlayer();
         }
         int i = ((indice % CantidadSinglePlayer) + CantidadSinglePlayer) % CantidadSinglePlayer;
-        return stagesSinglePlayerOrdenados[i].GetSceneSingle(indice);
+        return stagesSinglePlayerOrdenados[i].GetSceneSingle(i);
     }
     /** Path de la lista ordenada de single player */
     public NivelSinglePlayer GetEscenaSinglePlayer(string path) {

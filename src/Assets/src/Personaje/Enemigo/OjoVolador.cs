@@ -215,7 +215,7 @@ public class OjoVolador : PersonajeGenerico
         }
     }
     public float VelocidadLinealMaxima => ((Atencion.Nivel == 2 || Investigando) && !CercaDeInteres) || Aturdido ? velocidadLinealMaximaAtacando : velocidadLinealMaxima;
-    public bool CercaDeInteres => Vector2.SqrMagnitude((Vector2)transform.position - puntoDeInteres) < (Atencion.Nivel == 2 ? rangoDeAtaque : rangoCercaDeInteres);
+    public bool CercaDeInteres => Vector2.SqrMagnitude((Vector2)transform.position - puntoDeInteres) < (Atencion.Nivel == 2 ? rangoDeAtaque * rangoDeAtaque : rangoCercaDeInteres * rangoCercaDeInteres);
     public bool AturdidoInterno
     {
         get => aturdido;

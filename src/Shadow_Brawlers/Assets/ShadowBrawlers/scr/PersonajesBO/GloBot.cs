@@ -158,7 +158,7 @@ public class GloBot : PersonajeGenerico
 				}
 			}
 			if (ataque)
-				ataque.direccion = direccion;
+				ataque.direccion = value;
 			direccion = value;
 		}
 	}
