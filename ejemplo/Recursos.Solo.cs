@@ -104,7 +104,7 @@ public static partial class Recursos
 		return p;
 	}
 
-	// An enemy's attack: a lethal trigger circle (offset ahead of it) that lasts a moment.
+	// An enemy's attack: a lethal trigger circle (offset ahead of it) that lasts a moment; a shield stops it.
 	static Ataque AtaqueEnemigo(string nombre, Vector2 centro, float radio)
 	{
 		var go = EngineHost.NuevoPrefab(nombre);
@@ -114,7 +114,7 @@ public static partial class Recursos
 		circulo.offset = centro;
 		circulo.radius = radio;
 		var ataque = go.AddComponent<Ataque>();
-		ataque.esLetal = true;
+		ataque.esLetal = ataque.interrumpible = true;
 		ataque.Duracion = 0.2f;
 		return ataque;
 	}
