@@ -255,12 +255,15 @@ public static partial class Escenas
 		return glo;
 	}
 
-	// Casa de Reyes: a room with the ring of the levels (one crack each, lit when perfect) over the middle, where
-	// the perfect skin's capsule hangs, and the finished skin's capsule on the floor to the right.
+	// Casa de Reyes: a room entered on the left, with the ring of the levels (one crack each, lit when perfect) over
+	// the middle, where the perfect skin's capsule hangs, and the finished skin's capsule on the floor to the right.
 	static void CasaDeReyes()
 	{
 		Camara();
-		Nivel();
+		Bloque("Piso", new Vector2(0f, -3f), new Vector2(12f, 1f), Recursos.CapaSolidos);
+		Bloque("ParedIzquierda", new Vector2(-6f, 1f), new Vector2(1f, 9f), Recursos.CapaSolidos);
+		Bloque("ParedDerecha", new Vector2(6f, 1f), new Vector2(1f, 9f), Recursos.CapaSolidos);
+		Punto<PosicionInicial>(new Vector2(-3f, -2f));
 		var anillo = new GameObject("Anillo");
 		anillo.transform.position = new Vector3(0f, 1.5f, 0f);
 		var grieta = Recursos.Hijo(anillo, "Grieta");

@@ -29,6 +29,7 @@ public static partial class Recursos
 		Physics2D.IgnoreLayerCollision(CapaEnemigos, CapaPersonajes);
 		Physics2D.IgnoreLayerCollision(CapaEnemigos, CapaCadaveres);
 		Physics2D.IgnoreLayerCollision(CapaEnemigos, CapaEnemigos);
+		Physics2D.IgnoreLayerCollision(CapaEnemigos, LayerMask.NameToLayer("NeutralNoChocante"));
 
 		MundoTutorial = Mundo("tutorial", false);
 		MundoTutorial.niveles.Clear();
