@@ -236,7 +236,7 @@ public static class Programa
 			var save = ModoSinglePlayer.GetSave(menuSolo.SeleccionActual);
 			int p = save.perfecto ? 1 : 0;
 			Console.WriteLine($"~ solo: nivel {menuSolo.SeleccionActual} de {Navegacion.ListaDeEscenas.CantidadSinglePlayer}" +
-				(menuSolo.ActualLockeado ? " (bloqueado)" : "") + ", medallas: " + Medallas(("completado", menuSolo.medallaCompletado, save.completado ? 1 + p : 0),
+				(menuSolo.ActualLockeado ? " (bloqueado)" : "") + $", paleta {PaletasDeColores.IndiceActual}, medallas: " + Medallas(("completado", menuSolo.medallaCompletado, save.completado ? 1 + p : 0),
 				("invisible", menuSolo.medallaInvisible, save.invisible ? 1 + p : 0), ("cristales", menuSolo.medallaCodicia, save.codicia ? 1 + p : 0),
 				("a tiempo", menuSolo.medallaTiempo, save.aTiempo ? 1 + p : 0)) +
 				(menuSolo.padrePerfilSkin.GetComponentInChildren<PerfilSkin>() is PerfilSkin retrato ? $", retrato en {ColorDe(retrato.Color)}" : ""));

@@ -1,5 +1,5 @@
-// The single-player campaign's assets: the tutorial world and the single-player levels of the forest and the
-// temple, the mode that lives through a run of levels (its start/back bound to the popups), the results and fail
+// The single-player campaign's assets: the tutorial world (in the night palette) and the single-player levels of the
+// forest and the temple, the mode that lives through a run of levels (its start/back bound to the popups), the results and fail
 // popup with its medals, the crystal, the enemies' vision cone and attacks, the bird, and the two skins the
 // campaign unlocks in Casa de Reyes (the finished one and the perfect one).
 using System.Collections.Generic;
@@ -33,6 +33,7 @@ public static partial class Recursos
 
 		MundoTutorial = Mundo("tutorial", false);
 		MundoTutorial.niveles.Clear();
+		MundoTutorial.paletas = new[] { 1 };
 		MundoTutorial.nivelesSinglePlayer.Add(new NivelSinglePlayer { nivel = NivelTutorial, gemas = false, visiones = false });
 		Mundos[0].nivelesSinglePlayer.Add(new NivelSinglePlayer { nivel = NivelGuardia });
 		Mundos[1].nivelesSinglePlayer.Add(new NivelSinglePlayer { nivel = NivelTemplo });

@@ -59,6 +59,7 @@ static class Solo
 		ModoSinglePlayer.EscenaActual = 0;
 		Recursos.SkinCompleta.Reset();
 		Recursos.SkinPerfecta.Reset();
+		PaletasDeColores.IndiceActual = 0;
 	}
 }
 
@@ -99,7 +100,9 @@ public class SoloTests : IDisposable
 	[Fact]
 	public void UnNivelEstaBloqueadoHastaCompletarElAnteriorYElIndiceDaLaVuelta()
 	{
+		// The tutorial's world brings its palette.
 		var menu = Solo.AbrirMenu(0);
+		Assert.Equal(1, PaletasDeColores.IndiceActual);
 		Escenas.Tecla(KeyCode.RightArrow);
 		Assert.Equal(1, menu.SeleccionActual);
 		Assert.True(menu.ActualLockeado);
