@@ -1,8 +1,7 @@
 // The single-player campaign's assets: the tutorial world (in the night palette) and the single-player levels of the
-// forest and the temple, the mode that lives through a run of levels (its start/back bound to the popups), the results and fail
-// popup with its medals, the crystal, the enemies' vision cone and attacks, the bird, and the two skins the
-// campaign unlocks in Casa de Reyes (the finished one and the perfect one).
-using System.Collections.Generic;
+// forest and the temple, the mode that lives through a run of levels (its start/back bound to the popups), the results
+// and fail popup with its medals, the crystal, the enemies' vision cone and attacks, the bird, and the two skins the
+// campaign unlocks in Casa de Reyes (the finished one and the perfect one: no weapon, an empty string as Unity keeps it).
 using UnityEngine;
 using UnityEngine.UI;
 
