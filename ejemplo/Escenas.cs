@@ -52,11 +52,12 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Recursos.Puntaje, Puntaje);
 		EngineHost.RegistrarEscena(Recursos.Resultados, Resultados);
 		RegistrarNiveles();
-		EngineHost.RegistrarEscena(Recursos.MenuSolo, Camara);
+		EngineHost.RegistrarEscena(Recursos.MenuSolo, MenuSolo);
 		EngineHost.RegistrarEscena(Recursos.Opciones, Opciones);
 		EngineHost.RegistrarEscena(Recursos.Creditos, Camara);
 		EngineHost.RegistrarEscena(Escenario, EscenaEscenario);
 		EngineHost.RegistrarEscena(Sorteo, EscenaSorteo);
+		RegistrarSolo();
 		EngineHost.Iniciar(Recursos.Boot, typeof(Controles).Assembly);
 	}
 
@@ -109,6 +110,7 @@ public static partial class Escenas
 		Recursos.ConfigurarSonido(configuracion);
 		Recursos.Depurador();
 		Recursos.ConfigurarModos(configuracion);
+		Recursos.ConfigurarSolo(configuracion);
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();

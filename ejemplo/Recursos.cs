@@ -58,6 +58,7 @@ public static partial class Recursos
 			ConstruirSonido();
 			ConstruirDepuracion();
 			ConstruirModos();
+			ConstruirSolo();
 		});
 	}
 
