@@ -284,7 +284,8 @@ public static class Programa
 		{
 			var cristales = Object.FindObjectsOfType<JaulaMonstruo>();
 			Console.WriteLine($"~ nivel solo {ModoSinglePlayer.EscenaActual}: cristales {cristales.Count(c => c.enabled)} de {cristales.Length} " +
-				$"(hacen falta {rondaSolo.CristalesNecesarios}), tiempo {Numero((finNivel >= 0f ? finNivel : Time.time) - inicioNivel)} de {Numero(rondaSolo.tiempoParaGanar)}");
+				$"(hacen falta {rondaSolo.CristalesNecesarios}), tiempo {Numero((finNivel >= 0f ? finNivel : Time.time) - inicioNivel)} de {Numero(rondaSolo.tiempoParaGanar)}" +
+				$", cristales en {string.Join(", ", cristales.Select(c => Posicion(c.transform.position)).DefaultIfEmpty("ninguno"))}, campana en {Posicion(rondaSolo.PosCampana)}");
 		}
 		foreach (var a in Object.FindObjectsOfType<Atencion>())
 		{

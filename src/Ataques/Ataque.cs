@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class Ataque : MonoBehaviour
 {
-    public bool esLetal;
+    public bool esLetal = true;
     public bool esDeRango;
     public bool interrumpible;
     // Tiempo activo

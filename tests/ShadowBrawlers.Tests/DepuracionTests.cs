@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 using Replay = InstantReplay.InstantReplay;
 
-// Job 29, the developer tools that DebugerMaster keeps across the game: F2's collider overlay, F3's full replay.
-// (F5, the bell and crystals brought to the player, needs a single-player level.)
+// Job 29, the developer tools that DebugerMaster keeps across the game: F2's collider overlay, F3's full replay,
+// F5's bell and crystals brought to the player in a single-player level.
 [Collection("Juego")]
 public class DepuracionTests
 {
@@ -46,5 +46,17 @@ public class DepuracionTests
 		Assert.DoesNotContain(ZoomManager.Estados, z => !z.Interrumpido && z.Identificador == "Muerte en deathmatch");
 		ConfiguracionShadowBrawlers.ReplayActivo = false;
 		Sala.Cerrar(idPad);
+	}
+
+	[Fact]
+	public void F5EnUnNivelSoloLlevaLaCampanaYLosCristalesAlJugador()
+	{
+		var b = Solo.Jugar(1);
+		var ronda = Object.FindObjectOfType<ControlRondaSinglePlayer>();
+		Assert.NotEmpty(Object.FindObjectsOfType<JaulaMonstruo>());
+		Escenas.Tecla(KeyCode.F5);
+		Assert.All(Object.FindObjectsOfType<JaulaMonstruo>(), j => Assert.Equal(b.Position, j.transform.position));
+		Assert.Equal(b.Position, ronda.PosCampana);
+		Solo.Cerrar();
 	}
 }

@@ -110,6 +110,17 @@ public class EnemigosTests : IDisposable
 	}
 
 	[Fact]
+	public void ElGloBotPeligrosoMataAlQueToca()
+	{
+		var b = Solo.Jugar(2);
+		var glo = Object.FindObjectOfType<GloBot>();
+		Assert.True(glo.Peligroso);
+		b.transform.position = glo.transform.position;
+		Escenas.Esperar(0.3f);
+		Assert.False(b);
+	}
+
+	[Fact]
 	public void ElOjoVoladorAlertaMuerdeSoloCercaDeLoQueVio()
 	{
 		var b = Solo.Jugar(2);
