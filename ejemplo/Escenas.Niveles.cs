@@ -1,8 +1,7 @@
 // The versus levels of the worlds: each a room of its own width with one-way platforms, spawn points, item points
-// (Pateame), a centre point, a lamp and a trap; the first level of a world has one platform in the middle, the
-// second two at the sides.
+// (Pateame), a centre point, a lamp that reveals what it lights (cut by solids and platforms) and the traps; the
+// first level of a world has one platform in the middle, the second two at the sides.
 using UnityEngine;
-using UnityEngine.Events;
 
 public static partial class Escenas
 {
@@ -41,13 +40,12 @@ public static partial class Escenas
 		lampara.transform.position = new Vector3(0f, 3.5f, 0f);
 		lampara.transform.rotation = Quaternion.Euler(0f, 0f, -90f);
 		var luz = lampara.AddComponent<Luz2D>();
-		luz.Layer = 1 << Recursos.CapaSolidos;
+		luz.Layer = (1 << Recursos.CapaSolidos) | (1 << Recursos.CapaPasables);
+		luz.Radio = 8f;
+		luz.Angulo = 40f;
+		lampara.AddComponent<FuenteDeVisibilidad>();
 
-		var trampa = Bloque("Trampa", new Vector2(borde - 0.5f, -2.3f), new Vector2(0.6f, 0.4f), 0);
-		trampa.GetComponent<BoxCollider2D>().isTrigger = true;
-		var t = trampa.AddComponent<Trampa>();
-		t.AlActivar = new UnityEvent();
-		t.AlReiniciar = new UnityEvent();
+		Trampas(borde);
 	}
 
 	static T Punto<T>(Vector2 posicion) where T : Component

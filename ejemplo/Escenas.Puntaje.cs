@@ -35,6 +35,7 @@ public static partial class Escenas
 		menu.Luz.transform.rotation = Quaternion.Euler(0f, 0f, -90f);
 		menu.Luz.Layer = 1 << Recursos.CapaSolidos;
 		menu.Luz.Radio = 8f;
+		menu.Luz.gameObject.AddComponent<FuenteDeVisibilidad>();
 
 		// The duel's intro turns on its arena: two spawn points on the floor, facing each other.
 		var arena = Recursos.Hijo(go, "Duelo");

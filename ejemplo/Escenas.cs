@@ -55,6 +55,7 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Recursos.MenuSolo, Camara);
 		EngineHost.RegistrarEscena(Recursos.Opciones, Opciones);
 		EngineHost.RegistrarEscena(Recursos.Creditos, Camara);
+		EngineHost.RegistrarEscena(Pelota, EscenaPelota);
 		EngineHost.Iniciar(Recursos.Boot, typeof(Controles).Assembly);
 	}
 
@@ -104,6 +105,7 @@ public static partial class Escenas
 		Recursos.ConfigurarReplay(configuracion);
 		Recursos.ConfigurarOpciones(configuracion);
 		Recursos.ConfigurarArmas(configuracion);
+		Recursos.ConfigurarObjetos(configuracion);
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();

@@ -224,6 +224,28 @@ public static class Programa
 		foreach (var d in Object.FindObjectsOfType<DecoyBailarin>())
 			Console.WriteLine($"~ señuelo de {(d.Creador ? d.Creador.Jugador.name : "nadie")} en {Posicion(d.transform.position)}" +
 				(d.Animator && d.Animator.GetBool(d.variableBailaAnim) ? ", bailando" : ""));
+		// How each brawler is seen (Visible's five points against the lights, counted here as Visible counts them:
+		// asking Visible would hold its answer into the next frame), its states and power-ups; the traps (armed or
+		// gone off); the ball, its holder and keep-ups, and the goals; slow motion.
+		foreach (var b in ShadowBrawler.Todos.Where(b => b))
+		{
+			int vistos = b.visibleColoreado || b.visibleInvertido ? 5 : b.Visible.Puntos.Count(p => FuenteDeVisibilidad.PuntoIluminado(p) != b.Blanco);
+			Console.WriteLine($"~ {(b.Jugador ? b.Jugador.name : "nadie")} se ve: {(b.Blanco ? "blanco" : "negro")}, " +
+				(vistos == 5 ? "visto" : vistos > 0 ? "visto a medias" : "oculto") +
+				(b.visibleColoreado ? ", coloreado" : "") + (b.Aturdido ? ", aturdido" : "") + (b.ataqueDesactivado ? ", sin atacar" : "") +
+				(b.invulnerable ? ", invulnerable" : "") +
+				string.Concat(b.PowerUps.Where(p => p).Select(p => $", power-up {p.Id}" + (p.usos > 0 ? $" ({p.usos} usos)" : ""))));
+		}
+		foreach (var t in Object.FindObjectsOfType<Trampa>())
+			Console.WriteLine($"~ {t.GetType().Name} en {Posicion(t.transform.position)}: {(t.GetComponent<Animator>().GetBool("armada") ? "armada" : "disparada")}");
+		foreach (var p in Object.FindObjectsOfType<Pelota>())
+			Console.WriteLine($"~ pelota en {Posicion(p.Position)}: {(p.Portador ? "la tiene " + p.Portador.Jugador.name : "suelta")}, " +
+				$"jueguitos {p.GetComponent<PelotaJueguito>().Jueguitos}");
+		foreach (var a in Object.FindObjectsOfType<CanastaMetegol>())
+			Console.WriteLine($"~ arco del equipo {a.equipo} en {Posicion(a.transform.position)}" +
+				(Object.FindObjectsOfType<Pelota>().Any(p => a.EnRadio(p.Position)) ? ", con la pelota" : ""));
+		if (Time.timeScale != 1f)
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "~ tiempo x{0:0.00}", Time.timeScale));
 	}
 
 	// The achievements Steam reports earned, of those the game lists.

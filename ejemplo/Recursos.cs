@@ -55,6 +55,7 @@ public static partial class Recursos
 			ConstruirPuntaje();
 			ConstruirDesbloqueos();
 			ConstruirReplay();
+			ConstruirObjetos();
 		});
 	}
 

@@ -25,7 +25,7 @@ public class MivoroAgarraItems : MonoBehaviour {
 			if (AgarrarConBailar) {
 				return true;
 			}
-			if (personaje.Control.X + personaje.Control.Y == 0) {
+			if (personaje.Control.X == 0 && personaje.Control.Y == 0) {
 				return false;
 			}
 			return Vector2.Angle(direccionAgarrarItem, new Vector2(personaje.Control.X, personaje.Control.Y)) < umbralAnguloAgarrar;

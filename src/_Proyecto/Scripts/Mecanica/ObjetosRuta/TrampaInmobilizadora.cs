@@ -274,7 +274,7 @@ public class TrampaInmobilizadora : Trampa
                     RecibirDmg();
                     if (golpesRestantes <= 0)
                     {
-                        Desactivar();
+                        triggered = false;
                     }
                 }
             }
