@@ -56,6 +56,7 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Recursos.Opciones, Opciones);
 		EngineHost.RegistrarEscena(Recursos.Creditos, Camara);
 		EngineHost.RegistrarEscena(Escenario, EscenaEscenario);
+		EngineHost.RegistrarEscena(Pelota, EscenaPelota);
 		EngineHost.Iniciar(Recursos.Boot, typeof(Controles).Assembly);
 	}
 
@@ -106,6 +107,7 @@ public static partial class Escenas
 		Recursos.ConfigurarOpciones(configuracion);
 		Recursos.ConfigurarArmas(configuracion);
 		Recursos.ConfigurarSonido(configuracion);
+		Recursos.ConfigurarObjetos(configuracion);
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();

@@ -56,6 +56,7 @@ public static partial class Recursos
 			ConstruirDesbloqueos();
 			ConstruirReplay();
 			ConstruirSonido();
+			ConstruirObjetos();
 		});
 	}
 
