@@ -196,7 +196,7 @@ public static class Programa
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "~ motores de {0}: izquierdo {1:0.00}, derecho {2:0.00}", c.name, c.MotorIzquierdo, c.MotorDerecho));
 		// Weapons and abilities: each brawler's shield and dash with what is going on (charge, shield up, the state
 		// its animator holds, hyper-dash), the projectiles, the dropped kamas and the decoys.
-		foreach (var b in ShadowBrawler.Todos.Where(b => b))
+		foreach (var b in ShadowBrawler.Todos.Where(b => b && b.gameObject.activeInHierarchy))
 		{
 			var estado = b.GetComponentsInChildren<SpriteCarga>().Where(c => c.Visible)
 				.Select(c => string.Format(CultureInfo.InvariantCulture, "carga {0:0.00}", c.Carga)).ToList();
@@ -226,10 +226,10 @@ public static class Programa
 				(d.Animator && d.Animator.GetBool(d.variableBailaAnim) ? ", bailando" : ""));
 		VerTiempoYSonido();
 		VerEscenario();
-		// How each brawler is seen (Visible's five points against the lights, counted here as Visible counts them:
-		// asking Visible would hold its answer into the next frame), its states and power-ups; the traps (armed or
-		// gone off); the ball, its holder and keep-ups, and the goals; slow motion.
-		foreach (var b in ShadowBrawler.Todos.Where(b => b))
+		// How each brawler alive is seen (Visible's five points against the lights, counted here as Visible counts
+		// them: asking Visible would hold its answer into the next frame), its states and power-ups; the traps (armed
+		// or gone off); the ball, its holder and keep-ups, and the goals; slow motion.
+		foreach (var b in ShadowBrawler.Todos.Where(b => b && b.gameObject.activeInHierarchy))
 		{
 			int vistos = b.visibleColoreado || b.visibleInvertido ? 5 : b.Visible.Puntos.Count(p => FuenteDeVisibilidad.PuntoIluminado(p) != b.Blanco);
 			Console.WriteLine($"~ {(b.Jugador ? b.Jugador.name : "nadie")} se ve: {(b.Blanco ? "blanco" : "negro")}, " +

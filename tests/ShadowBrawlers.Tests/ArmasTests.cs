@@ -12,11 +12,12 @@ public class ArmasTests
 	static ControlGenerico Teclado => Controles.Todos.OfType<InputTeclado>().First();
 
 	// A Headhunters round of the keyboard's player against pad 1's, with their weapons, and a third player on the
-	// pad's team far on the right (so that a kill does not end the round).
+	// pad's team far on the right (so that a kill does not end the round); the replay off (a kill is gone at once).
 	static (Jugador teclado, Jugador pad, int idPad) Ronda(Arma armaTeclado, Arma armaPad)
 	{
 		int idPad = ReInput.Anfitrion.ConectarPad(1);
 		Random.InitState(5);
+		ConfiguracionShadowBrawlers.ReplayActivo = false;
 		Partida.Actual = Recursos.Modos[0];
 		Recursos.Modos[0].yaMostroTip = true;
 		var t = Partida.JoinJugadorDefault(Teclado, null, 0, false);

@@ -42,9 +42,11 @@ public class DesbloqueosTests : IDisposable
 		Desbloqueatron.TiempoGameplay = tiempo;
 	}
 
-	// The keyboard against a pad's player, a Headhunters match started as the warm-up starts it.
+	// The keyboard against a pad's player, a Headhunters match started as the warm-up starts it (the replay off: a
+	// round's end goes straight on).
 	static (Jugador teclado, Jugador otro) Empezar()
 	{
+		ConfiguracionShadowBrawlers.ReplayActivo = false;
 		Partida.Actual = Recursos.Modos[0];
 		Recursos.Modos[0].yaMostroTip = true;
 		var teclado = Partida.JoinJugadorDefault(Controles.Todos.OfType<InputTeclado>().First(), null, 0, false);
@@ -61,6 +63,15 @@ public class DesbloqueosTests : IDisposable
 		b.transform.position = punto - Vector3.right * 0.6f;
 		b.DireccionAccion = Vector2.right;
 		Escenas.Tecla(KeyCode.J);
+	}
+
+	// The other's brawler, brought to the floor by the centre (away from the traps beside the outer spawn points),
+	// struck there by the keyboard's.
+	static void Matar(Jugador j, Jugador victima)
+	{
+		var b = Sala.Brawler(victima);
+		b.transform.position = new Vector3(1.5f, -2.15f, 0f);
+		Golpear(j, b.Position);
 	}
 
 	static string[] Popup()
@@ -91,7 +102,7 @@ public class DesbloqueosTests : IDisposable
 	public void UnaMuerteDesbloqueaFirstBloodQueSteamGuardaYLaCorridaSiguienteVe()
 	{
 		var (teclado, otro) = Empezar();
-		Golpear(teclado, Sala.Brawler(otro).Position);
+		Matar(teclado, otro);
 		Escenas.Esperar(0.5f);
 		Assert.Null(Sala.Brawler(otro));
 		Assert.True(Logrado("FirstBlood"));
@@ -165,7 +176,7 @@ public class DesbloqueosTests : IDisposable
 	[Fact]
 	public void AlCerrarLosResultadosSeDesbloqueanLosPowerUpsYLuegoElModoQueElMenuVersusElige()
 	{
-		// The host has no power-up yet: one, locked, due after two matches.
+		// The host's power-ups are all unlocked from the start: one more, locked, due after two matches.
 		powerUp = EngineHost.NuevoPrefab("PowerUpPrueba").AddComponent<PowerUp>();
 		Recursos.Campo(powerUp, "id", "prueba");
 		powerUp.Nombre = "Prueba";
@@ -178,7 +189,7 @@ public class DesbloqueosTests : IDisposable
 		Stats(1, 0f);
 		var (teclado, otro) = Empezar();
 		teclado.Puntos = 90;
-		Golpear(teclado, Sala.Brawler(otro).Position);
+		Matar(teclado, otro);
 		Escenas.Esperar(10f);
 		Escenas.Tecla(KeyCode.Return);
 		Escenas.Esperar(1.5f);
@@ -228,12 +239,13 @@ public class DesbloqueosTests : IDisposable
 		Escenas.Tecla(KeyCode.Escape);
 		Escenas.Esperar(0.5f);
 		Assert.False(MenuPausa.pausado);
-		Sala.Mantener(KeyCode.D, 2.5f);
+		// (Holding down, where he stands: running, he would meet the level's traps and power-ups.)
+		Sala.Mantener(KeyCode.S, 2.5f);
 		Assert.True(Logrado("LoseAFriend"));
 
 		// A round a second longer than the limit, two seconds of it paused, is not quick enough.
 		Desbloqueatron.Q.tiempoToTheBifes = Time.unscaledTime - inicio - 1f;
-		Golpear(teclado, Sala.Brawler(otro).Position);
+		Matar(teclado, otro);
 		Escenas.Esperar(1.5f);
 		Assert.Equal(1, Desbloqueatron.RondasTerminadas);
 		Assert.False(Logrado("ToTheBifes"));

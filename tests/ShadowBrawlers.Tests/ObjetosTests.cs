@@ -16,15 +16,18 @@ public class ObjetosTests
 			else PlayerPrefs.DeleteKey("Colectable.Bloqueado." + id);
 	}
 
-	static readonly string[] MenosTodosVisibles = { "invenciblestun", "slowmo", "superescudo", "vidaextra" };
+	// Every power-up of the game but the lights-out one.
+	static string[] MenosTodosVisibles =>
+		ConfiguracionShadowBrawlers.ListaPowerUps.Select(p => p.Id).Where(id => id != "todosvisibles").ToArray();
 
 	[Fact]
 	public void UnPowerUpRecogidoEnLaRondaActua()
 	{
 		// With only one power-up unlocked the round's items carry that one.
-		Bloquear(MenosTodosVisibles, true);
+		var otros = MenosTodosVisibles;
+		Bloquear(otros, true);
 		var j = Ronda.Empezar();
-		Bloquear(MenosTodosVisibles, false);
+		Bloquear(otros, false);
 		var item = Object.FindObjectsOfType<Item>().First(i => i.enabled && i.PowerUp);
 		Assert.Equal("todosvisibles", item.PowerUp.Id);
 
@@ -100,10 +103,11 @@ public class ObjetosTests
 		Dar(sb, "superescudo");
 		var superEscudo = sb.HabilidadDefensiva;
 		Assert.NotEqual(escudo, superEscudo);
+		// (Each raise once the one before is down and its cooldown over.)
 		for (int usos = 2; usos >= 0; usos--)
 		{
 			Escenas.Tecla(KeyCode.L);
-			Escenas.Esperar(0.9f);
+			Escenas.Esperar(1.2f);
 			Assert.Equal(usos > 0 ? new[] { usos } : new int[0], sb.PowerUps.Select(p => p.usos));
 		}
 		Assert.False(superEscudo);
@@ -142,7 +146,8 @@ public class ObjetosTests
 		Recursos.Modos[0].colectableBlackList.Add(vidaExtra);
 		var items = Enumerable.Range(0, 20).Select(i => Object.Instantiate(Recursos.ItemPowerUp)).ToList();
 		items.ForEach(i => i.enabled = true);
-		Assert.Equal(new[] { "invenciblestun", "superescudo", "todosvisibles" }, items.Select(i => i.PowerUp.Id).Distinct().OrderBy(id => id));
+		Assert.Equal(new[] { "blink", "decoy", "invenciblestun", "superdash", "superescudo", "todosvisibles" },
+			items.Select(i => i.PowerUp.Id).Distinct().OrderBy(id => id));
 		items.ForEach(i => Object.Destroy(i.gameObject));
 		Recursos.Modos[0].colectableBlackList.Clear();
 		Bloquear(new[] { "slowmo" }, false);

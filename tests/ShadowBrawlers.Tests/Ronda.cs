@@ -2,9 +2,9 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-// Brawlers in a level: a Headhunters round with the keyboard's player and an idle one, or the first level loaded
-// straight with their two brawlers (no round, no items, no spawn shield) for the rules, once past the second
-// a new brawler is shown in colour.
+// Brawlers in a level: a Headhunters round with the keyboard's player and an idle one (the replay off: a kill is
+// gone at once and a round's end goes straight on), or the first level loaded straight with their two brawlers (no
+// round, no items, no spawn shield) for the rules, once past the second a new brawler is shown in colour.
 static class Ronda
 {
 	static ControlGenerico Teclado => Controles.Todos.OfType<InputTeclado>().First();
@@ -12,6 +12,7 @@ static class Ronda
 	public static Jugador[] Empezar()
 	{
 		Random.InitState(5);
+		ConfiguracionShadowBrawlers.ReplayActivo = false;
 		Partida.Actual = Recursos.Modos[0];
 		Recursos.Modos[0].yaMostroTip = true;
 		var jugadores = new[]
