@@ -58,6 +58,7 @@ public static partial class Escenas
 		EngineHost.RegistrarEscena(Escenario, EscenaEscenario);
 		EngineHost.RegistrarEscena(Sorteo, EscenaSorteo);
 		RegistrarSolo();
+		EngineHost.RegistrarEscena(Pelota, EscenaPelota);
 		EngineHost.Iniciar(Recursos.Boot, typeof(Controles).Assembly);
 	}
 
@@ -111,6 +112,7 @@ public static partial class Escenas
 		Recursos.Depurador();
 		Recursos.ConfigurarModos(configuracion);
 		Recursos.ConfigurarSolo(configuracion);
+		Recursos.ConfigurarObjetos(configuracion);
 		new GameObject("ModosDeJuego").AddComponent<ModosDeJuego>().Modos = Recursos.Modos;
 
 		new GameObject("TimeManager").AddComponent<TimeManager>();

@@ -199,7 +199,7 @@ public static class Programa
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "~ motores de {0}: izquierdo {1:0.00}, derecho {2:0.00}", c.name, c.MotorIzquierdo, c.MotorDerecho));
 		// Weapons and abilities: each brawler's shield and dash with what is going on (charge, shield up, the state
 		// its animator holds, hyper-dash), the projectiles, the dropped kamas and the decoys.
-		foreach (var b in ShadowBrawler.Todos.Where(b => b))
+		foreach (var b in ShadowBrawler.Todos.Where(b => b && b.gameObject.activeInHierarchy))
 		{
 			var estado = b.GetComponentsInChildren<SpriteCarga>().Where(c => c.Visible)
 				.Select(c => string.Format(CultureInfo.InvariantCulture, "carga {0:0.00}", c.Carga)).ToList();
@@ -322,6 +322,28 @@ public static class Programa
 			var grietas = casa.referenciaGrieta.transform.parent.GetComponentsInChildren<SpriteRenderer>();
 			Console.WriteLine($"~ casa de reyes: grietas encendidas {grietas.Count(g => g.color == (Color)casa.colorEncendido)} de {grietas.Length}");
 		}
+		// How each brawler alive is seen (Visible's five points against the lights, counted here as Visible counts
+		// them: asking Visible would hold its answer into the next frame), its states and power-ups; the traps (armed
+		// or gone off); the ball, its holder and keep-ups, and the goals; slow motion.
+		foreach (var b in ShadowBrawler.Todos.Where(b => b && b.gameObject.activeInHierarchy))
+		{
+			int vistos = b.visibleColoreado || b.visibleInvertido ? 5 : b.Visible.Puntos.Count(p => FuenteDeVisibilidad.PuntoIluminado(p) != b.Blanco);
+			Console.WriteLine($"~ {(b.Jugador ? b.Jugador.name : "nadie")} se ve: {(b.Blanco ? "blanco" : "negro")}, " +
+				(vistos == 5 ? "visto" : vistos > 0 ? "visto a medias" : "oculto") +
+				(b.visibleColoreado ? ", coloreado" : "") + (b.Aturdido ? ", aturdido" : "") + (b.ataqueDesactivado ? ", sin atacar" : "") +
+				(b.invulnerable ? ", invulnerable" : "") +
+				string.Concat(b.PowerUps.Where(p => p).Select(p => $", power-up {p.Id}" + (p.usos > 0 ? $" ({p.usos} usos)" : ""))));
+		}
+		foreach (var t in Object.FindObjectsOfType<Trampa>())
+			Console.WriteLine($"~ {t.GetType().Name} en {Posicion(t.transform.position)}: {(t.GetComponent<Animator>().GetBool("armada") ? "armada" : "disparada")}");
+		foreach (var p in Object.FindObjectsOfType<Pelota>())
+			Console.WriteLine($"~ pelota en {Posicion(p.Position)}: {(p.Portador ? "la tiene " + p.Portador.Jugador.name : "suelta")}, " +
+				$"jueguitos {p.GetComponent<PelotaJueguito>().Jueguitos}");
+		foreach (var a in Object.FindObjectsOfType<CanastaMetegol>())
+			Console.WriteLine($"~ arco del equipo {a.equipo} en {Posicion(a.transform.position)}" +
+				(Object.FindObjectsOfType<Pelota>().Any(p => a.EnRadio(p.Position)) ? ", con la pelota" : ""));
+		if (Time.timeScale != 1f)
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "~ tiempo x{0:0.00}", Time.timeScale));
 	}
 
 	static T Privado<T>(object objeto, string campo)

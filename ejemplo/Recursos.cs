@@ -59,6 +59,7 @@ public static partial class Recursos
 			ConstruirDepuracion();
 			ConstruirModos();
 			ConstruirSolo();
+			ConstruirObjetos();
 		});
 	}
 
