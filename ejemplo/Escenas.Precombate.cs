@@ -37,11 +37,7 @@ public static partial class Escenas
 	// The question: OK turns the warm-up off and starts the match, No goes on with the warm-up.
 	public static RectTransform QuitarPrecombate()
 	{
-		var go = new GameObject("QuitarPrecombate", typeof(RectTransform));
-		go.transform.SetParent(EngineHost.ContenedorDePrefabs.transform, false);
-		var contenido = go.AddComponent<PopupContenido>();
-		contenido.titulo = "avisos/quitarprecombate";
-		contenido.subtitulo = "avisos/quitarprecombate/explicacion";
+		var go = Recursos.Contenido<PopupContenido>("QuitarPrecombate", "avisos/quitarprecombate", "avisos/quitarprecombate/explicacion").gameObject;
 		var menu = go.AddComponent<MenuQuitarPrecombate>();
 		menu.controlDefault = go.AddComponent<InputTodos>();
 		menu.botonOk = Recursos.Opcion(Recursos.Hijo(go, "Ok"), "OK", TemplateOpcion.Tipo.Boton);

@@ -23,8 +23,7 @@ public static partial class Escenas
 		menu.TorrePuntosPrefab = Recursos.TorrePuntos;
 		menu.prefabAtaque = Recursos.AtaqueDuelo;
 		menu.musicaShowdown = "showdown";
-		menu.ContainerTorres = (RectTransform)new GameObject("Torres", typeof(RectTransform)).transform;
-		menu.ContainerTorres.SetParent(go.transform, false);
+		menu.ContainerTorres = Recursos.Rect(go, "Torres");
 		menu.ContainerTorres.position = new Vector3(0f, -2.5f, 0f);
 		menu.cartelStart = Recursos.Hijo(go, "CartelStart");
 		menu.cartelStart.AddComponent<Text>().text = "Press start";
@@ -51,7 +50,7 @@ public static partial class Escenas
 
 		// Each player's points, shown when the scoreboard opens and counted up after a death (the duel's point).
 		var conteo = Recursos.Hijo(go, "ConteoDePuntos").AddComponent<ConteoDePuntos>();
-		conteo.containerPuntos = Rect(conteo.gameObject, "Puntos");
+		conteo.containerPuntos = Recursos.Rect(conteo.gameObject, "Puntos");
 		conteo.referenciaTextPuntos = Recursos.Hijo(conteo.gameObject, "Referencia").AddComponent<Text>();
 		conteo.referenciaTextPuntos.gameObject.SetActive(false);
 		conteo.gameObject.AddComponent<EventoOnEnable>().AlEnable.AddListener(conteo.Inicializar);
@@ -65,18 +64,11 @@ public static partial class Escenas
 		Camara();
 		var go = new GameObject("PantallaResultados");
 		var pantalla = go.AddComponent<PantallaResultados>();
-		pantalla.rectGanadores = Rect(go, "Ganadores");
-		pantalla.rectPerdedores = Rect(go, "Perdedores");
-		pantalla.rectGanadoresStats = Rect(go, "GanadoresStats");
-		pantalla.rectPerdedoresStats = Rect(go, "PerdedoresStats");
+		pantalla.rectGanadores = Recursos.Rect(go, "Ganadores");
+		pantalla.rectPerdedores = Recursos.Rect(go, "Perdedores");
+		pantalla.rectGanadoresStats = Recursos.Rect(go, "GanadoresStats");
+		pantalla.rectPerdedoresStats = Recursos.Rect(go, "PerdedoresStats");
 		pantalla.premioPrefab = Recursos.FilaResultados;
 		pantalla.fondosGanador = new[] { Recursos.Hijo(go, "Fondo").AddComponent<Image>() };
-	}
-
-	static RectTransform Rect(GameObject padre, string nombre)
-	{
-		var rect = (RectTransform)new GameObject(nombre, typeof(RectTransform)).transform;
-		rect.SetParent(padre.transform, false);
-		return rect;
 	}
 }

@@ -36,8 +36,7 @@ public static partial class Escenas
 		espacio.ErrorEquipo = Recursos.Hijo(go, "ErrorEquipo").AddComponent<Text>();
 		espacio.ErrorEquipo.text = "Team full";
 		espacio.ErrorEquipo.enabled = false;
-		espacio.PosReferenciaSpawn = (RectTransform)new GameObject("Spawn", typeof(RectTransform)).transform;
-		espacio.PosReferenciaSpawn.SetParent(go.transform, false);
+		espacio.PosReferenciaSpawn = Recursos.Rect(go, "Spawn");
 		espacio.PosReferenciaSpawn.position = new Vector3(-4.5f + 3f * i, -2f, 0f);
 		espacio.teamStampAnimator = Recursos.Hijo(go, "TeamStamp").AddComponent<Animator>();
 		espacio.teamStampColor = espacio.teamStampAnimator.gameObject.AddComponent<ColorAgrupado>();
@@ -73,11 +72,8 @@ public static partial class Escenas
 	// The warning shown with two players in a mode made for more: switch to the first unlocked mode, or go on.
 	public static PopupContenido AvisoPocosJugadores()
 	{
-		var go = new GameObject("AvisoPocosJugadores", typeof(RectTransform));
-		go.transform.SetParent(EngineHost.ContenedorDePrefabs.transform, false);
-		var contenido = go.AddComponent<PopupContenido>();
-		contenido.titulo = "avisos/pocosjugadores";
-		contenido.subtitulo = "avisos/pocosjugadores/explicacion";
+		var contenido = Recursos.Contenido<PopupContenido>("AvisoPocosJugadores", "avisos/pocosjugadores", "avisos/pocosjugadores/explicacion");
+		var go = contenido.gameObject;
 		var menu = go.AddComponent<MenuModoPocosJugadores>();
 		menu.controlDefault = go.AddComponent<InputTodos>();
 		menu.botonCambiarADethmach = Recursos.Opcion(Recursos.Hijo(go, "Cambiar"), "Switch", TemplateOpcion.Tipo.Boton);

@@ -51,8 +51,7 @@ public static partial class Escenas
 		var mundos = go.AddComponent<MenuMundos>();
 		mundos.enabled = false;
 		mundos.controlDefault = go.AddComponent<InputTodos>();
-		mundos.containerLista = (RectTransform)new GameObject("Lista", typeof(RectTransform)).transform;
-		mundos.containerLista.SetParent(go.transform, false);
+		mundos.containerLista = Recursos.Rect(go, "Lista");
 		var toggle = Recursos.Toggle(Recursos.Hijo(go, "ToggleMundo"), "Mundo");
 		toggle.gameObject.AddComponent<Animator>();
 		toggle.gameObject.AddComponent<ToggleMundoAnimator>().templateOpcion = toggle;
@@ -86,7 +85,7 @@ public static partial class Escenas
 	// A button hidden until its menu shows its options.
 	static TemplateOpcion Boton(GameObject menu, string nombre)
 	{
-		var boton = Recursos.Opcion(Recursos.Hijo(menu, nombre), nombre, TemplateOpcion.Tipo.Boton);
+		var boton = Opcion(menu, nombre);
 		boton.enabled = false;
 		return boton;
 	}

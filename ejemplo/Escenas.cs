@@ -170,11 +170,7 @@ public static partial class Escenas
 
 	static TemplateOpcion Opcion(GameObject menu, string nombre)
 	{
-		var go = Recursos.Hijo(menu, nombre);
-		var opcion = go.AddComponent<TemplateOpcion>();
-		Recursos.Campo(opcion, "tipo", TemplateOpcion.Tipo.Boton);
-		Recursos.Campo(opcion, "textoOpcion", Recursos.Hijo(go, "Texto").AddComponent<Text>());
-		return opcion;
+		return Recursos.Opcion(Recursos.Hijo(menu, nombre), nombre, TemplateOpcion.Tipo.Boton);
 	}
 
 	// A scene with only its camera.

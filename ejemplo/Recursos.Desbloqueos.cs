@@ -27,8 +27,7 @@ public static partial class Recursos
 		PopUpModo = Contenido<PopupContenido>("PopUpModo", "", "");
 		PopUpPowerUp = Contenido<PopupContenido>("PopUpPowerUp", "desbloqueos/powerup", "");
 		PopUpSkin = Contenido<PopUpContenidoSkin>("PopUpSkin", "desbloqueos/personaje", "");
-		PopUpSkin.skinEjemplo = (RectTransform)new GameObject("SkinEjemplo", typeof(RectTransform)).transform;
-		PopUpSkin.skinEjemplo.SetParent(PopUpSkin.transform, false);
+		PopUpSkin.skinEjemplo = Rect(PopUpSkin.gameObject, "SkinEjemplo");
 		foreach (var mundo in Mundos) mundo.popUpDesbloqueo = PopUpMundo;
 		foreach (var modo in Modos) modo.popUpDesbloqueo = PopUpModo;
 		Mundos[2].partidasDesbloqueo = 1;
@@ -104,7 +103,8 @@ public static partial class Recursos
 		return go;
 	}
 
-	static T Contenido<T>(string nombre, string titulo, string subtitulo) where T : PopupContenido
+	// A popup's content: a prefab with its title and subtitle, shown inside the popup.
+	public static T Contenido<T>(string nombre, string titulo, string subtitulo) where T : PopupContenido
 	{
 		var go = new GameObject(nombre, typeof(RectTransform));
 		go.transform.SetParent(EngineHost.ContenedorDePrefabs.transform, false);

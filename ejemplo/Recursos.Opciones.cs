@@ -215,13 +215,6 @@ public static partial class Recursos
 		Campo(go.AddComponent<TraductorDeText>(), "key", (Traductor.String)clave);
 	}
 
-	static RectTransform Rect(GameObject padre, string nombre)
-	{
-		var rect = (RectTransform)new GameObject(nombre, typeof(RectTransform)).transform;
-		rect.SetParent(padre.transform, false);
-		return rect;
-	}
-
 	// Off in the prefab: Instanciar gives it its control, then enables it.
 	static VibracionControl Vibracion(string nombre, AnimationCurve curva, float duracion)
 	{

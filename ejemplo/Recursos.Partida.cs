@@ -35,13 +35,7 @@ public static partial class Recursos
 		PrefabPausa = ConstruirPausa();
 
 		foreach (var modo in Modos)
-		{
-			var tip = new GameObject("Tip " + modo.id, typeof(RectTransform));
-			tip.transform.SetParent(EngineHost.ContenedorDePrefabs.transform, false);
-			modo.popupTip = tip.AddComponent<PopupContenido>();
-			modo.popupTip.titulo = "tips/titulo";
-			modo.popupTip.subtitulo = modo.Explicacion;
-		}
+			modo.popupTip = Contenido<PopupContenido>("Tip " + modo.id, "tips/titulo", modo.Explicacion.key);
 	}
 
 	public static void ConfigurarPartida(ConfiguracionShadowBrawlers configuracion)
@@ -74,8 +68,7 @@ public static partial class Recursos
 		pausa.colorear = new[] { Hijo(go, "Marco").AddComponent<Image>() };
 		pausa.colorearText = new[] { pausa.resume, pausa.restart, pausa.options, pausa.join, pausa.menu }
 			.Select(o => o.GetComponentsInChildren<Text>(true)[0]).ToArray();
-		pausa.containerPerfil = (RectTransform)new GameObject("Perfil", typeof(RectTransform)).transform;
-		pausa.containerPerfil.SetParent(go.transform, false);
+		pausa.containerPerfil = Rect(go, "Perfil");
 		pausa.teamStamp = Hijo(go, "TeamStamp").AddComponent<Animator>();
 		pausa.teamStamp.gameObject.SetActive(false);
 		return pausa;

@@ -56,11 +56,7 @@ public static partial class Recursos
 	// Rematch, Versus and Main, top to bottom, for every control.
 	static RectTransform ConstruirRematch()
 	{
-		var go = new GameObject("PopUpRematch", typeof(RectTransform));
-		go.transform.SetParent(EngineHost.ContenedorDePrefabs.transform, false);
-		var contenido = go.AddComponent<PopupContenido>();
-		contenido.titulo = "resultados/revancha";
-		contenido.subtitulo = "";
+		var go = Contenido<PopupContenido>("PopUpRematch", "resultados/revancha", "").gameObject;
 		var menu = go.AddComponent<MenuRematch>();
 		menu.controlDefault = go.AddComponent<InputTodos>();
 		menu.botonRematch = Opcion(Hijo(go, "Rematch"), "Rematch", TemplateOpcion.Tipo.Boton);

@@ -77,8 +77,7 @@ public static partial class Recursos
 	static PopUpContenidoResultadosSingle ConstruirResultadosSingle()
 	{
 		var p = Contenido<PopUpContenidoResultadosSingle>("PopUpResultadosSingle", "solo/resultados", "");
-		p.skinEjemplo = (RectTransform)new GameObject("SkinEjemplo", typeof(RectTransform)).transform;
-		p.skinEjemplo.SetParent(p.transform, false);
+		p.skinEjemplo = Rect(p.gameObject, "SkinEjemplo");
 		p.textoBackFail = "solo/volver";
 		p.textoStartFail = "solo/reintentar";
 		p.misionBasicaBien = "solo/basica/bien";

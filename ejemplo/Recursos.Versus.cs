@@ -101,19 +101,14 @@ public static partial class Recursos
 		popUp.textoTitulo = Hijo(go, "Titulo").AddComponent<Text>();
 		popUp.textoSubtitulo = Hijo(go, "Subtitulo").AddComponent<Text>();
 		popUp.botones = Hijo(go, "Botones").AddComponent<PopUpBotones>();
-		popUp.contenido = (RectTransform)new GameObject("Contenido", typeof(RectTransform)).transform;
-		popUp.contenido.SetParent(go.transform, false);
+		popUp.contenido = Rect(go, "Contenido");
 		return popUp;
 	}
 
 	// The one-time warning shown when the replay is turned on.
 	static MenuAvisoConfirmar ConstruirAvisoReplay()
 	{
-		var go = new GameObject("AvisoReplay", typeof(RectTransform));
-		go.transform.SetParent(EngineHost.ContenedorDePrefabs.transform, false);
-		var contenido = go.AddComponent<PopupContenido>();
-		contenido.titulo = "avisos/replay";
-		contenido.subtitulo = "avisos/replay/explicacion";
+		var go = Contenido<PopupContenido>("AvisoReplay", "avisos/replay", "avisos/replay/explicacion").gameObject;
 		var aviso = go.AddComponent<MenuAvisoConfirmar>();
 		aviso.keyYaMostrado = "MenuConfigMultiplayer.avisoReplay";
 		aviso.controlDefault = go.AddComponent<InputTodos>();

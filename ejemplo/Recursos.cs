@@ -87,6 +87,14 @@ public static partial class Recursos
 		return t;
 	}
 
+	// A child with a RectTransform, as UI parts and containers have.
+	public static RectTransform Rect(GameObject padre, string nombre)
+	{
+		var rect = (RectTransform)new GameObject(nombre, typeof(RectTransform)).transform;
+		rect.SetParent(padre.transform, false);
+		return rect;
+	}
+
 	public static GameObject Hijo(GameObject padre, string nombre)
 	{
 		var go = new GameObject(nombre);
