@@ -16,16 +16,10 @@ public class ArmasTests
 	static (Jugador teclado, Jugador pad, int idPad) Ronda(Arma armaTeclado, Arma armaPad)
 	{
 		int idPad = ReInput.Anfitrion.ConectarPad(1);
-		Random.InitState(5);
-		ConfiguracionShadowBrawlers.ReplayActivo = false;
-		Partida.Actual = Recursos.Modos[0];
-		Recursos.Modos[0].yaMostroTip = true;
-		var t = Partida.JoinJugadorDefault(Teclado, null, 0, false);
-		var p = Partida.JoinJugadorDefault(Pad(2), null, 1, false);
-		var tercero = Partida.JoinJugadorDefault(Pad(3), null, 1, false);
+		var j = Sala.Empezar(0, false, (Teclado, 0), (Pad(2), 1), (Pad(3), 1));
+		var (t, p, tercero) = (j[0], j[1], j[2]);
 		t.armaInicial = armaTeclado;
 		p.armaInicial = armaPad;
-		Partida.IniciarPartida();
 		Escenas.Esperar(5f);
 		Sala.Brawler(tercero).transform.position = new Vector3(4f, -2.15f, 0f);
 		return (t, p, idPad);

@@ -46,14 +46,9 @@ public class DesbloqueosTests : IDisposable
 	// round's end goes straight on).
 	static (Jugador teclado, Jugador otro) Empezar()
 	{
-		ConfiguracionShadowBrawlers.ReplayActivo = false;
-		Partida.Actual = Recursos.Modos[0];
-		Recursos.Modos[0].yaMostroTip = true;
-		var teclado = Partida.JoinJugadorDefault(Controles.Todos.OfType<InputTeclado>().First(), null, 0, false);
-		var otro = Partida.JoinJugadorDefault(Controles.Todos.OfType<InputRewiredPad>().First(), null, 1, false);
-		Partida.IniciarPartida();
+		var j = Sala.Empezar(0, false, (Controles.Todos.OfType<InputTeclado>().First(), 0), (Controles.Todos.OfType<InputRewiredPad>().First(), 1));
 		Escenas.Esperar(5f);
-		return (teclado, otro);
+		return (j[0], j[1]);
 	}
 
 	// The keyboard's brawler strikes what stands at that point from just left of it.

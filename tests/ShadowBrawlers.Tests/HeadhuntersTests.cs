@@ -11,12 +11,7 @@ public class HeadhuntersTests
 	// replay off: a round's end goes straight on).
 	static Jugador[] EmpezarHeadhunters(params int[] equipos)
 	{
-		Random.InitState(5);
-		ConfiguracionShadowBrawlers.ReplayActivo = false;
-		Partida.Actual = Recursos.Modos[0];
-		Recursos.Modos[0].yaMostroTip = true;
-		var jugadores = equipos.Select((e, i) => Partida.JoinJugadorDefault(Controles.Todos[i], null, e, false)).ToArray();
-		Partida.IniciarPartida();
+		var jugadores = Sala.Empezar(0, false, equipos.Select((e, i) => (Controles.Todos[i], e)).ToArray());
 		Escenas.Esperar(5f);
 		Assert.Equal(jugadores.Length, ShadowBrawler.Todos.Count(b => b));
 		return jugadores;

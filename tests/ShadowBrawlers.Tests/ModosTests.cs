@@ -15,13 +15,7 @@ public class ModosTests
 
 	static Jugador[] Empezar(int modo, bool conReplay, params int[] controles)
 	{
-		Random.InitState(5);
-		ConfiguracionShadowBrawlers.ReplayActivo = conReplay;
-		Partida.Actual = Recursos.Modos[modo];
-		Recursos.Modos[modo].yaMostroTip = true;
-		var jugadores = controles.Select((c, i) => Partida.JoinJugadorDefault(Controles.Todos[c], null, i, false)).ToArray();
-		Partida.IniciarPartida();
-		return jugadores;
+		return Sala.Empezar(modo, conReplay, controles.Select((c, i) => (Controles.Todos[c], i)).ToArray());
 	}
 
 	// The striker hits what stands just in front of it.

@@ -11,16 +11,7 @@ static class Ronda
 
 	public static Jugador[] Empezar()
 	{
-		Random.InitState(5);
-		ConfiguracionShadowBrawlers.ReplayActivo = false;
-		Partida.Actual = Recursos.Modos[0];
-		Recursos.Modos[0].yaMostroTip = true;
-		var jugadores = new[]
-		{
-			Partida.JoinJugadorDefault(Teclado, null, 0, false),
-			Partida.JoinJugadorDefault(Controles.Todos.First(c => !(c is InputTeclado)), null, 1, false),
-		};
-		Partida.IniciarPartida();
+		var jugadores = Sala.Empezar(0, false, (Teclado, 0), (Controles.Todos.First(c => !(c is InputTeclado)), 1));
 		for (int i = 0; i < 600 && !jugadores.All(j => Sala.Brawler(j)); i++) Escenas.Frames(1);
 		Escenas.Esperar(1.1f);
 		return jugadores;

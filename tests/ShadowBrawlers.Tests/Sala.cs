@@ -46,6 +46,19 @@ static class Sala
 		return Object.FindObjectOfType<MenuJoinRoom>();
 	}
 
+	// A match of the mode started as the warm-up starts it: the players joined as the game joins them (a control and
+	// a colour each), the mode's tip already seen, the replay on or off; the round then comes.
+	public static Jugador[] Empezar(int modo, bool replay, params (ControlGenerico control, int color)[] jugadores)
+	{
+		Random.InitState(5);
+		ConfiguracionShadowBrawlers.ReplayActivo = replay;
+		Partida.Actual = Recursos.Modos[modo];
+		Recursos.Modos[modo].yaMostroTip = true;
+		var unidos = jugadores.Select(j => Partida.JoinJugadorDefault(j.control, null, j.color, false)).ToArray();
+		Partida.IniciarPartida();
+		return unidos;
+	}
+
 	// A pad action pressed for one frame.
 	public static void Pad(int jugador, int accion)
 	{

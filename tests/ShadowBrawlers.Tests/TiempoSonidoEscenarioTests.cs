@@ -35,12 +35,7 @@ public class TiempoSonidoEscenarioTests
 	[Fact]
 	public void LaUltimaMuerteCongelaRalentizaYAcercaLaCamaraHastaQueTodoVuelve()
 	{
-		Random.InitState(5);
-		ConfiguracionShadowBrawlers.ReplayActivo = false;
-		Partida.Actual = Recursos.Modos[0];
-		Recursos.Modos[0].yaMostroTip = true;
-		var j = new[] { 0, 1 }.Select(e => Partida.JoinJugadorDefault(Controles.Todos[e], null, e, false)).ToArray();
-		Partida.IniciarPartida();
+		var j = Sala.Empezar(0, false, (Controles.Todos[0], 0), (Controles.Todos[1], 1));
 		Escenas.Esperar(3f);
 		var asesino = Sala.Brawler(j[0]);
 		var victima = Sala.Brawler(j[1]);
