@@ -19,11 +19,11 @@ public static partial class Escenas
 		Trampa<TrampaStuneadora>("TrampaStuneadora", new Vector2(borde - 0.5f, -2.3f), new Vector2(0.6f, 0.4f)).activableVar = "armada";
 		Trampa<TrampaSaltadora>("TrampaSaltadora", new Vector2(plataforma + 0.4f, -0.8f), new Vector2(0.6f, 0.2f)).activableVar = "armada";
 
-		// The cage: its box on the brawlers' layer takes the others' hits; a sensor of the same size on the default
-		// layer catches the brawler that walks in (brawlers do not meet their own layer); it holds him in its centre,
-		// standing on the platform. The jump pad and the cage are on the left platform, away from the spawn and item
-		// points of the floor.
-		var jaula = Trampa<TrampaInmobilizadora>("TrampaInmobilizadora", new Vector2(plataforma + 2f, -0.55f), new Vector2(0.6f, 0.7f));
+		// The cage: its box (its bars, wider than the one it holds) on the brawlers' layer takes the others' hits, so
+		// a cut from beside it reaches it; a smaller sensor on the default layer catches the brawler that walks in
+		// (brawlers do not meet their own layer); it holds him in its centre, standing on the platform. The jump pad
+		// and the cage are on the left platform, away from the spawn and item points of the floor.
+		var jaula = Trampa<TrampaInmobilizadora>("TrampaInmobilizadora", new Vector2(plataforma + 2f, -0.55f), new Vector2(1.6f, 1f));
 		jaula.gameObject.layer = Recursos.CapaPersonajes;
 		jaula.GetComponent<Rigidbody2D>().isKinematic = true;
 		jaula.gameObject.AddComponent<Atacable>();

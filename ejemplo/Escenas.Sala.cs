@@ -30,7 +30,7 @@ public static partial class Escenas
 		var go = Recursos.Hijo(sala, "Espacio " + (i + 1));
 		var espacio = go.AddComponent<EspacioJoineable>();
 		espacio.Join = Recursos.Hijo(go, "Join").AddComponent<Text>();
-		espacio.Join.text = "Press a button to join";
+		Recursos.Traducido(espacio.Join.gameObject, "sala/unirse");
 		espacio.Nombre = Recursos.Hijo(go, "Nombre").AddComponent<Text>();
 		espacio.Nombre.gameObject.SetActive(false);
 		espacio.ErrorEquipo = Recursos.Hijo(go, "ErrorEquipo").AddComponent<Text>();

@@ -85,7 +85,8 @@ public static partial class Escenas
 		Frames(1);
 	}
 
-	// The objects that live through the whole game; the navigation goes straight on to the intro.
+	// The objects that live through the whole game; in the first frame the navigation goes on to the intro through the
+	// wipe, whose start applies the saved volumes.
 	public static void Boot()
 	{
 		var configuracion = new GameObject("Configuracion").AddComponent<ConfiguracionShadowBrawlers>();
@@ -134,9 +135,8 @@ public static partial class Escenas
 		Camara();
 
 		var navegacion = new GameObject("Navegacion").AddComponent<Navegacion>();
-		navegacion.NavegacionDirecta = true;
 		navegacion.SetearListaDeEscenas = Recursos.Lista;
-		navegacion.gameObject.AddComponent<EventoOnEnable>().AlEnable.AddListener(navegacion.NavegarAIntro);
+		navegacion.Invoke(nameof(Navegacion.NavegarAIntro), 0f);
 	}
 
 	// The intro video; accepting or start skips it.

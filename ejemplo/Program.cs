@@ -198,7 +198,7 @@ public static class Programa
 		foreach (var c in Controles.Todos.Where(c => c && (c.MotorIzquierdo != 0 || c.MotorDerecho != 0)))
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "~ motores de {0}: izquierdo {1:0.00}, derecho {2:0.00}", c.name, c.MotorIzquierdo, c.MotorDerecho));
 		// Weapons and abilities: each brawler's shield and dash with what is going on (charge, shield up, the state
-		// its animator holds, hyper-dash), the projectiles, the dropped kamas and the decoys.
+		// its animator holds, hyper-dash, the direction of its attack), the projectiles, the dropped kamas and the decoys.
 		foreach (var b in ShadowBrawler.Todos.Where(b => b && b.gameObject.activeInHierarchy))
 		{
 			var estado = b.GetComponentsInChildren<SpriteCarga>().Where(c => c.Visible)
@@ -211,6 +211,7 @@ public static class Programa
 			if (b.GetComponentsInChildren<VfxBasico>().Any(v => v.name.StartsWith("Vfx HyperDash"))) estado.Add("hyperdash");
 			if (b.invulnerable) estado.Add("invulnerable");
 			if (b.Aturdido) estado.Add("aturdido");
+			estado.AddRange(b.GetComponentsInChildren<Ataque>().Select(a => "ataque hacia " + Posicion(a.transform.right)));
 			if (b.visibleColoreado) estado.Add("pintado");
 			Console.WriteLine($"~ habilidades de {(b.Jugador ? b.Jugador.name : "nadie")}: " +
 				$"{(b.HabilidadDefensiva ? b.HabilidadDefensiva.GetType().Name : "ninguna")}, " +

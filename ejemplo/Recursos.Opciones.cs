@@ -209,7 +209,7 @@ public static partial class Recursos
 		return opcion;
 	}
 
-	static void Traducido(GameObject go, string clave)
+	public static void Traducido(GameObject go, string clave)
 	{
 		if (!go.GetComponent<Text>()) go.AddComponent<Text>();
 		Campo(go.AddComponent<TraductorDeText>(), "key", (Traductor.String)clave);

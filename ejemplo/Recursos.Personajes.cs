@@ -71,7 +71,8 @@ public static partial class Recursos
 	}
 
 	// The melee weapon: a short-lived trigger box in front of the brawler, lethal; another attack that meets it
-	// (it is attackable) interrupts it. Two cuts make a combo, and a dash cuts too.
+	// (it is attackable) interrupts it. Two cuts make a combo, and a dash cuts too; its aim assist turns a cut towards
+	// a brawler seen close ahead (the weapon's default range and cone).
 	static ArmaMultiflex ConstruirKatana()
 	{
 		var ataque = EngineHost.NuevoPrefab("AtaqueKatana");
@@ -90,6 +91,7 @@ public static partial class Recursos
 		katana.prefabsAtaqueCombo = new[] { ataque.GetComponent<Ataque>(), ataque.GetComponent<Ataque>() };
 		katana.atacaCuandoDashea = true;
 		katana.ataqueDash = ataque.GetComponent<Ataque>();
+		katana.usaAutoAim = true;
 		return katana;
 	}
 

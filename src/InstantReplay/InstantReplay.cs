@@ -54,7 +54,8 @@ namespace InstantReplay
                     UnityEngine.Object.Destroy(go);
         }
 
-        // Mientras se graba, el objeto marcado se oculta y se guarda para el replay; si no, se destruye.
+        // Mientras se graba, el objeto marcado se oculta y se guarda para el replay (solo su forma: sus scripts se
+        // destruyen, como al destruirlo); si no, se destruye.
         public static void Destroy(GameObject go, bool paraReplay = true)
         {
             if (!go)
@@ -62,6 +63,9 @@ namespace InstantReplay
             if (paraReplay && Activa && Activa.enabled && go.GetComponent<InstantReplayMarcador>())
             {
                 go.SetActive(false);
+                foreach (var b in go.GetComponentsInChildren<MonoBehaviour>(true))
+                    if (!(b is IInstantReplayKeep))
+                        UnityEngine.Object.Destroy(b);
                 Activa.ocultos.Add(go);
             }
             else

@@ -5,6 +5,13 @@ using Xunit;
 [Collection("Juego")]
 public class ArranqueTests
 {
+	readonly JuegoIniciado juego;
+
+	public ArranqueTests(JuegoIniciado juego)
+	{
+		this.juego = juego;
+	}
+
 	[Fact]
 	public void ElArranqueRegistraLosControlesDespiertaLosObjetosYLeeLaConfiguracionGuardada()
 	{
@@ -20,8 +27,10 @@ public class ArranqueTests
 		Assert.Equal("english", Traductor.Actual.id);
 		Assert.NotNull(SteamScript.Instance.AchievementsDic);
 
-		// The music volume saved in the earlier run reaches the mixer.
+		// The music and ambient volumes saved in the earlier run reach their mixers.
 		Assert.True(Recursos.MixerMusica.audioMixer.GetFloat("Volumen", out float db));
 		Assert.Equal(20f * Mathf.Log(JuegoIniciado.VolumenMusicaGuardado), db, 3);
+		Assert.NotNull(juego.AmbienteTrasArranque);
+		Assert.Equal(20f * Mathf.Log(JuegoIniciado.VolumenAmbienteGuardado), juego.AmbienteTrasArranque.Value, 3);
 	}
 }

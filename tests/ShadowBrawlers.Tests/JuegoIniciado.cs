@@ -32,28 +32,38 @@ public class OrdenDeColecciones : ITestCollectionOrderer
 
 public class JuegoIniciado : IDisposable
 {
-	public const float VolumenMusicaGuardado = 0.25f;
+	// The ambient one bar below the top of its 17.
+	public const float VolumenMusicaGuardado = 0.25f, VolumenAmbienteGuardado = 16f / 17f;
 	static readonly string prefs = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 	static bool iniciado;
 	static string escenaTrasArranque;
+	static float? ambienteTrasArranque;
 	public string Prefs => prefs;
 
-	// The scene the boot led to in the first frame.
+	// The scene the boot led to through its wipe.
 	public string EscenaTrasArranque => escenaTrasArranque;
 
-	// A run before this one saved the music volume; then the game starts (once) and runs its first frame.
+	// The ambient mixer's volume then, if the boot set it.
+	public float? AmbienteTrasArranque => ambienteTrasArranque;
+
+	// A run before this one saved the music and ambient volumes; then the game starts (once) and runs until the boot's
+	// wipe has ended.
 	public JuegoIniciado()
 	{
 		if (iniciado) return;
 		iniciado = true;
 		PlayerPrefs.UsarArchivo(Prefs);
-		PlayerPrefs.SetFloat(new ConfiguracionShadowBrawlers.ValoresConfigurablesWrapper().volumenMusica.Key, VolumenMusicaGuardado);
+		var valores = new ConfiguracionShadowBrawlers.ValoresConfigurablesWrapper();
+		PlayerPrefs.SetFloat(valores.volumenMusica.Key, VolumenMusicaGuardado);
+		PlayerPrefs.SetFloat(valores.volumenAmbiente.Key, VolumenAmbienteGuardado);
 		PlayerPrefs.Save();
 		PlayerPrefs.UsarArchivo(Prefs);
 		Steamworks.SteamAnfitrion.UsarArchivo(Prefs + ".steam");
 		Escenas.Iniciar();
 		Escenas.Frames(1);
+		for (int i = 0; i < 300 && Transicion.Activa; i++) Escenas.Frames(1);
 		escenaTrasArranque = SceneManager.GetActiveScene().path;
+		ambienteTrasArranque = Recursos.MixerAmbiente.audioMixer.GetFloat("Volumen", out float db) ? db : null;
 	}
 
 	public void Dispose()

@@ -182,6 +182,24 @@ public class ModosTests
 		Sala.Cerrar();
 	}
 
+	// With the replay on a killed brawler is kept hidden for the replay, yet gone to the game: the carrier killed stops
+	// scoring, his killer scores instead.
+	[Fact]
+	public void ConReplayElPortadorMuertoDejaDePuntuar()
+	{
+		var j = Empezar(Portaluz, true, 0, 1);
+		Escenas.Esperar(3f);
+		Golpear(Sala.Brawler(j[0]), Luz.transform.position);
+		Escenas.Esperar(1.2f);
+		Golpear(Sala.Brawler(j[1]), Sala.Brawler(j[0]).Position);
+		Assert.Same(Sala.Brawler(j[1]).transform, Luz.transform.parent);
+		float puntos = j[0].Puntos;
+		Escenas.Esperar(2.2f);
+		ConfiguracionShadowBrawlers.ReplayActivo = false;
+		Assert.Equal((puntos, 2f), (j[0].Puntos, j[1].Puntos));
+		Sala.Cerrar();
+	}
+
 	// Carried at his centre, the light does not drop its carrier through a one-way platform (one spans x = 1.8 on every
 	// level).
 	[Fact]

@@ -191,8 +191,11 @@ public class OpcionesTests
 		var opciones = AbrirOpciones();
 		Ir(opciones, "Language");
 		Assert.Equal("english", Traductor.Actual.id);
+		var claves = Traductor.Actual.textosEditables.Select(t => t.Key).ToList();
 		Escenas.Tecla(KeyCode.RightArrow);
 		Assert.Equal("espanol", Traductor.Actual.id);
+		// Every text of the English pack has its Spanish one.
+		Assert.Empty(claves.Except(Traductor.Actual.textosEditables.Select(t => t.Key)));
 		Assert.Equal("espanol", opciones.OpcionSeleccionada.DisplayValor);
 		Assert.Equal("Idioma", opciones.OpcionSeleccionada.Nombre);
 		Assert.Equal(Traductor.ActualIndex, Valores.idioma.Int);

@@ -84,16 +84,18 @@ public class TrampasTests
 			}
 		}
 
-		// The other caught; three blows at the cage's edge (not at him) break it, and it breaks once.
-		sb.transform.position = new Vector3(-5.5f, -2.15f, 0f);
+		// The other caught; run up beside the cage on the platform, three cuts at it (not at him) break it, once.
+		sb.transform.position = new Vector3(1.9f, -0.55f, 0f);
 		otro.transform.position = jaula.Centro;
 		Escenas.Esperar(0.5f);
 		Assert.True(otro.ataqueDesactivado);
-		sb.transform.position = jaula.Centro + Vector3.right * 1.05f;
+		Input.EstablecerTecla(KeyCode.A, true);
+		for (int i = 0; i < 60 && sb.Position.x > 1.6f; i++) Escenas.Frames(1);
+		Input.EstablecerTecla(KeyCode.A, false);
+		Escenas.Esperar(0.2f);
 		for (int i = 0; i < 3; i++)
 		{
-			sb.DireccionAccion = Vector2.left;
-			sb.Atacar();
+			Escenas.Tecla(KeyCode.J);
 			Escenas.Esperar(0.3f);
 		}
 		Assert.True(otro);

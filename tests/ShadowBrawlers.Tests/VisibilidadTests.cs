@@ -70,13 +70,11 @@ public class VisibilidadTests
 	[Fact]
 	public void LaAsistenciaDeApunteGiraElAtaqueHaciaUnBlancoVisibleEnSuCono()
 	{
-		var (sb, otro) = Ronda.Nivel(new Vector3(-1.5f, -2.15f, 0f), new Vector3(-0.1f, -1.65f, 0f));
-		var arma = Object.Instantiate(Recursos.Katana);
-		arma.usaAutoAim = true;
-		arma.autoAimRange = 2f;
-		arma.autoAimMaxAngle = 60f;
-		sb.Equipar(arma, true);
+		// The host's katana: the one up ahead within its range (0.5) and cone (30 degrees), kept alive by the cut.
+		var (sb, otro) = Ronda.Nivel(new Vector3(-0.55f, -2.15f, 0f), new Vector3(-0.1f, -2.15f, 0f));
 		otro.GravedadDesactivada += new MivoroEstado("flota");
+		otro.transform.position += Vector3.up * 0.11f;
+		otro.invulnerable += new MivoroEstado("blanco");
 		Escenas.Esperar(0.3f);
 		Vector2 haciaElOtro = (otro.Position - sb.Position).normalized;
 

@@ -40,9 +40,10 @@ namespace UnityEngine
             using (var doc = JsonDocument.Parse(File.ReadAllText(archivo)))
             {
                 var raiz = doc.RootElement;
-                foreach (var p in raiz.GetProperty("int").EnumerateObject()) datos[p.Name] = p.Value.GetInt32();
-                foreach (var p in raiz.GetProperty("float").EnumerateObject()) datos[p.Name] = p.Value.GetSingle();
-                foreach (var p in raiz.GetProperty("string").EnumerateObject()) datos[p.Name] = p.Value.GetString();
+                // Each section only where the file has it (a file edited by hand may hold one).
+                if (raiz.TryGetProperty("int", out var s)) foreach (var p in s.EnumerateObject()) datos[p.Name] = p.Value.GetInt32();
+                if (raiz.TryGetProperty("float", out s)) foreach (var p in s.EnumerateObject()) datos[p.Name] = p.Value.GetSingle();
+                if (raiz.TryGetProperty("string", out s)) foreach (var p in s.EnumerateObject()) datos[p.Name] = p.Value.GetString();
             }
         }
 
