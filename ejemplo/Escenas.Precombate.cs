@@ -9,15 +9,7 @@ public static partial class Escenas
 	public static void Precombate()
 	{
 		Camara();
-		Bloque("Piso", new Vector2(0.75f, -3f), new Vector2(13.5f, 1f), Recursos.CapaSolidos);
-		Bloque("ParedIzquierda", new Vector2(-8f, 1f), new Vector2(1f, 9f), Recursos.CapaSolidos);
-		Bloque("ParedDerecha", new Vector2(8f, 1f), new Vector2(1f, 9f), Recursos.CapaSolidos);
-		Bloque("Plataforma", new Vector2(0f, -1f), new Vector2(4f, 0.2f), Recursos.CapaPasables);
-		foreach (var x in new[] { -5f, 5f, 0f })
-			new GameObject("PosicionInicial").AddComponent<PosicionInicial>().transform.position = new Vector3(x, x == 0f ? 0f : -2f, 0f);
-		var zona = Bloque("MataSinAtaque", new Vector2(0f, -7f), new Vector2(30f, 1f), 0);
-		zona.GetComponent<BoxCollider2D>().isTrigger = true;
-		zona.AddComponent<MataSinAtaque>();
+		Nivel(true);
 
 		// The bell hangs on the right wall, where a brawler that runs right stops and strikes it.
 		var campana = Bloque("Campana", new Vector2(7.3f, -2.1f), new Vector2(0.8f, 0.8f), Recursos.CapaPersonajes);

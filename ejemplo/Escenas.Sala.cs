@@ -46,10 +46,11 @@ public static partial class Escenas
 		return espacio;
 	}
 
-	// A room 16 wide: floor, walls, a one-way platform in the middle, three spawn points and a kill zone below.
-	public static void Nivel()
+	// A room 16 wide: floor (with a pit on the left, if asked), walls, a one-way platform in the middle, three spawn
+	// points and a kill zone below.
+	public static void Nivel(bool pozo = false)
 	{
-		Bloque("Piso", new Vector2(0f, -3f), new Vector2(16f, 1f), Recursos.CapaSolidos);
+		Bloque("Piso", new Vector2(pozo ? 0.75f : 0f, -3f), new Vector2(pozo ? 13.5f : 16f, 1f), Recursos.CapaSolidos);
 		Bloque("ParedIzquierda", new Vector2(-8f, 1f), new Vector2(1f, 9f), Recursos.CapaSolidos);
 		Bloque("ParedDerecha", new Vector2(8f, 1f), new Vector2(1f, 9f), Recursos.CapaSolidos);
 		Bloque("Plataforma", new Vector2(0f, -1f), new Vector2(4f, 0.2f), Recursos.CapaPasables);

@@ -14,7 +14,6 @@ using Object = UnityEngine.Object;
 public static class Programa
 {
 	static readonly Dictionary<int, int> pads = new Dictionary<int, int>();
-	static float inicioNivel, finNivel = -1f;
 
 	public static void Main()
 	{
@@ -23,8 +22,6 @@ public static class Programa
 		Transicion.AlFadeOut.AddListener(() => Console.WriteLine("~ transicion: AlFadeOut"));
 		Transicion.AlTerminarCarga.AddListener(() => Console.WriteLine("~ transicion: AlTerminarCarga"));
 		Transicion.AlFadeIn.AddListener(() => Console.WriteLine("~ transicion: AlFadeIn"));
-		ControlRondaSinglePlayer.AlIniciarNivel.AddListener(r => (inicioNivel, finNivel) = (Time.time, -1f));
-		ControlRondaSinglePlayer.AlTerminarNivel.AddListener(r => finNivel = Time.time);
 
 		Escenas.Iniciar();
 		string linea;
@@ -129,17 +126,43 @@ public static class Programa
 		// The scoreboard's towers (the winner's lit) and the results' rows.
 		foreach (var t in Object.FindObjectsOfType<TorreDePuntos>())
 			Console.WriteLine($"~ torre de {string.Join(" y ", t.Jugadores.Select(j => j ? j.name : "nadie"))}: {t.Texto.text} puntos, " +
-				string.Format(CultureInfo.InvariantCulture, "altura {0:0.00}", t.SpriteTorre.size.y) + (t.luzTriunfo.activeSelf ? ", gana" : ""));
+				$"altura {N(t.SpriteTorre.size.y)}" + (t.luzTriunfo.activeSelf ? ", gana" : ""));
 		var resultados = Object.FindObjectOfType<PantallaResultados>();
 		foreach (var f in Object.FindObjectsOfType<ResultadosPremio>())
 			Console.WriteLine($"~ fila de {(f.transform.parent == resultados.rectGanadoresStats ? "ganador" : "perdedor")}: " +
 				$"{f.Kills} kills, {f.Muertes} muertes, {f.Puntos} puntos");
-		// (A brawler killed while the replay records is kept hidden for it: not alive.)
+		// Each brawler alive: where it is; its shield and dash with what is going on (charge, shield up, the state its
+		// animator holds, hyper-dash, the direction of its attack); how it is seen (as its Visible holds it), its states
+		// and power-ups.
 		var vivos = ShadowBrawler.Todos.Where(b => b && b.gameObject.activeInHierarchy).ToList();
 		Console.WriteLine("~ brawlers vivos: " + vivos.Count);
 		foreach (var b in vivos)
-			Console.WriteLine($"~ brawler de {(b.Jugador ? b.Jugador.name : "nadie")}: color {(int)b.Color}, equipo {b.Equipo}, " +
+		{
+			string nombre = b.Jugador ? b.Jugador.name : "nadie";
+			Console.WriteLine($"~ brawler de {nombre}: color {(int)b.Color}, equipo {b.Equipo}, " +
 				$"en {Posicion(b.Position)}, arma {(b.Arma ? b.Arma.Id : "ninguna")}, {(b.HaySuelo ? "en el suelo" : "en el aire")}");
+			var estado = b.GetComponentsInChildren<SpriteCarga>().Where(c => c.Visible).Select(c => "carga " + N(c.Carga)).ToList();
+			if (b.HabilidadDefensiva && b.HabilidadDefensiva.proteccionActiva != null) estado.Add("escudo arriba");
+			var animador = b.GetComponent<ShadowBrawlerAnimator>();
+			if (animador.Animator.GetBool(animador.bPausa))
+				estado.AddRange(new[] { animador.aEscudo, animador.aDash, animador.aAturdido }
+					.Where(a => animador.Animator.GetCurrentAnimatorStateInfo(0).IsName(a)).Select(a => "animacion " + a));
+			if (b.GetComponentsInChildren<VfxBasico>().Any(v => v.name.StartsWith("Vfx HyperDash"))) estado.Add("hyperdash");
+			if (b.invulnerable) estado.Add("invulnerable");
+			if (b.Aturdido) estado.Add("aturdido");
+			estado.AddRange(b.GetComponentsInChildren<Ataque>().Select(a => "ataque hacia " + Posicion(a.transform.right)));
+			if (b.visibleColoreado) estado.Add("pintado");
+			Console.WriteLine($"~ habilidades de {nombre}: " +
+				$"{(b.HabilidadDefensiva ? b.HabilidadDefensiva.GetType().Name : "ninguna")}, " +
+				$"{(b.HabilidadMovilidad ? b.HabilidadMovilidad.GetType().Name : "ninguna")}" +
+				(b.PowerUps.Count > 0 ? ", power-ups " + string.Join(" ", b.PowerUps.Select(p => p.Id)) : "") +
+				(estado.Count > 0 ? "; " + string.Join(", ", estado) : ""));
+			Console.WriteLine($"~ {nombre} se ve: {(b.Blanco ? "blanco" : "negro")}, " +
+				(b.Visible.TotalmenteVisible ? "visto" : b.Visible.ParcialmenteVisible ? "visto a medias" : "oculto") +
+				(b.visibleColoreado ? ", coloreado" : "") + (b.Aturdido ? ", aturdido" : "") + (b.ataqueDesactivado ? ", sin atacar" : "") +
+				(b.invulnerable ? ", invulnerable" : "") +
+				string.Concat(b.PowerUps.Where(p => p).Select(p => $", power-up {p.Id}" + (p.usos > 0 ? $" ({p.usos} usos)" : ""))));
+		}
 		foreach (var f in Fantasmin.fantasmines.Where(f => f.Value))
 			Console.WriteLine($"~ fantasma de {f.Key.name} en {Posicion(f.Value.transform.position)}");
 		foreach (var c in NinjaMuerto.cadaveres.Where(c => c.Value))
@@ -152,8 +175,8 @@ public static class Programa
 		if (Jugador.Count > 0)
 			Console.WriteLine("~ skins: " + string.Join(", ", Jugador.Todes.Select(j => $"{j.name} {(j.Skin != null ? j.Skin.id : "ninguna")}")));
 		// The pause: by whom (a control with no player, or every control when a pad was lost), the menu's colour,
-		// the portrait and team stamp, the time scale; the instant replay: recording, or the moment it plays (its
-		// zoom and focus) and its speed.
+		// the portrait and team stamp; the instant replay: recording, or the moment it plays (its zoom and focus) and
+		// its speed.
 		var pausa = Object.FindObjectOfType<MenuPausa>();
 		if (MenuPausa.pausado && pausa)
 		{
@@ -163,28 +186,25 @@ public static class Programa
 			var perfil = pausa.containerPerfil ? pausa.containerPerfil.GetComponentInChildren<PerfilSkin>() : null;
 			Console.WriteLine($"~ pausa: por {quien}, menu en {ColorDe(pausa.colorear[0].color)}" +
 				(perfil ? $", retrato {perfil.name.Replace("Perfil ", "").Replace("(Clone)", "")} en {ColorDe(perfil.Color)}" : "") +
-				(pausa.TeamStampShow ? ", sello de equipo" : "") + $", escala de tiempo {Numero(Time.timeScale)}");
+				(pausa.TeamStampShow ? ", sello de equipo" : ""));
 		}
 		else if (MenuPausa.PausaHabilitada)
-			Console.WriteLine($"~ pausa: no, escala de tiempo {Numero(Time.timeScale)}");
+			Console.WriteLine("~ pausa: no");
 		var replay = InstantReplay.InstantReplay.Activa;
 		if (replay && replay.enabled) Console.WriteLine("~ replay: grabando");
 		else if (replay)
 		{
 			var momento = ZoomManager.Estados.LastOrDefault(z => !z.Interrumpido && z.UnscaledTime && z.Identificador != "");
 			var foco = momento?.ObjetivoFoco ? momento.ObjetivoFoco.GetComponent<ShadowBrawler>() : null;
-			Console.WriteLine("~ replay: " + (momento == null ? "entre momentos" : $"momento \"{momento.Identificador}\", zoom {Numero(momento.FactorZoom)}" +
+			Console.WriteLine("~ replay: " + (momento == null ? "entre momentos" : $"momento \"{momento.Identificador}\", zoom {N(momento.FactorZoom)}" +
 				(momento.ObjetivoFoco ? $" sobre {(foco && foco.Jugador ? "el brawler de " + foco.Jugador.name : momento.ObjetivoFoco.name)} en {Posicion(momento.ObjetivoFoco.position)}" : "")) +
-				$", velocidad {Numero(replay.timeScaleDeReplay)}, escala de tiempo {Numero(Time.timeScale)}");
+				$", velocidad {N(replay.timeScaleDeReplay)}");
 		}
-		// The options: the mixers' volumes, the palette and the language; with the graphics menu, the screen and the
-		// camera's post-processing; with a prompt shown, the last control used and which prompts it shows.
+		// The options: the palette and the language (the mixers' volumes are with the sounds); with the graphics menu,
+		// the screen and the camera's post-processing; with a prompt shown, the last control used and which prompts it
+		// shows.
 		if (Object.FindObjectOfType<MenuOpciones>())
 		{
-			var mezcladores = new[] { ConfiguracionShadowBrawlers.AudioMixerMusicaGlobal, ConfiguracionShadowBrawlers.AudioMixerSfxGlobal,
-				ConfiguracionShadowBrawlers.AudioMixerAmbientGlobal }.Select(m => m.audioMixer.GetFloat("Volumen", out float db)
-				? string.Format(CultureInfo.InvariantCulture, "{0} {1:0.00} dB", m.name, db) : m.name + " sin volumen");
-			Console.WriteLine("~ mezcladores: " + string.Join(", ", mezcladores));
 			Console.WriteLine($"~ paleta: {PaletasDeColores.Actual.NombreVisible} ({PaletasDeColores.IndiceActual}), idioma: {Traductor.Actual.id}");
 		}
 		if (Object.FindObjectOfType<MenuGraficos>())
@@ -196,29 +216,8 @@ public static class Programa
 		if (aviso)
 			Console.WriteLine($"~ controles: el ultimo usado {(Controles.Dominante ? Controles.Dominante.name : "ninguno")}, avisos de {(aviso.Teclado ? "teclado" : "pad")}");
 		foreach (var c in Controles.Todos.Where(c => c && (c.MotorIzquierdo != 0 || c.MotorDerecho != 0)))
-			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "~ motores de {0}: izquierdo {1:0.00}, derecho {2:0.00}", c.name, c.MotorIzquierdo, c.MotorDerecho));
-		// Weapons and abilities: each brawler's shield and dash with what is going on (charge, shield up, the state
-		// its animator holds, hyper-dash, the direction of its attack), the projectiles, the dropped kamas and the decoys.
-		foreach (var b in ShadowBrawler.Todos.Where(b => b && b.gameObject.activeInHierarchy))
-		{
-			var estado = b.GetComponentsInChildren<SpriteCarga>().Where(c => c.Visible)
-				.Select(c => string.Format(CultureInfo.InvariantCulture, "carga {0:0.00}", c.Carga)).ToList();
-			if (b.HabilidadDefensiva && b.HabilidadDefensiva.proteccionActiva != null) estado.Add("escudo arriba");
-			var animador = b.GetComponent<ShadowBrawlerAnimator>();
-			if (animador.Animator.GetBool(animador.bPausa))
-				estado.AddRange(new[] { animador.aEscudo, animador.aDash, animador.aAturdido }
-					.Where(a => animador.Animator.GetCurrentAnimatorStateInfo(0).IsName(a)).Select(a => "animacion " + a));
-			if (b.GetComponentsInChildren<VfxBasico>().Any(v => v.name.StartsWith("Vfx HyperDash"))) estado.Add("hyperdash");
-			if (b.invulnerable) estado.Add("invulnerable");
-			if (b.Aturdido) estado.Add("aturdido");
-			estado.AddRange(b.GetComponentsInChildren<Ataque>().Select(a => "ataque hacia " + Posicion(a.transform.right)));
-			if (b.visibleColoreado) estado.Add("pintado");
-			Console.WriteLine($"~ habilidades de {(b.Jugador ? b.Jugador.name : "nadie")}: " +
-				$"{(b.HabilidadDefensiva ? b.HabilidadDefensiva.GetType().Name : "ninguna")}, " +
-				$"{(b.HabilidadMovilidad ? b.HabilidadMovilidad.GetType().Name : "ninguna")}" +
-				(b.PowerUps.Count > 0 ? ", power-ups " + string.Join(" ", b.PowerUps.Select(p => p.Id)) : "") +
-				(estado.Count > 0 ? "; " + string.Join(", ", estado) : ""));
-		}
+			Console.WriteLine($"~ motores de {c.name}: izquierdo {N(c.MotorIzquierdo)}, derecho {N(c.MotorDerecho)}");
+		// The projectiles, the dropped kamas and the decoys.
 		foreach (var f in Object.FindObjectsOfType<Flecha>())
 			Console.WriteLine($"~ proyectil {f.name.Replace("(Clone)", "")} de {(f.jugador ? f.jugador.name : "nadie")} " +
 				$"en {Posicion(f.Position)}, {(f.Interrumpido ? "detenido" : "en vuelo")}");
@@ -264,7 +263,7 @@ public static class Programa
 		{
 			var portador = portaluz.LuzPortada.GetComponentInParent<ShadowBrawler>();
 			Console.WriteLine($"~ luz en {Posicion(portaluz.LuzPortada.transform.position)}, " + (portador ? $"de {portador.Jugador.name}, " +
-				(portaluz.LuzPortada.Text == "" ? "" : $"faltan {portaluz.LuzPortada.Text}, ") + string.Format(CultureInfo.InvariantCulture, "carga {0:0.00}", portaluz.LuzPortada.Carga) : "libre"));
+				(portaluz.LuzPortada.Text == "" ? "" : $"faltan {portaluz.LuzPortada.Text}, ") + "carga " + N(portaluz.LuzPortada.Carga) : "libre"));
 		}
 		// Solo: the menu's level (locked or not) with its medals; in a level the crystals left, the time, each
 		// enemy's attention, the colour of its light and whether it is stunned, their attacks, the
@@ -272,20 +271,21 @@ public static class Programa
 		var menuSolo = Object.FindObjectOfType<MenuModoSingle>();
 		if (menuSolo)
 		{
-			var save = ModoSinglePlayer.GetSave(menuSolo.SeleccionActual);
-			int p = save.perfecto ? 1 : 0;
 			Console.WriteLine($"~ solo: nivel {menuSolo.SeleccionActual} de {Navegacion.ListaDeEscenas.CantidadSinglePlayer}" +
-				(menuSolo.ActualLockeado ? " (bloqueado)" : "") + $", paleta {PaletasDeColores.IndiceActual}, medallas: " + Medallas(("completado", menuSolo.medallaCompletado, save.completado ? 1 + p : 0),
-				("invisible", menuSolo.medallaInvisible, save.invisible ? 1 + p : 0), ("cristales", menuSolo.medallaCodicia, save.codicia ? 1 + p : 0),
-				("a tiempo", menuSolo.medallaTiempo, save.aTiempo ? 1 + p : 0)) +
+				(menuSolo.ActualLockeado ? " (bloqueado)" : "") + $", paleta {PaletasDeColores.IndiceActual}, medallas: " + Medallas(menuSolo.iNivelLogro,
+				("completado", menuSolo.medallaCompletado), ("invisible", menuSolo.medallaInvisible), ("cristales", menuSolo.medallaCodicia),
+				("a tiempo", menuSolo.medallaTiempo)) +
 				(menuSolo.padrePerfilSkin.GetComponentInChildren<PerfilSkin>() is PerfilSkin retrato ? $", retrato en {ColorDe(retrato.Color)}" : ""));
 		}
 		var rondaSolo = Object.FindObjectOfType<ControlRondaSinglePlayer>();
 		if (rondaSolo)
 		{
+			// The level's time as the results keep it: taken at its end, running until then.
+			var tiempos = ResultadosSinglePlayer.newestInstance;
+			float tiempo = tiempos.PanelActivo ? Privado<float>(tiempos, "tiempoTomado") : Time.time - Privado<float>(tiempos, "tiempoInicioNivel");
 			var cristales = Object.FindObjectsOfType<JaulaMonstruo>();
 			Console.WriteLine($"~ nivel solo {ModoSinglePlayer.EscenaActual}: cristales {cristales.Count(c => c.enabled)} de {cristales.Length} " +
-				$"(hacen falta {rondaSolo.CristalesNecesarios}), tiempo {Numero((finNivel >= 0f ? finNivel : Time.time) - inicioNivel)} de {Numero(rondaSolo.tiempoParaGanar)}" +
+				$"(hacen falta {rondaSolo.CristalesNecesarios}), tiempo {N(tiempo)} de {N(rondaSolo.tiempoParaGanar)}" +
 				$", cristales en {string.Join(", ", cristales.Select(c => Posicion(c.transform.position)).DefaultIfEmpty("ninguno"))}, campana en {Posicion(rondaSolo.PosCampana)}");
 		}
 		foreach (var a in Object.FindObjectsOfType<Atencion>())
@@ -295,7 +295,7 @@ public static class Programa
 			bool aturdido = bot ? bot.AturdidoInterno : a.GetComponent<PersonajeGenerico>().Aturdido;
 			string[] niveles = { "tranquila", "atenta", "alerta" };
 			var colores = new[] { ConfiguracionShadowBrawlers.ColorTranquiloEnemigos, ConfiguracionShadowBrawlers.ColorAtentoEnemigos, ConfiguracionShadowBrawlers.ColorAlertaEnemigos };
-			Console.WriteLine($"~ {a.name} en {Posicion(a.transform.position)}: atencion {a.Nivel} (carga {Numero(a.Carga)})" +
+			Console.WriteLine($"~ {a.name} en {Posicion(a.transform.position)}: atencion {a.Nivel} (carga {N(a.Carga)})" +
 				(luz ? ", luz " + niveles[Math.Max(0, Array.IndexOf(colores, luz.color))] : "") + (aturdido ? ", aturdido" : ""));
 		}
 		foreach (var at in Object.FindObjectsOfType<Ataque>().Where(x => x.enabled && x.Creador && !x.ShadowBrawler && !(x is Flecha)))
@@ -311,10 +311,8 @@ public static class Programa
 		{
 			var botones = resultadosSolo.GetComponentInParent<PopUpGenerico>().botones;
 			var r = resultadosSolo;
-			int p = r.Perfecto ? 1 : 0;
-			Console.WriteLine("~ resultados solo: medallas " + Medallas(("completado", r.animatorBasica, r.Complete ? 1 + p : 0),
-				("invisible", r.animatorSilencioso, r.Invisible ? 1 + p : 0), ("a tiempo", r.animatorRapido, r.ATiempo ? 1 + p : 0),
-				("cristales", r.animatorJaula, r.Desvalijado ? 1 + p : 0)) +
+			Console.WriteLine("~ resultados solo: medallas " + Medallas(r.nivelDeLogro, ("completado", r.animatorBasica),
+				("invisible", r.animatorSilencioso), ("a tiempo", r.animatorRapido), ("cristales", r.animatorJaula)) +
 				$"; start: {botones.StartString}, back: {(string.IsNullOrEmpty(botones.BackString) ? "nada" : botones.BackString)}");
 		}
 		var casa = Object.FindObjectOfType<CasaDeReyes>();
@@ -323,18 +321,7 @@ public static class Programa
 			var grietas = casa.referenciaGrieta.transform.parent.GetComponentsInChildren<SpriteRenderer>();
 			Console.WriteLine($"~ casa de reyes: grietas encendidas {grietas.Count(g => g.color == (Color)casa.colorEncendido)} de {grietas.Length}");
 		}
-		// How each brawler alive is seen (Visible's five points against the lights, counted here as Visible counts
-		// them: asking Visible would hold its answer into the next frame), its states and power-ups; the traps (armed
-		// or gone off); the ball, its holder and keep-ups, and the goals; slow motion.
-		foreach (var b in ShadowBrawler.Todos.Where(b => b && b.gameObject.activeInHierarchy))
-		{
-			int vistos = b.visibleColoreado || b.visibleInvertido ? 5 : b.Visible.Puntos.Count(p => FuenteDeVisibilidad.PuntoIluminado(p) != b.Blanco);
-			Console.WriteLine($"~ {(b.Jugador ? b.Jugador.name : "nadie")} se ve: {(b.Blanco ? "blanco" : "negro")}, " +
-				(vistos == 5 ? "visto" : vistos > 0 ? "visto a medias" : "oculto") +
-				(b.visibleColoreado ? ", coloreado" : "") + (b.Aturdido ? ", aturdido" : "") + (b.ataqueDesactivado ? ", sin atacar" : "") +
-				(b.invulnerable ? ", invulnerable" : "") +
-				string.Concat(b.PowerUps.Where(p => p).Select(p => $", power-up {p.Id}" + (p.usos > 0 ? $" ({p.usos} usos)" : ""))));
-		}
+		// The traps (armed or gone off); the ball, its holder and keep-ups, and the goals.
 		foreach (var t in Object.FindObjectsOfType<Trampa>())
 			Console.WriteLine($"~ {t.GetType().Name} en {Posicion(t.transform.position)}: {(t.GetComponent<Animator>().GetBool("armada") ? "armada" : "disparada")}");
 		foreach (var p in Object.FindObjectsOfType<Pelota>())
@@ -343,8 +330,6 @@ public static class Programa
 		foreach (var a in Object.FindObjectsOfType<CanastaMetegol>())
 			Console.WriteLine($"~ arco del equipo {a.equipo} en {Posicion(a.transform.position)}" +
 				(Object.FindObjectsOfType<Pelota>().Any(p => a.EnRadio(p.Position)) ? ", con la pelota" : ""));
-		if (Time.timeScale != 1f)
-			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "~ tiempo x{0:0.00}", Time.timeScale));
 	}
 
 	static T Privado<T>(object objeto, string campo)
@@ -357,7 +342,7 @@ public static class Programa
 	static void VerTiempoYSonido()
 	{
 		var estados = TimeManager.Estados.Where(e => !e.Eliminar).Select(e => $"{(e.Identificador == "" ? "sin nombre" : e.Identificador)} {N(e.timescale)}").ToList();
-		Console.WriteLine($"~ tiempo: escala {N(Time.timeScale)}, paso fijo {Time.fixedDeltaTime.ToString("0.0000", CultureInfo.InvariantCulture)}" +
+		Console.WriteLine($"~ tiempo: escala {N(Time.timeScale)}, paso fijo {N(Time.fixedDeltaTime, 4)}" +
 			(estados.Count > 0 ? ", estados: " + string.Join(", ", estados) : ""));
 		var camara = Camera.main;
 		if (camara)
@@ -394,7 +379,7 @@ public static class Programa
 		foreach (var agua in Object.FindObjectsOfType<AguaResponsiva>())
 		{
 			float ola = agua.GetComponent<MeshFilter>().mesh.vertices.Where((v, i) => i % 2 == 0).Max(v => Mathf.Abs(v.y - agua.alto));
-			Console.WriteLine($"~ agua en {Posicion(agua.transform.position)}: ola {ola.ToString("0.000", CultureInfo.InvariantCulture)}, " +
+			Console.WriteLine($"~ agua en {Posicion(agua.transform.position)}: ola {N(ola, 3)}, " +
 				$"salpicadura en {Posicion(agua.salpica.transform.position)}");
 		}
 		foreach (var p in Object.FindObjectsOfType<PlataformaMovil>())
@@ -416,9 +401,10 @@ public static class Programa
 		if (utileria.Count > 0) Console.WriteLine("~ utileria: " + string.Join(", ", utileria) + ", barrida hacia " + Posicion(Transicion.PosOut));
 	}
 
-	static string N(float x)
+	// Every number ver prints: two decimals unless asked for more.
+	static string N(float x, int decimales = 2)
 	{
-		return x.ToString("0.00", CultureInfo.InvariantCulture);
+		return x.ToString("F" + decimales, CultureInfo.InvariantCulture);
 	}
 
 	// The achievements Steam reports earned, of those the game lists.
@@ -428,10 +414,11 @@ public static class Programa
 		Console.WriteLine("~ logros: " + string.Join(", ", logrados));
 	}
 
-	// Medals as a menu or popup shows them: 0 none, 1 won, 2 perfect; "-" when the level has no such medal.
-	static string Medallas(params (string nombre, Animator medalla, int nivel)[] medallas)
+	// Medals as a menu or popup shows them, the integer each animator was given: 0 none, 1 won, 2 perfect; "-" when
+	// the level has no such medal.
+	static string Medallas(string nivel, params (string nombre, Animator medalla)[] medallas)
 	{
-		return string.Join(", ", medallas.Select(m => $"{m.nombre} {(m.medalla.gameObject.activeSelf ? m.nivel.ToString() : "-")}"));
+		return string.Join(", ", medallas.Select(m => $"{m.nombre} {(m.medalla.gameObject.activeSelf ? m.medalla.GetInteger(nivel).ToString() : "-")}"));
 	}
 
 	// A player's colour by its index, or the light's.
@@ -442,13 +429,8 @@ public static class Programa
 		return c == PaletasDeColores.Luz ? "luz" : "blanco";
 	}
 
-	static string Numero(float x)
-	{
-		return x.ToString("0.##", CultureInfo.InvariantCulture);
-	}
-
 	static string Posicion(Vector3 p)
 	{
-		return string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00})", p.x, p.y);
+		return $"({N(p.x)}, {N(p.y)})";
 	}
 }

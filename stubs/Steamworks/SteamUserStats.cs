@@ -41,9 +41,6 @@ namespace Steamworks
 			logrados = null;
 		}
 
-		// The ids of the achievements the user has earned.
-		public static IReadOnlyCollection<string> Logrados => Conjunto;
-
 		internal static HashSet<string> Conjunto
 		{
 			get

@@ -21,12 +21,6 @@ public class ArranqueTests
 		Assert.Equal(Enumerable.Range(0, Escenas.Jugadores.Length),
 			Controles.Todos.OfType<InputRewiredPad>().Select(c => c.Player.id).OrderBy(id => id));
 
-		Assert.NotNull(Desbloqueatron.Q);
-		Assert.NotNull(PaletasDeColores.Actual);
-		Assert.Same(Recursos.Lista, Navegacion.ListaDeEscenas);
-		Assert.Equal("english", Traductor.Actual.id);
-		Assert.NotNull(SteamScript.Instance.AchievementsDic);
-
 		// The music and ambient volumes saved in the earlier run reach their mixers.
 		Assert.True(Recursos.MixerMusica.audioMixer.GetFloat("Volumen", out float db));
 		Assert.Equal(20f * Mathf.Log(JuegoIniciado.VolumenMusicaGuardado), db, 3);

@@ -30,8 +30,7 @@ public class DepuracionTests
 	[Fact]
 	public void F3HaceCompletoElReplayDeLaRonda()
 	{
-		ConfiguracionShadowBrawlers.ReplayActivo = true;
-		var (t, p, idPad) = PausaTests.Ronda();
+		var (t, p, idPad) = PausaTests.Ronda(true);
 		Escenas.Tecla(KeyCode.F3);
 		Assert.True(Replay.Activa.FullReplay);
 		Assert.False(Replay.Activa.autoLimpia);

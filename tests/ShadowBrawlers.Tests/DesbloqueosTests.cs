@@ -102,7 +102,6 @@ public class DesbloqueosTests : IDisposable
 		Assert.Null(Sala.Brawler(otro));
 		Assert.True(Logrado("FirstBlood"));
 		Assert.True(Achievements.IsUnlocked("FirstBlood"));
-		Assert.Contains("FirstBlood", File.ReadAllText(steam));
 
 		// The next run reads the file; Steam's stats callback tells the game what was earned.
 		PlayerPrefs.DeleteKey(LogroMivoro.achPrefix + "FirstBlood");

@@ -8,20 +8,17 @@ using Xunit;
 [Collection("Juego")]
 public class PausaTests
 {
-	// The keyboard and pad 1 (connected) join as the game joins them, one team each, and a Headhunters match starts:
-	// its first round, once the pause is enabled.
-	public static (Jugador teclado, Jugador pad, int idPad) Ronda()
+	// The keyboard and pad 1 (connected) join as the game joins them, one team each, and a Headhunters match starts
+	// (the replay on or off): its first round, once the pause is enabled.
+	public static (Jugador teclado, Jugador pad, int idPad) Ronda(bool replay = false)
 	{
 		int idPad = ReInput.Anfitrion.ConectarPad(1);
-		Partida.Actual = Recursos.Modos[0];
-		Recursos.Modos[0].yaMostroTip = true;
-		var t = Partida.JoinJugadorDefault(Controles.Todos.OfType<InputTeclado>().Single(), null, 0, false);
-		var p = Partida.JoinJugadorDefault(Controles.Todos.OfType<InputRewiredPad>().Single(c => c.Player.id == 1), null, 1, false);
-		Partida.IniciarPartida();
+		var j = Sala.Empezar(0, replay, (Controles.Todos.OfType<InputTeclado>().Single(), 0),
+			(Controles.Todos.OfType<InputRewiredPad>().Single(c => c.Player.id == 1), 1));
 		for (int i = 0; i < 300 && !MenuPausa.PausaHabilitada; i++) Escenas.Frames(1);
 		Escenas.Esperar(0.5f);
 		Assert.True(MenuPausa.PausaHabilitada);
-		return (t, p, idPad);
+		return (j[0], j[1], idPad);
 	}
 
 	static MenuPausa Pausa => Object.FindObjectOfType<MenuPausa>();

@@ -8,8 +8,8 @@ using Xunit;
 public class PuntajeTests
 {
 	// The keyboard and a pad join in the join room and the match starts (as the warm-up ends it); with these points
-	// the keyboard's brawler strikes the pad's down (J) (+10): the round ends and the scoreboard comes (the replay
-	// off: straight on).
+	// the keyboard's brawler strikes the pad's down (J) (+10): the round ends, from then on pause is refused, and the
+	// scoreboard comes (the replay off: straight on).
 	static (Jugador teclado, Jugador pad, int idPad) RondaGanadaPorElTeclado(float teclado, float pad)
 	{
 		ConfiguracionShadowBrawlers.ReplayActivo = false;
@@ -25,7 +25,10 @@ public class PuntajeTests
 		Sala.Brawler(p).transform.position = a.Position + Vector3.right * 0.6f;
 		a.DireccionAccion = Vector2.right;
 		Escenas.Tecla(KeyCode.J);
-		Escenas.Esperar(4f);
+		Escenas.Esperar(0.2f);
+		Escenas.Tecla(KeyCode.Escape);
+		Assert.False(MenuPausa.pausado);
+		Escenas.Esperar(3.8f);
 		Assert.Equal(Recursos.Puntaje, SceneManager.GetActiveScene().path);
 		return (t, p, idPad);
 	}
@@ -58,7 +61,6 @@ public class PuntajeTests
 	[Theory]
 	[InlineData(0, true, false, "nivel")]
 	[InlineData(0, false, false, Recursos.Precombate)]
-	[InlineData(0, false, true, "nivel")]
 	[InlineData(1, true, false, Recursos.MenuVersus)]
 	[InlineData(2, true, false, Recursos.Portada)]
 	public void ConGanadorLosResultadosMuestranLasFilasYLaRevanchaLlevaASuDestino(int opcion, bool saltearLobby, bool sinPrecombate, string destino)

@@ -5,17 +5,16 @@ using Xunit;
 using Replay = InstantReplay.InstantReplay;
 
 // Job 22, the instant replay: a round's kill marked and played again at its end, the replay menu's skip, slow and
-// rewind, and a round without it.
+// rewind.
 [Collection("Juego")]
 public class ReplayTests
 {
-	// With the replay on or off (the versus set-up's option) the keyboard's brawler strikes the pad's down (J), the
-	// last of the other team: the round ends.
-	static (int idPad, GameObject victima) RondaConMuerte(bool conReplay)
+	// With the replay on (the versus set-up's option) the keyboard's brawler strikes the pad's down (J), the last of
+	// the other team: the round ends.
+	static (int idPad, GameObject victima) RondaConMuerte()
 	{
-		ConfiguracionShadowBrawlers.ReplayActivo = conReplay;
-		var (t, p, idPad) = PausaTests.Ronda();
-		Assert.Equal(conReplay, Replay.Activa && Replay.Activa.enabled);
+		var (t, p, idPad) = PausaTests.Ronda(true);
+		Assert.True(Replay.Activa.enabled);
 		var a = Sala.Brawler(t);
 		var v = Sala.Brawler(p);
 		v.transform.position = a.Position + Vector3.right * 0.6f;
@@ -45,7 +44,7 @@ public class ReplayTests
 	[Fact]
 	public void UnaRondaConReplayReproduceSuMuerteMarcadaYSigueAlPuntaje()
 	{
-		var (idPad, victima) = RondaConMuerte(true);
+		var (idPad, victima) = RondaConMuerte();
 		Assert.False(victima.activeSelf);
 		var momento = Momento(victima);
 		Assert.Same(victima.transform, momento.ObjetivoFoco);
@@ -62,7 +61,7 @@ public class ReplayTests
 	[Fact]
 	public void ElMenuDeReplayRalentizaRebobinaYSalta()
 	{
-		var (idPad, victima) = RondaConMuerte(true);
+		var (idPad, victima) = RondaConMuerte();
 		Momento(victima);
 		Input.EstablecerTecla(KeyCode.I, true);
 		Escenas.Esperar(1f);
@@ -82,22 +81,6 @@ public class ReplayTests
 		Escenas.Tecla(KeyCode.Return);
 		Escenas.Esperar(0.5f);
 		Assert.Equal(Recursos.Puntaje, SceneManager.GetActiveScene().path);
-		Cerrar(idPad);
-	}
-
-	// With the replay off the round goes straight on to the scoreboard; from the round's end on pause is refused.
-	[Fact]
-	public void SinReplayLaRondaSigueDerechoAlPuntaje()
-	{
-		var (idPad, victima) = RondaConMuerte(false);
-		Assert.Null(Replay.Activa);
-		Assert.False(victima);
-		Escenas.Tecla(KeyCode.Escape);
-		Assert.False(MenuPausa.pausado);
-		Escenas.Esperar(3f);
-		Assert.Equal(Recursos.Puntaje, SceneManager.GetActiveScene().path);
-		Assert.Null(Object.FindObjectOfType<MenuReplay>());
-		Assert.False(MenuPausa.PausaHabilitada);
 		Cerrar(idPad);
 	}
 }

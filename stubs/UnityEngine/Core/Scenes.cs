@@ -69,8 +69,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
 
-        public static int sceneCount { get { return loaded.Count; } }
-        public static Scene GetSceneAt(int index) { return new Scene(loaded[index]); }
         public static Scene GetActiveScene() { return new Scene(active); }
 
         public static Scene GetSceneByPath(string scenePath)

@@ -114,6 +114,7 @@ namespace UnityEngine
         public void SetBool(string name, bool value) { booleanos[name ?? ""] = value; }
         public float GetFloat(string name) { return flotantes.TryGetValue(name ?? "", out float v) ? v : 0f; }
         public void SetFloat(string name, float value) { flotantes[name ?? ""] = value; }
+        public int GetInteger(string name) { return enteros.TryGetValue(name ?? "", out int v) ? v : 0; }
         public void SetInteger(string name, int value) { enteros[name ?? ""] = value; }
         public void SetTrigger(string name) { booleanos[name ?? ""] = true; }
         public void SetLayerWeight(int layerIndex, float weight) { pesosCapas[layerIndex] = weight; }

@@ -1,7 +1,7 @@
 // Stand-in for Unity's Input: the keyboard state is set by the host (EstablecerTecla) and taken as a snapshot once
 // a frame (AvanzarFrame, called by the frame loop); GetKeyDown/GetKeyUp are true on the frame the key changed.
 // Named buttons and axes read the keys the host assigns to them (DefinirBoton/DefinirEje), as the Input Manager
-// does; a name with no keys reads 0. Joystick names are the ones the host reports connected.
+// does; a name with no keys reads 0. No joystick is reported (pads come through Rewired).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,7 +13,6 @@ namespace UnityEngine
         static HashSet<KeyCode> antes = new HashSet<KeyCode>();
         static readonly Dictionary<string, KeyCode> botones = new Dictionary<string, KeyCode>();
         static readonly Dictionary<string, (KeyCode negativa, KeyCode positiva)> ejes = new Dictionary<string, (KeyCode, KeyCode)>();
-        static string[] joysticks = new string[0];
 
         // Host: press or release a key; it shows from the next frame.
         public static void EstablecerTecla(KeyCode tecla, bool presionada)
@@ -30,7 +29,6 @@ namespace UnityEngine
 
         public static void DefinirBoton(string nombre, KeyCode tecla) { botones[nombre] = tecla; }
         public static void DefinirEje(string nombre, KeyCode negativa, KeyCode positiva) { ejes[nombre] = (negativa, positiva); }
-        public static void EstablecerJoysticks(params string[] nombres) { joysticks = (string[])nombres.Clone(); }
 
         public static bool GetKey(KeyCode key) { return ahora.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return ahora.Contains(key) && !antes.Contains(key); }
@@ -62,6 +60,6 @@ namespace UnityEngine
             return (GetKey(e.positiva) ? 1f : 0f) - (GetKey(e.negativa) ? 1f : 0f);
         }
 
-        public static string[] GetJoystickNames() { return (string[])joysticks.Clone(); }
+        public static string[] GetJoystickNames() { return new string[0]; }
     }
 }
