@@ -280,12 +280,13 @@ public static class Programa
 		var rondaSolo = Object.FindObjectOfType<ControlRondaSinglePlayer>();
 		if (rondaSolo)
 		{
-			// The level's time as the results keep it: taken at its end, running until then.
+			// The level's time as the results keep it: taken at its end, running until then ("-" for a level opened
+			// without the solo mode, which keeps no results).
 			var tiempos = ResultadosSinglePlayer.newestInstance;
-			float tiempo = tiempos.PanelActivo ? Privado<float>(tiempos, "tiempoTomado") : Time.time - Privado<float>(tiempos, "tiempoInicioNivel");
+			string tiempo = !tiempos ? "-" : N(tiempos.PanelActivo ? Privado<float>(tiempos, "tiempoTomado") : Time.time - Privado<float>(tiempos, "tiempoInicioNivel"));
 			var cristales = Object.FindObjectsOfType<JaulaMonstruo>();
 			Console.WriteLine($"~ nivel solo {ModoSinglePlayer.EscenaActual}: cristales {cristales.Count(c => c.enabled)} de {cristales.Length} " +
-				$"(hacen falta {rondaSolo.CristalesNecesarios}), tiempo {N(tiempo)} de {N(rondaSolo.tiempoParaGanar)}" +
+				$"(hacen falta {rondaSolo.CristalesNecesarios}), tiempo {tiempo} de {N(rondaSolo.tiempoParaGanar)}" +
 				$", cristales en {string.Join(", ", cristales.Select(c => Posicion(c.transform.position)).DefaultIfEmpty("ninguno"))}, campana en {Posicion(rondaSolo.PosCampana)}");
 		}
 		foreach (var a in Object.FindObjectsOfType<Atencion>())
