@@ -63,7 +63,7 @@ public static partial class Escenas
 		return mundos;
 	}
 
-	// The match rules: start, worlds, the lobby and replay toggles, the mode's own options, reset and back.
+	// The match rules: their title, start, worlds, the lobby and replay toggles, the mode's own options, reset and back.
 	static MenuConfigMultiplayer MenuConfig(GameObject padre)
 	{
 		var go = Recursos.Hijo(padre, "MenuConfigMultiplayer");
@@ -72,6 +72,7 @@ public static partial class Escenas
 		config.AlCerrar = new UnityEvent();
 		config.AlIniciar = new UnityEvent();
 		config.controlDefault = go.AddComponent<InputTodos>();
+		config.textTituloConfig = Recursos.Hijo(go, "Titulo").AddComponent<Text>();
 		config.botonIniciar = Boton(go, "Start");
 		config.botonMenuMundos = Boton(go, "Worlds");
 		config.botonReset = Boton(go, "Reset");

@@ -60,6 +60,9 @@ public static partial class Escenas
 		RegistrarSolo();
 		EngineHost.RegistrarEscena(Pelota, EscenaPelota);
 		EngineHost.Iniciar(Recursos.Boot, typeof(Controles).Assembly);
+		// The boot goes to the intro through its wipe; what is played starts once that is done.
+		Frames(1);
+		for (int i = 0; i < 300 && Transicion.Activa; i++) Frames(1);
 	}
 
 	public static void Frames(int n)

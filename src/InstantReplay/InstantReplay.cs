@@ -55,7 +55,7 @@ namespace InstantReplay
         }
 
         // Mientras se graba, el objeto marcado se oculta y se guarda para el replay (solo su forma: sus scripts se
-        // destruyen, como al destruirlo); si no, se destruye.
+        // destruyen, como al destruirlo, los que dependen de otros primero); si no, se destruye.
         public static void Destroy(GameObject go, bool paraReplay = true)
         {
             if (!go)
@@ -63,7 +63,7 @@ namespace InstantReplay
             if (paraReplay && Activa && Activa.enabled && go.GetComponent<InstantReplayMarcador>())
             {
                 go.SetActive(false);
-                foreach (var b in go.GetComponentsInChildren<MonoBehaviour>(true))
+                foreach (var b in System.Linq.Enumerable.Reverse(go.GetComponentsInChildren<MonoBehaviour>(true)))
                     if (!(b is IInstantReplayKeep))
                         UnityEngine.Object.Destroy(b);
                 Activa.ocultos.Add(go);

@@ -46,8 +46,7 @@ public class JuegoIniciado : IDisposable
 	// The ambient mixer's volume then, if the boot set it.
 	public float? AmbienteTrasArranque => ambienteTrasArranque;
 
-	// A run before this one saved the music and ambient volumes; then the game starts (once) and runs until the boot's
-	// wipe has ended.
+	// A run before this one saved the music and ambient volumes; then the game starts (once), through the boot's wipe.
 	public JuegoIniciado()
 	{
 		if (iniciado) return;
@@ -60,8 +59,6 @@ public class JuegoIniciado : IDisposable
 		PlayerPrefs.UsarArchivo(Prefs);
 		Steamworks.SteamAnfitrion.UsarArchivo(Prefs + ".steam");
 		Escenas.Iniciar();
-		Escenas.Frames(1);
-		for (int i = 0; i < 300 && Transicion.Activa; i++) Escenas.Frames(1);
 		escenaTrasArranque = SceneManager.GetActiveScene().path;
 		ambienteTrasArranque = Recursos.MixerAmbiente.audioMixer.GetFloat("Volumen", out float db) ? db : null;
 	}

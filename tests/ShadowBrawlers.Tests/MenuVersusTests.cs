@@ -26,6 +26,7 @@ public class MenuVersusTests
 		Escenas.Tecla(KeyCode.H);
 		var config = menu.menuConfigPrefab;
 		Assert.True(config.Activo);
+		Assert.Equal("Match rules", config.textTituloConfig.text);
 		Sala.Teclas(KeyCode.DownArrow, 4);
 		Assert.Equal("Points to win", config.OpcionSeleccionada.Nombre);
 		Escenas.Tecla(KeyCode.RightArrow);

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -44,9 +45,15 @@ public class ReplayTests
 	[Fact]
 	public void UnaRondaConReplayReproduceSuMuerteMarcadaYSigueAlPuntaje()
 	{
+		// The kill logs no error (the engine's log is the standard output).
+		var salida = System.Console.Out;
+		var registro = new StringWriter();
+		System.Console.SetOut(registro);
 		var (idPad, victima) = RondaConMuerte();
 		Assert.False(victima.activeSelf);
 		var momento = Momento(victima);
+		System.Console.SetOut(salida);
+		Assert.DoesNotContain("[Error]", registro.ToString());
 		Assert.Same(victima.transform, momento.ObjetivoFoco);
 		Assert.NotNull(Object.FindObjectOfType<MenuReplay>());
 		Assert.Equal(0f, Time.timeScale);
