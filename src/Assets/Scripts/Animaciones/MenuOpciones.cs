@@ -59,7 +59,7 @@ public class MenuOpciones : MenuGenerico
         if(debugero && menuDebugero) if(!ConfiguracionShadowBrawlers.ModoEarly || debugEnEarly.Bool)
         if (debugero.gameObject.scene.rootCount == 0)
         {
-            debugero = Instantiate(debugero, controles.transform.parent);
+            debugero = Instantiate(debugero, controles ? controles.transform.parent : transform);
             debugero.Nombre = sDebugero;
             debugero.Iniciar(() => AbrirMenu(menuDebugero));
             opciones.Add(debugero);
@@ -105,7 +105,7 @@ public class MenuOpciones : MenuGenerico
                 menuAbierto = null;
             }
         }    
-        else if (!idioma.Confirmacion)
+        else if (!idioma || !idioma.Confirmacion)
         {
             enabled = false;
             AlCerrar.Invoke();
