@@ -90,18 +90,22 @@ public class TemplateOpcion : MonoBehaviour
             Accion = () => 
             {
                 if(confirmacion || (!botonDebeConfirmar)){
-                    if(botonDebeConfirmar && animatorValor)animatorValor.SetBool(animBoolOn, confirmacion = false);
+                    if(botonDebeConfirmar) confirmacion = false;
+                    if(botonDebeConfirmar && animatorValor)animatorValor.SetBool(animBoolOn, confirmacion);
                     if(animatorOpcion && !string.IsNullOrEmpty(animValorAlCambiar))
                         animatorOpcion.Play(this.animValorAlCambiar, -1, 0);
                     efecto();
                 }else{
-                    if(animatorValor)animatorValor.SetBool(animBoolOn, confirmacion = true);
+                    confirmacion = true;
+                    if(animatorValor)animatorValor.SetBool(animBoolOn, confirmacion);
                 }
             };
             
             Cancelar = () => {
-                if(confirmacion || !botonDebeConfirmar)
-                    if(botonDebeConfirmar && animatorValor)animatorValor.SetBool(animBoolOn, confirmacion = false);
+                if(confirmacion || !botonDebeConfirmar){
+                    if(botonDebeConfirmar) confirmacion = false;
+                    if(botonDebeConfirmar && animatorValor)animatorValor.SetBool(animBoolOn, confirmacion);
+                }
             };
         }
 
