@@ -243,7 +243,8 @@ public class Desbloqueatron : MonoBehaviour
 
     private void OnDestroy()
     {
-        Desubscribir();
+        if (instancia == this)
+            Desubscribir();
     }
 
     static void Subscribir()
