@@ -114,6 +114,8 @@ public class ManagerDeMusica : MonoBehaviour
     {
         if (musica != null)
         {
+            if (actual)
+                actual.Stop();
             actual = Instantiate(ConfiguracionShadowBrawlers.MusicPlayerDefault, transform);
             actual.musica = musica;
             actual.Play();
