@@ -46,7 +46,8 @@ public class TorreDePuntos : MonoBehaviour {
         yield return null;
         float x = (Jugadores.Count - 1) * -espacioEntrePjs;
         for (int i = 0; i < Jugadores.Count; i++) {
-            Jugadores[i].Crear(new Vector2(x + collider.bounds.center.x + i * espacioEntrePjs * 2, collider.bounds.max.y + 0.2f), false);
+            Vector2 tope = collider ? new Vector2(collider.bounds.center.x, collider.bounds.max.y) : (Vector2)transform.position;
+            Jugadores[i].Crear(new Vector2(x + tope.x + i * espacioEntrePjs * 2, tope.y + 0.2f), false);
         }
 
         yield return new WaitForSecondsRealtime(DelayInicio);
@@ -61,8 +62,10 @@ public class TorreDePuntos : MonoBehaviour {
                 luzTriunfo.transform.localPosition = Vector3.up * tamTorre.y;
             }
 
-            collider.size = SpriteTorre.size = tamTorre;
-            collider.offset = Vector2.up * SpriteTorre.size.y / 2;
+            if (SpriteTorre) {
+                collider.size = SpriteTorre.size = tamTorre;
+                collider.offset = Vector2.up * SpriteTorre.size.y / 2;
+            }
             if (Texto) {
                 Texto.text = puntosActual.ToString("0");
             }
