@@ -110,10 +110,10 @@ public class EscudoMultiflexBlink : EscudoMultiflex
     IEnumerator ProtegerCorut(Ataque a, float tiempoSuspendido, bool first)
     {
 
-        if (a.ShadowBrawler && Creador)
+        if (Creador && (a.ShadowBrawler || first))
         {
             Vector3 posOrig = Creador.Position;
-            var sbPos = CalcularPos(a.ShadowBrawler);
+            var sbPos = a.ShadowBrawler ? CalcularPos(a.ShadowBrawler) : posOrig;
             VfxBasico vfxAp = null;
 
             if (vfxAparecer)
