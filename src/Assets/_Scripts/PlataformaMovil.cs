@@ -5,6 +5,7 @@ public class PlataformaMovil : MonoBehaviour
 	private Rigidbody2D rigid, parentRigid;
 	private Vector3 puntoInicial, puntoFinalW;
 	private float tiempoMov = 0;
+	private bool configurada = false;
 	public Vector3 PuntoFinalWorld
 	{
 		get { return transform.TransformPoint(puntoFinal); }
@@ -27,6 +28,9 @@ public class PlataformaMovil : MonoBehaviour
 
     private void OnEnable()
     {
+        if (configurada)
+            return;
+        configurada = true;
         Set();
     }
 
