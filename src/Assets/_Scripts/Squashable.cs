@@ -68,9 +68,17 @@ public class Squashable : MonoBehaviour
         spriteObj.transform.SetParent(transform, true);
         spriteObj.transform.position = spritePos;
 
-        foreach (Transform T in transform)
+        Transform[] children = new Transform[transform.childCount];
+        for (int i = 0; i < children.Length; i++)
         {
-            T.parent = spriteObj.transform;
+            children[i] = transform.GetChild(i);
+        }
+        foreach (Transform T in children)
+        {
+            if (T != spriteObj.transform)
+            {
+                T.parent = spriteObj.transform;
+            }
         }
 
         SpriteRenderer squashSprite = GetComponent<SpriteRenderer>();
