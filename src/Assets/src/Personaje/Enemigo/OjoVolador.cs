@@ -468,11 +468,12 @@ public class OjoVolador : PersonajeGenerico
         {
             visor.Vigilar();
         }
-        if (visor.Distancia >= 0)
+        if (luz && visor.Distancia >= 0)
         {
             luz.Radio = visor.Distancia;
         }
-        luz.Angulo = visor.Apertura;
+        if (luz)
+            luz.Angulo = visor.Apertura;
     }
     public void AlRecibirAtaque(Ataque at)
     {
@@ -584,7 +585,8 @@ public class OjoVolador : PersonajeGenerico
 
     private void Mirar()
     {
-        luz.transform.rotation = visor.Rotacion * _rot90;
+        if (luz)
+            luz.transform.rotation = visor.Rotacion * _rot90;
         if (atacando)
         {
             if (velocidadMiraAlerta <= 0)
