@@ -83,6 +83,8 @@ public class ResultadosSinglePlayer : MonoBehaviour{
 		}
 
 		tiempoInicioNivel = Time.time;
+		cristales = 0;
+		stealthNivel = 0;
 	}
 
 	void OnDestroy(){
