@@ -38,7 +38,8 @@ public class SubmenuConfigControl : MenuGenerico{
 						titulo.text = (! string.IsNullOrEmpty(jugador.Skin.id)) ? jugador.Skin.NombreVisible.ToString() : jugador.Control.name;
 						titulo.color = (! string.IsNullOrEmpty(jugador.Skin.id)) ? jugador.Color : PaletasDeColores.Luz;
 					}
-					if(contenedorSkin && !skinChar){
+					if(contenedorSkin){
+						if(skinChar) Destroy(skinChar.gameObject);
 						skinChar = Instantiate(jugador.Skin.Animator, contenedorSkin);
 						skinChar.updateMode = AnimatorUpdateMode.UnscaledTime;
 						ShadowBrawlerAnimator sba = ConfiguracionShadowBrawlers.ShadowBrawlerDefault.GetComponent<ShadowBrawlerAnimator>();
