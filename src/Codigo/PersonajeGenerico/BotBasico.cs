@@ -725,10 +725,11 @@ public class BotBasico : PersonajeGenerico
                 UpdateAlerta();
         }
 
-        if (Visor.Distancia >= 0)
+        if (luz && Visor.Distancia >= 0)
             luz.Radio = Visor.Distancia;
 
-        luz.Angulo = Visor.Apertura;
+        if (luz)
+            luz.Angulo = Visor.Apertura;
     }
     private void UpdateAlerta()
     {
@@ -762,7 +763,7 @@ public class BotBasico : PersonajeGenerico
         else if (Atencion.Carga == 0 && Visor.Direccion != direccionVisionBase)
         {
             Visor.Direccion = direccionVisionBase;
-            luz.transform.rotation = Visor.Rotacion * _rot90;
+            if (luz) luz.transform.rotation = Visor.Rotacion * _rot90;
         }
     }
     private void UpdateTranquilo()
@@ -775,7 +776,7 @@ public class BotBasico : PersonajeGenerico
         if (!visor.Vigilar() && Atencion.Carga == 0 && Visor.Direccion != direccionVisionBase)
         {
             Visor.Direccion = direccionVisionBase;
-            luz.transform.rotation = Visor.Rotacion * _rot90;
+            if (luz) luz.transform.rotation = Visor.Rotacion * _rot90;
         }
     }
     private void DecidirCaminar()
@@ -799,7 +800,7 @@ public class BotBasico : PersonajeGenerico
             angulo = direccionVisionBase + CorreccionDireccionVision;
 
         Visor.Direccion = direccionVisionBase + angulo;
-        luz.transform.rotation = Visor.Rotacion * _rot90;
+        if (luz) luz.transform.rotation = Visor.Rotacion * _rot90;
     }
     public void AlVerAlgo(Visible visible)
     {
