@@ -78,18 +78,20 @@ public class DashMultiflex : HabilidadMovilidad
         LimitarInerciaDash();
         if(hyperDashVfxTrail || hyperDashVfxExplosion) {
             if(Creador.Velocidad.y >= umbralHyperDash) {
-                VfxBasico vfx = Instanciador.Instantiate(hyperDashVfxTrail, Creador.transform, Creador.Color);
-                vfx.transform.localRotation = Mivoro.QuaternionEuler(Creador.Velocidad);
-                vfx.StartCoroutine(Mivoro.EsperarFalseYEntonces(
-                    () => { 
-                        if(vfx && Creador) vfx.transform.localRotation = Mivoro.QuaternionEuler(Creador.Velocidad);
-                        return Creador && 
-                            Creador.Velocidad.y >= (hyperDashCortaEnVelCero ? 0 : umbralHyperDash); 
-                    }, 
-                    () => { if(vfx) Destroy(vfx.gameObject); }
-                ));
+                if(hyperDashVfxTrail) {
+                    VfxBasico vfx = Instanciador.Instantiate(hyperDashVfxTrail, Creador.transform, Creador.Color);
+                    vfx.transform.localRotation = Mivoro.QuaternionEuler(Creador.Velocidad);
+                    vfx.StartCoroutine(Mivoro.EsperarFalseYEntonces(
+                        () => { 
+                            if(vfx && Creador) vfx.transform.localRotation = Mivoro.QuaternionEuler(Creador.Velocidad);
+                            return Creador && 
+                                Creador.Velocidad.y >= (hyperDashCortaEnVelCero ? 0 : umbralHyperDash); 
+                        }, 
+                        () => { if(vfx) Destroy(vfx.gameObject); }
+                    ));
+                }
 
-                Instanciador.Instantiate(hyperDashVfxExplosion, Creador.Position, Mivoro.QuaternionEuler(Creador.Velocidad), Creador.Color);
+                if(hyperDashVfxExplosion) Instanciador.Instantiate(hyperDashVfxExplosion, Creador.Position, Mivoro.QuaternionEuler(Creador.Velocidad), Creador.Color);
             }
         }
 
