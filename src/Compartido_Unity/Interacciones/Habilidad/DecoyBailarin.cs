@@ -129,6 +129,7 @@ public class DecoyBailarin : MonoBehaviour, ITieneEquipo
     }
     private void OnDestroy() {
         Unsubscribe();
+        ShadowBrawler.AlReportarMuerte.RemoveListener(AlReportarMuerte);
     }
     private void Subscribe() {
         Atacab.AlRecibirAtaque.AddListener(AlRecibirAtaque);
