@@ -38,9 +38,15 @@ public static class ConfigInputRewiredPad
         }
 
         mapasParaConfig.Clear();
+        if(configui.Player == null)
+        {
+            menu.Notificacion = conectarPad;
+            return;
+        }
         foreach (JoystickMap map in configui.Player.controllers.maps.GetAllMaps<JoystickMap>())
         {
-            mapasParaConfig.Add(map.categoryId, map);
+            if(!mapasParaConfig.ContainsKey(map.categoryId))
+                mapasParaConfig.Add(map.categoryId, map);
         }
 
         if(basev)
