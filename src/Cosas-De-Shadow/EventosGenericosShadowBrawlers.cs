@@ -17,6 +17,10 @@ public class EventosGenericosShadowBrawlers : MonoBehaviour {
 		ShadowBrawler.AlReportarMuerte.AddListener(AlReportarMuerte);
 		ShadowBrawler.AlReportarCreacion.AddListener(AlReportarCreacion);
 	}
+	void OnDisable() {
+		ShadowBrawler.AlReportarMuerte.RemoveListener(AlReportarMuerte);
+		ShadowBrawler.AlReportarCreacion.RemoveListener(AlReportarCreacion);
+	}
 	public void EnviarDataBrawler() {
 		AlEnviarDataBrawler.Invoke(dataShadowBrawler);
 	}
