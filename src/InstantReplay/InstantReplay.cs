@@ -167,13 +167,13 @@ namespace InstantReplay
                 zoom = ZoomManager.Add(momento.foco ? new EstadoZoom(momento.zoom, momento.foco, momento.nombre, true)
                     : new EstadoZoom(momento.zoom, momento.posicion, momento.nombre, true));
 
-            float inicio = tiempos[desde - primerFrame], fin = tiempos[hasta - primerFrame], t = inicio;
-            while (!saltear && t <= fin)
+            float inicio = tiempos[desde - primerFrame], fin = tiempos[hasta - primerFrame], t = timeScaleDeReplay < 0f ? fin : inicio;
+            while (!saltear && t <= fin && t >= inicio)
             {
                 MostrarFrame(FrameEn(t));
                 yield return null;
                 if (!corutReplayPausa)
-                    t = Mathf.Max(inicio, t + Time.unscaledDeltaTime * timeScaleDeReplay);
+                    t += Time.unscaledDeltaTime * timeScaleDeReplay;
             }
 
             if (zoom != null)
