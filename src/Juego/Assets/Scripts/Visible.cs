@@ -72,6 +72,7 @@ public class Visible : MonoBehaviour {
     /// Se encarga de registrar la visibilidad en el momento que el componente se activa
     /// </summary>
     void OnEnable() {
+        actualizar = true;
         todos.Add(this);
     }
 
