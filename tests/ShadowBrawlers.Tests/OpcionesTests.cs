@@ -136,6 +136,11 @@ public class OpcionesTests
 		Assert.False(Object.FindObjectOfType<PostProcessingBehaviour>().enabled);
 		Assert.Equal(0, PlayerPrefs.GetInt("Graficos.PostProcessing", 1));
 		Elegir(graficos, "Post-processing");
+
+		// A screen left maximized, a mode the menu has no name for, opens as the first mode.
+		Screen.fullScreenMode = FullScreenMode.MaximizedWindow;
+		AbrirOpciones();
+		Assert.Equal("Fullscreen", Abrir<MenuGraficos>("Graphics").OpcionSeleccionada.DisplayValor);
 		Screen.fullScreenMode = FullScreenMode.FullScreenWindow;
 		Sala.Cerrar();
 	}

@@ -164,7 +164,7 @@ public class MenuGraficos : MenuGenerico
             if (valorPantallaCompleta == -1)
                 valorPantallaCompleta = Array.IndexOf(modosFullscreen, Screen.fullScreenMode);
 
-            if (valorPantallaCompleta == -1)
+            if (valorPantallaCompleta < 0 || valorPantallaCompleta >= CantFullscreens)
                 valorPantallaCompleta = 0;
 
 
