@@ -612,7 +612,7 @@ public class Partida : MonoBehaviour
         Jugador jugador;
         if (color == -1)
         {
-            if(ModoDeJuego != null && ModoDeJuego.Equipos == DescriptorModoJuego.ModoEquipos.DosEquipos)
+            if(ModoDeJuego != null && ModoDeJuego.Equipos == DescriptorModoJuego.ModoEquipos.DosEquipos && Jugador.Count >= 2)
             {
                 if(Jugador.Count == 2)
                 {
