@@ -265,6 +265,14 @@ public class Pelota : MonoBehaviour
 			}
 			yield return null;
 		}
+		if (cargando)
+		{
+			cargando = false;
+			if ((bool)iconoCarga)
+			{
+				iconoCarga.Visible = false;
+			}
+		}
 	}
 
 	public float tiempoCargaFalsa = 0.25f;
