@@ -86,7 +86,7 @@ public class Controles : MonoBehaviour
 		else
 		{
 			UnityAction<List<ControlGenerico>, GameObject> luego = (Todos, objeto) => {
-				Todos.Add(control);
+				if (!Todos.Contains(control)) Todos.Add(control);
 				control.transform.parent = Q.transform;
 			};
 			AlInicializarControles.AddListener(luego);
