@@ -124,14 +124,24 @@ public class MenuPausa : MenuGenerico
         if (restart) restart.Iniciar(Partida.Restart);
         if (menu) menu.Iniciar(Menu);
 
-        ControlEventos.AlIzquierda.AddListener(() => JoinSel(-1));
-        ControlEventos.AlDerecha.AddListener(() => JoinSel(1));
+        ControlEventos.AlIzquierda.AddListener(JoinIzquierda);
+        ControlEventos.AlDerecha.AddListener(JoinDerecha);
 
         StartCoroutine(ListenerPausa());
     }
     void OnDestroy()
     {
         Transicion.AlFadeOut.RemoveListener(AlFadeOut);
+        ControlEventos.AlIzquierda.RemoveListener(JoinIzquierda);
+        ControlEventos.AlDerecha.RemoveListener(JoinDerecha);
+    }
+    private void JoinIzquierda()
+    {
+        JoinSel(-1);
+    }
+    private void JoinDerecha()
+    {
+        JoinSel(1);
     }
     void AlFadeOut()
     {
@@ -385,7 +395,7 @@ public class MenuPausa : MenuGenerico
     // volver || pausa
     System.Collections.IEnumerator ListenerPausa()
     {
-        while (PausaHabilitada)
+        while (pausaHabilitada)
         {
             if (pausado)
             {
