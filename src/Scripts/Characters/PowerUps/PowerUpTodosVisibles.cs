@@ -91,7 +91,7 @@ public class PowerUpTodosVisibles : PowerUp
         {
             foreach (var j in Jugador.Todes)
             {
-                if (j.Equipo != jug.Equipo)
+                if (ignoraEquipos ? j != jug : j.Equipo != jug.Equipo)
                 {
                     var vfxReveal = Instanciador.Instantiate(vfxRevealPrefab, sb.Position, Quaternion.identity, jug.Color);
                     vfxReveal.StartCoroutine(VfxPerseguirJugador(j, this, vfxReveal, velocidad));
