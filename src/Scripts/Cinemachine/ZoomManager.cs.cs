@@ -99,8 +99,7 @@ public class EstadoZoom
         comenzoConObjetoFoco = ObjetivoFoco;
         PosicionFoco = _posicionFoco;
         CurvaEntrada = _curvaEntrada; if (CurvaEntrada == null) CurvaEntrada = ZoomManager.Default.curvaEntrada;
-        CurvaSalida = _curvaSalida; if (CurvaSalida == null) CurvaEntrada = ZoomManager.Default.curvaEntrada;
-        CurvaSalida = _curvaSalida;
+        CurvaSalida = _curvaSalida; if (CurvaSalida == null) CurvaSalida = ZoomManager.Default.curvaEntrada;
         tInicial = _unscaledTime ? Time.unscaledTime : Time.time;
     }
     // EstadoZoom(float, Vector3)
