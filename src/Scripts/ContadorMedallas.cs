@@ -209,6 +209,7 @@ public class Contador
         if (vinculos.ContainsKey(ev) && vinculos[ev] != null)
         {
             ev.RemoveListener(vinculos[ev]);
+            vinculos.Remove(ev);
         }
         else
         {
