@@ -222,11 +222,12 @@ public class MenuPuntaje : MonoBehaviour
             yield return null;
         }
         ShadowBrawler.AlReportarCreacion.RemoveListener(AgregarEscudo);
+        ShadowBrawler.AlReportarMuerte.RemoveListener(AlReportarMuerteDuelo);
 
         if (lluviaParaApagar)
         {
             lluviaParaApagar.Stop();
-            animacionDueloIntro.Stop();
+            if (animacionDueloIntro) animacionDueloIntro.Stop();
         }
         ManagerDeMusica.Stop();
 
@@ -373,7 +374,7 @@ public class MenuPuntaje : MonoBehaviour
                 {
                     if (torre.Finalizado && torre.Jugadores[0].Puntos == mayorPuntajeGanador)
                     {
-                        Luz.enabled = false;
+                        if (Luz) Luz.enabled = false;
                         if (!hayEmpate)
                         {
                             torre.Ganar();
