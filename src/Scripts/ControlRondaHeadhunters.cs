@@ -76,6 +76,10 @@ public class ControlRondaHeadhunters : ControlRonda
 
     void AlFadeOut()
     {
+        Transicion.AlFadeOut.RemoveListener(AlFadeOut);
+        ShadowBrawler.AlReportarCreacion.RemoveListener(AlReportarCreaPersonaje);
+        ShadowBrawler.AlReportarCreacion.RemoveListener(AlReportarCreacionParaColorear);
+        ShadowBrawler.AlReportarMuerte.RemoveListener(AlReportarMuerte);
         Destroy(gameObject);
     }
     public override void ReiniciarConfig()
