@@ -117,6 +117,8 @@ public class EscenaPrecombate : MonoBehaviour
 	void OnDestroy()
 	{
 		Transicion.AlFadeIn.RemoveListener(AlFadeIn);
+		ShadowBrawler.AlReportarMuerte.RemoveListener(AlReportarMuerte);
+		ShadowBrawler.AlReportarCreacion.RemoveListener(AlCrearPersonaje);
 	}
 
 	private void AlFadeIn()
