@@ -83,9 +83,11 @@ public static class Traductor {
 				var paqueteIdioma =
 					ScriptableObject.CreateInstance<PaqueteIdioma>();
 				JsonUtility.FromJsonOverwrite(json, paqueteIdioma);
-				if (keys.Contains(paqueteIdioma.id))
+				if (keys.Contains(paqueteIdioma.id)) {
 					Debug.LogError("paqueteIdioma.id duplicado ("
 						+ paqueteIdioma.id + ")");
+					continue;
+				}
 				keys.Add(paqueteIdioma.id);
 				paquetesIdiomas.Add(paqueteIdioma.id, paqueteIdioma);
 			}
