@@ -214,6 +214,11 @@ public class Transicion : MonoBehaviour
         SceneManager.sceneLoaded += AlCargarEscena;
     }
 
+    void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= AlCargarEscena;
+    }
+
     [ContextMenu("FadeIn")]
     void FadeInManual()
     {
@@ -276,7 +281,10 @@ public class Transicion : MonoBehaviour
 			}
             else if (!pointIn && barridaGeneral)
             {
-				barridaApuntada.gameObject.SetActive(false);
+				if (barridaApuntada)
+				{
+					barridaApuntada.gameObject.SetActive(false);
+				}
 
 				barridaGeneral.gameObject.SetActive(true);
                 barridaGeneral.Play(inState);
@@ -362,7 +370,10 @@ public class Transicion : MonoBehaviour
                 }
                 else if (!pointOut && barridaGeneral)
                 {
-                    barridaApuntada.gameObject.SetActive(false);
+                    if (barridaApuntada)
+                    {
+                        barridaApuntada.gameObject.SetActive(false);
+                    }
 
                     barridaGeneral.gameObject.SetActive(true);
                     barridaGeneral.Play(outState);
@@ -406,8 +417,14 @@ public class Transicion : MonoBehaviour
             {
                 luzTapaTodo.enabled = false;
 
-				barridaApuntada.gameObject.SetActive(false);
-				barridaGeneral.gameObject.SetActive(false);
+				if (barridaApuntada)
+				{
+					barridaApuntada.gameObject.SetActive(false);
+				}
+				if (barridaGeneral)
+				{
+					barridaGeneral.gameObject.SetActive(false);
+				}
 			}
 
             pointIn = false;
