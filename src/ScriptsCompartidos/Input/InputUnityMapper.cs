@@ -59,13 +59,13 @@ public class InputUnityMapper : ControlGenerico
     public override bool Saltar { get { if (admitido) return Input.GetButtonDown("J" + Index + BotonSaltar); return false; } }
     public override bool Aceptar { get { if (admitido) return Input.GetButtonDown("J" + Index + BotonAceptar) || (!string.IsNullOrEmpty(BotonAceptarAlt) && Input.GetButtonDown("J" + Index + BotonAceptarAlt)); return false; } }
     public override bool Pausa { get { if (admitido) return Input.GetButtonDown("J" + Index + BotonPausa) || (!string.IsNullOrEmpty(BotonPausaAlt) && Input.GetButtonDown("J" + Index + BotonPausaAlt)); return false; } }
-    public override bool SaltarReleased { get { if (admitido) return !Input.GetButton("J" + Index + BotonSaltar); return false; } }
+    public override bool SaltarReleased { get { if (admitido) return !Input.GetButton("J" + Index + BotonSaltar); return true; } }
     public override bool Camuflar { get { if (admitido) return Input.GetButtonDown("J" + Index + BotonCamuflar); return false; } }
-    public override bool CamuflarReleased { get { if (admitido) return !Input.GetButton("J" + Index + BotonCamuflar); return false; } }
+    public override bool CamuflarReleased { get { if (admitido) return !Input.GetButton("J" + Index + BotonCamuflar); return true; } }
     public override bool Dashear { get { if (admitido) return Input.GetButtonDown("J" + Index + BotonDashear); return false; } }
-    public override bool DashearReleased { get { if (admitido) return !Input.GetButton("J" + Index + BotonDashear); return false; } }
+    public override bool DashearReleased { get { if (admitido) return !Input.GetButton("J" + Index + BotonDashear); return true; } }
     public override bool Atacar { get { if (admitido) return Input.GetButtonDown("J" + Index + BotonAtacar); return false; } }
-    public override bool AtacarReleased { get { if (admitido) return !Input.GetButton("J" + Index + BotonAtacar); return false; } }
+    public override bool AtacarReleased { get { if (admitido) return !Input.GetButton("J" + Index + BotonAtacar); return true; } }
     public override bool Escudar { get { if (admitido) return Input.GetButtonDown("J" + Index + BotonEscudar); return false; } }
     public override bool Start { get { if (admitido) return Input.GetButtonDown("J" + Index + BotonStart); return false; } }
     public override bool Bailar { get { if (admitido) return Input.GetButton("J" + Index + BotonBailar); return false; } }
