@@ -42,7 +42,17 @@ public class CloneSpriteGrafic : MonoBehaviour, InstantReplay.IInstantReplayKeep
     private void Awake()
     {
         if (instantReplayAutoEnabled)
-            InstantReplay.InstantReplay.AlIniciarReplay.AddListener((InstantReplay.InstantReplay ir) => enabled = true);
+            InstantReplay.InstantReplay.AlIniciarReplay.AddListener(AlIniciarReplay);
+    }
+
+    private void AlIniciarReplay(InstantReplay.InstantReplay ir)
+    {
+        enabled = true;
+    }
+
+    private void OnDestroy()
+    {
+        InstantReplay.InstantReplay.AlIniciarReplay.RemoveListener(AlIniciarReplay);
     }
 
     void LateUpdate()
