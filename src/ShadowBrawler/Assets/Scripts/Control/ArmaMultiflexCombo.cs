@@ -16,7 +16,7 @@ public class ArmaMultiflexCombo : ArmaMultiflex {
 	public override bool Disponible { get {
 			if (enfriamientoComboDiferente && cooldownDeComboSiSeCae && 
 				(Time.time > (ultimoAtaque + tiempoReinicioCombo)) &&
-				(Time.time < ultimoAtaque + enfriamientoCombo))
+				(Time.time < ultimoAtaque + tiempoReinicioCombo + enfriamientoCombo))
 				return false;
 			if (enEnfriamiento != null && enEnfriamiento.Eliminar)
 				enEnfriamiento = null;
