@@ -254,7 +254,7 @@ public class GloBot : PersonajeGenerico
 			{
 				if (rayHits[0].distance > 0)
 				{
-					transform.Translate(Direccion * (rayHits[0].distance - grosorPielRebote));
+					transform.Translate(Direccion * (rayHits[0].distance - grosorPielRebote), Space.World);
 					Direccion = Vector2.Reflect(Direccion, rayHits[0].normal);
 					AudioPool.Play(audioChocaPared);
 				}
@@ -262,12 +262,12 @@ public class GloBot : PersonajeGenerico
 				{
 					var distance = collider.Distance(rayHits[0].collider);
 					Direccion = Vector2.Reflect(Direccion, distance.normal);
-					transform.Translate(distance.normal * distance.distance + Direccion * grosorPielRebote);
+					transform.Translate(distance.normal * distance.distance + Direccion * grosorPielRebote, Space.World);
 				}
 			}
 			else
 			{
-				transform.Translate(Direccion * speed * Time.deltaTime);
+				transform.Translate(Direccion * speed * Time.deltaTime, Space.World);
 			}
 		}
 		if (Peligroso)
