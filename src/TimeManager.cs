@@ -232,7 +232,7 @@ public class EstadoTiempo
     public EstadoTiempo(float timeScale, string identificador, float duracion) : this(timeScale, identificador, duracion, true, false, false, tiempoGradualDefault, tiempoGradualDefault, curvaDefault, curvaDefault) { }
     public EstadoTiempo(float timeScale, string identificador, float duracion, bool unscaledTime) : this(timeScale, identificador, duracion, unscaledTime, false, false, tiempoGradualDefault, tiempoGradualDefault, curvaDefault, curvaDefault) { }
 
-    public EstadoTiempo(float timeScale, string identificador, float duracion, bool unscaledTime, float tiempoGradualEntrada, float tiempoGradualSalida) : this(timeScale, identificador, duracion, unscaledTime, false, false, tiempoGradualEntrada, tiempoGradualSalida, curvaDefault, curvaDefault) { }
+    public EstadoTiempo(float timeScale, string identificador, float duracion, bool unscaledTime, float tiempoGradualEntrada, float tiempoGradualSalida) : this(timeScale, identificador, duracion, unscaledTime, true, true, tiempoGradualEntrada, tiempoGradualSalida, curvaDefault, curvaDefault) { }
     public EstadoTiempo(float timeScale, string identificador, float duracion, bool unscaledTime, bool entradaGradual, bool salidaGradual) : this(timeScale, identificador, duracion, unscaledTime, entradaGradual, salidaGradual, tiempoGradualDefault, tiempoGradualDefault, curvaDefault, curvaDefault) { }
     public EstadoTiempo(float _timescale, string _identificador, float _duracion, bool _unscaledTime, bool _entradaGradual, bool _salidaGradual, float _tiempoGradualEntrada, float _tiempoGradualSalida, AnimationCurve _curvaEntrada, AnimationCurve _curvaSalida)
     {
