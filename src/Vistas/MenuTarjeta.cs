@@ -18,6 +18,7 @@ public class MenuTarjeta : MonoBehaviour
 
     private GameObject contenido;
     private bool configuracion;
+    private Vector3? destinoEntrada;
 
     public GameObject Contenido
     {
@@ -63,6 +64,7 @@ public class MenuTarjeta : MonoBehaviour
     {
         gameObject.SetActive(true);
         Contenido = contenidoNuevo;
+        StopAllCoroutines();
         StartCoroutine(Entrar(derecha));
     }
 
@@ -70,13 +72,15 @@ public class MenuTarjeta : MonoBehaviour
     {
         gameObject.SetActive(true);
         Sprite = sprite;
+        StopAllCoroutines();
         StartCoroutine(Entrar(derecha));
     }
 
     // Entra deslizandose desde el lado hacia el que se avanzo.
     IEnumerator Entrar(bool derecha)
     {
-        Vector3 destino = transform.localPosition;
+        Vector3 destino = destinoEntrada ?? transform.localPosition;
+        destinoEntrada = destino;
         Vector3 inicio = destino + Vector3.right * (derecha ? distanciaEntrada : -distanciaEntrada);
         for (float t = 0; t < duracionEntrada; t += Time.unscaledDeltaTime)
         {
@@ -84,6 +88,7 @@ public class MenuTarjeta : MonoBehaviour
             yield return null;
         }
         transform.localPosition = destino;
+        destinoEntrada = null;
         AlTerminarIn.Invoke();
     }
 }
