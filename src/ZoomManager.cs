@@ -130,8 +130,8 @@ public class ZoomManager : MonoBehaviour
         float sizey = cam.orthographicSize;
         float sizex = cam.aspect * sizey;
 
-        pos.x = Mathf.Clamp(pos.x, -camera2DSizeOrig.x + sizex, camera2DSizeOrig.x - sizex);
-        pos.y = Mathf.Clamp(pos.y, -camera2DSizeOrig.y + sizey, camera2DSizeOrig.y - sizey);
+        pos.x = Mathf.Clamp(pos.x, cameraPosOrig.x - camera2DSizeOrig.x + sizex, cameraPosOrig.x + camera2DSizeOrig.x - sizex);
+        pos.y = Mathf.Clamp(pos.y, cameraPosOrig.y - camera2DSizeOrig.y + sizey, cameraPosOrig.y + camera2DSizeOrig.y - sizey);
 
         return new Vector3(pos.x, pos.y, cameraParent.position.z);
     }
