@@ -188,6 +188,10 @@ public class ControlRondaPortaluz : ControlRonda
 	void AlFadeOut()
 	{
 		ShadowBrawler.AlReportarCreacion.RemoveListener(AlReportarCreacion);
+		ShadowBrawler.AlReportarMuerte.RemoveListener(this.AlReportarMuerte);
+		ControlRonda.AlInstanciarCapsulaSkin.RemoveListener(HayCapsulaSkin);
+		ControlRonda.AlInstanciarCampana.RemoveListener(HayCampana);
+		Transicion.AlFadeOut.RemoveListener(AlFadeOut);
 		Destroy(gameObject);
 	}
 
@@ -214,9 +218,9 @@ public class ControlRondaPortaluz : ControlRonda
 	Jugador jugadorQueAgarroSkin = null;
     void AlAparecerNuevoSkin(ShadowBrawler sb)
     {
-		ShadowBrawler.AlReportarCreacion.RemoveListener(AlAparecerNuevoSkin);
         if (sb.Jugador == jugadorQueAgarroSkin)
         {
+			ShadowBrawler.AlReportarCreacion.RemoveListener(AlAparecerNuevoSkin);
 			var att = new GameObject("dummy att").AddComponent<Ataque>();
 			att.ShadowBrawler = sb;
 			AlLuzSerAtacada(att);
