@@ -173,10 +173,12 @@ public class ControlRondaSinglePlayer : MonoBehaviour
 				++teammatesNoDead;
 
 		if (teammatesNoDead <= 0)
+		{
 			MenuPausa.PausaHabilitada = false;
 
-		ResultadosSinglePlayer.newestInstance.FailLevel(this);
-		AlMorirSinglePlayer.Invoke();
+			ResultadosSinglePlayer.newestInstance.FailLevel(this);
+			AlMorirSinglePlayer.Invoke();
+		}
 	}
 
 	void AlFadeIn()
