@@ -190,6 +190,8 @@ public class ControlRondaMataMata : ControlRonda
     private void AlFadeOut()
     {
         ShadowBrawler.AlReportarCreacion.RemoveListener(AlReportarCreacion);
+        ShadowBrawler.AlReportarMuerte.RemoveListener(AlReportarMuerte);
+        Transicion.AlFadeOut.RemoveListener(AlFadeOut);
         Destroy(gameObject);
     }
 
