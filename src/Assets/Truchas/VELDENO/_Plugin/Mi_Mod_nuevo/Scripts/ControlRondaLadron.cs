@@ -176,6 +176,8 @@ public class ControlRondaLadron : ControlRonda {
 			Transicion.AlFadeIn.AddListener(AlFadeIn);
 			if(LucesApagadas) Partida.ApagarLucesAlCargar();
 		}else {
+			ShadowBrawler.AlReportarMuerte.RemoveListener(AlReportarMuerte);
+			ShadowBrawler.AlReportarCreacion.RemoveListener(IniciarBrawler);
 			Destroy(gameObject);
 		}
 	}
