@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs 11 and 12: the ranged and special weapons, the shield, the dash and the decoy.
+// The ranged and special weapons, the shield, the dash and the decoy.
 [Collection("Juego")]
 public class ArmasTests
 {

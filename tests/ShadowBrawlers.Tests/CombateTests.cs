@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 
-// Job 10: melee combat and death in the join room.
+// Melee combat and death in the join room.
 [Collection("Juego")]
 public class CombateTests
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Replay = InstantReplay.InstantReplay;
 
-// Job 29, the developer tools that DebugerMaster keeps across the game: F2's collider overlay, F3's full replay,
+// The developer tools that DebugerMaster keeps across the game: F2's collider overlay, F3's full replay,
 // F5's bell and crystals brought to the player in a single-player level.
 [Collection("Juego")]
 public class DepuracionTests

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs 19 and 20: the world bell, the skin capsule, the unlocks at match end and the achievements Steam keeps.
+// The world bell, the skin capsule, the unlocks at match end and the achievements Steam keeps.
 // Each test starts on a fresh Steam file and leaves the locks, the stats and Steam as it found them.
 [Collection("Juego")]
 public class DesbloqueosTests : IDisposable

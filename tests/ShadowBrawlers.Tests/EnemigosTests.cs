@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Job 17: the enemies of the single-player levels.
+// The enemies of the single-player levels.
 [Collection("Juego")]
 public class EnemigosTests : IDisposable
 {
@@ -30,7 +30,7 @@ public class EnemigosTests : IDisposable
 		Escenas.Esperar(0.5f);
 		Assert.Equal(1, guardia.Atencion.Nivel);
 		Assert.Equal(ConfiguracionShadowBrawlers.ColorAtentoEnemigos, guardia.GetComponentInChildren<Luz2D>().color);
-		// It readies its bow and shoots (the arrow flies on its own: the mend of its parent).
+		// It readies its bow and shoots (the arrow flies on its own).
 		Solo.EsperarHasta(() => Object.FindObjectOfType<Flecha>(), 1f);
 		Assert.Null(Object.FindObjectOfType<Flecha>().transform.parent);
 		Escenas.Esperar(0.5f);
@@ -98,7 +98,7 @@ public class EnemigosTests : IDisposable
 		Assert.Equal(b.Jugador, ataque.jugador);
 		Assert.Equal((Color)b.Color, glo.GetComponentInChildren<ColorAgrupado>().Color);
 
-		// Going right, struck from the right: it goes left, and its attack with it (the mend: the new direction).
+		// Going right, struck from the right: it goes left, and its attack with it.
 		Escenas.Esperar(0.5f);
 		Assert.Equal(Vector2.right, glo.Direccion);
 		b.transform.position = glo.transform.position + Vector3.right * 0.6f;
@@ -129,7 +129,7 @@ public class EnemigosTests : IDisposable
 		b.transform.position = new Vector3(-8f, -2.15f, 0f);
 		ojo.transform.position = b.transform.position + Vector3.right * 0.6f;
 		ojo.AlVerAlgo(b.GetComponent<Visible>());
-		// 0.6 away is farther than its range of 0.45 (the mend: the squared distance against the squared range).
+		// 0.6 away is farther than its range of 0.45.
 		Assert.False(ojo.CercaDeInteres);
 		ojo.transform.position = b.transform.position + Vector3.right * 0.4f;
 		Assert.True(ojo.CercaDeInteres);

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job 6 and the rounds it rests on (job 5): Headhunters' scoring by team and the end of a round.
+// Headhunters' scoring by team and the end of a round.
 [Collection("Juego")]
 public class HeadhuntersTests
 {

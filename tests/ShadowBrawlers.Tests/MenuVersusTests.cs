@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job 3: the versus set-up, played with the keyboard as on the title.
+// The versus set-up, played with the keyboard as on the title.
 [Collection("Juego")]
 public class MenuVersusTests
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs 7, 8 and 9: MataMata, Ladrón and Portaluz played on the host's levels, and the rules they rest on.
+// MataMata, Ladrón and Portaluz played on the host's levels, and the rules they rest on.
 [Collection("Juego")]
 public class ModosTests
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job 13: in the join room the keyboard's brawler runs, jumps, lands, grabs a wall and drops through the platform.
+// In the join room the keyboard's brawler runs, jumps, lands, grabs a wall and drops through the platform.
 [Collection("Juego")]
 public class MovimientoTests
 {

@@ -5,7 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job 15: the items of the rounds, weapons and power-ups, the collectables' locks, the ball.
+// The items of the rounds, weapons and power-ups, the collectables' locks, the ball.
 [Collection("Juego")]
 public class ObjetosTests
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job 21, the pause: resume, restart, the title, the options, joining from the pause, the auto-pause of a lost pad.
+// The pause: resume, restart, the title, the options, joining from the pause, the auto-pause of a lost pad.
 [Collection("Juego")]
 public class PausaTests
 {
@@ -163,7 +163,7 @@ public class PausaTests
 		Escenas.Frames(1);
 	}
 
-	// A mode of two teams: the mend of Partida.JoinJugadorDefault.
+	// A mode of two teams.
 	class RondaDosEquipos : ControlRonda
 	{
 		public override DescriptorModoJuego.ModoEquipos Equipos => DescriptorModoJuego.ModoEquipos.DosEquipos;

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 4, the warm-up: labelled brawlers that come back when they die, the bell, and the "disable warm-up?" question.
+// The warm-up: labelled brawlers that come back when they die, the bell, and the "disable warm-up?" question.
 [Collection("Juego")]
 public class PrecombateTests
 {

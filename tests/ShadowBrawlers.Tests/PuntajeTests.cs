@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job 5, the end of a match: the scoreboard, the next round, the duel, the results and the rematch.
+// The end of a match: the scoreboard, the next round, the duel, the results and the rematch.
 [Collection("Juego")]
 public class PuntajeTests
 {

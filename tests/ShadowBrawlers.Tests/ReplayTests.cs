@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Replay = InstantReplay.InstantReplay;
 
-// Job 22, the instant replay: a round's kill marked and played again at its end, the replay menu's skip, slow and
+// The instant replay: a round's kill marked and played again at its end, the replay menu's skip, slow and
 // rewind.
 [Collection("Juego")]
 public class ReplayTests

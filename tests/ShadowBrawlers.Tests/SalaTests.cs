@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job 4, the join room: join, choose, ready, start.
+// The join room: join, choose, ready, start.
 [Collection("Juego")]
 public class SalaTests
 {

@@ -63,7 +63,7 @@ static class Solo
 	}
 }
 
-// Job 18: the single-player campaign.
+// The single-player campaign.
 [Collection("Juego")]
 public class SoloTests : IDisposable
 {
@@ -122,7 +122,7 @@ public class SoloTests : IDisposable
 		Assert.Equal(0, ModoSinglePlayer.EscenaActual);
 		ModoSinglePlayer.EscenaActual = -1;
 		Assert.Equal(2, ModoSinglePlayer.EscenaActual);
-		// The scene list wraps an index past either end (the mend: the wrapped index picks the level).
+		// The scene list wraps an index past either end.
 		Assert.Equal(Recursos.NivelTutorial, Recursos.Lista.GetEscenaSinglePlayer(3).nivel);
 		Assert.Equal(Recursos.NivelTemplo, Recursos.Lista.GetEscenaSinglePlayer(-1).nivel);
 	}

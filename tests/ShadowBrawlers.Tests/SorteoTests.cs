@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job 28, the raffle: the participants come from the sign-up script's replacement (stubs/Sorteo/servidor.py),
+// The raffle: the participants come from the sign-up script's replacement (stubs/Sorteo/servidor.py),
 // started here on a free local port that SHADOWBRAWLERS_WEB points the game's requests at.
 [Collection("Juego")]
 public class SorteoTests

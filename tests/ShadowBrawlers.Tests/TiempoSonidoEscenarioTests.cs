@@ -4,7 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs 25, 26 and 27: time and camera, sounds and music, effects and stage pieces.
+// Time and camera, sounds and music, effects and stage pieces.
 [Collection("Juego")]
 public class TiempoSonidoEscenarioTests
 {

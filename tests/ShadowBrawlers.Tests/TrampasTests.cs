@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 16: the levels' traps.
+// The levels' traps.
 [Collection("Juego")]
 public class TrampasTests
 {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 14: camouflage, the levels' lamp and who is seen, aim assist.
+// Camouflage, the levels' lamp and who is seen, aim assist.
 [Collection("Juego")]
 public class VisibilidadTests
 {
