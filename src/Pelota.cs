@@ -87,16 +87,16 @@ public class Pelota : MonoBehaviour
 		iconoCarga.Visible = false;
 		rigid = GetComponent<Rigidbody2D>();
 		spriteRenderer = GetComponent<SpriteRenderer>();
-		if ((bool)SpriteSuelto)
+		if (SpriteSuelto)
 		{
 			spriteRenderer.sprite = SpriteSuelto;
 		}
-		if ((bool)MaterialSuelto)
+		if (MaterialSuelto)
 		{
 			spriteRenderer.sharedMaterial = MaterialSuelto;
 		}
 		partSys = GetComponent<ParticleSystem>();
-		if ((bool)partSys)
+		if (partSys)
 		{
 			partSysMain = partSys.main;
 			partSysEmisor = partSys.emission;
@@ -105,7 +105,7 @@ public class Pelota : MonoBehaviour
 			emisorOverDistance = partSysEmisor.rateOverDistanceMultiplier;
 			partSysEmisor.rateOverTimeMultiplier = 0f;
 		}
-		if ((bool)rigid)
+		if (rigid)
 		{
 			rigidDinamico = !rigid.isKinematic;
 		}
@@ -129,7 +129,7 @@ public class Pelota : MonoBehaviour
 		{
 			Soltar();
 		}
-		if ((bool)rigid)
+		if (rigid)
 		{
 			rigid.simulated = false;
 		}
@@ -137,7 +137,7 @@ public class Pelota : MonoBehaviour
 
 	private void OnEnable()
 	{
-		if ((bool)rigid)
+		if (rigid)
 		{
 			rigid.simulated = true;
 			rigid.velocity = Vector3.zero;
@@ -158,7 +158,7 @@ public class Pelota : MonoBehaviour
 
 	private void LateUpdate()
 	{
-		if ((bool)Portador)
+		if (Portador)
 		{
 			if (lerpPosicion < 1f)
 			{
@@ -170,15 +170,15 @@ public class Pelota : MonoBehaviour
 				base.transform.position = Portador.Position;
 			}
 			Color c = (Portador.Blanco ? PaletasDeColores.Luz : PaletasDeColores.Oscuridad);
-			if ((bool)Portador.visibleColoreado)
+			if (Portador.visibleColoreado)
 			{
 				c = Portador.Color;
 			}
-			if ((bool)spriteRenderer)
+			if (spriteRenderer)
 			{
 				spriteRenderer.color = c;
 			}
-			if ((bool)partSys)
+			if (partSys)
 			{
 				partSysMain.startColor = new ParticleSystem.MinMaxGradient(c);
 			}
@@ -191,7 +191,7 @@ public class Pelota : MonoBehaviour
 
 	private void Update()
 	{
-		if ((bool)Portador && Arrojable && (bool)Portador.Control && Portador.Control.Atacar)
+		if (Portador && Arrojable && Portador.Control && Portador.Control.Atacar)
 		{
 			StartCoroutine(CargandoLanzamiento(Portador));
 		}
@@ -202,9 +202,9 @@ public class Pelota : MonoBehaviour
 		carga = 0f;
 		cargando = true;
 		yield return null;
-		if ((bool)Portador)
+		if (Portador)
 		{
-			if ((bool)iconoCarga)
+			if (iconoCarga)
 			{
 				iconoCarga.Visible = true;
 				iconoCarga.Color = Portador.Color;
@@ -215,7 +215,7 @@ public class Pelota : MonoBehaviour
 				Portador.movimientoDesactivado += estadoTengoBocha;
 			}
 		}
-		while ((bool)Portador)
+		while (Portador)
 		{
 			if (RealentizaCaida > 0f && !Portador.HaySuelo)
 			{
@@ -224,20 +224,20 @@ public class Pelota : MonoBehaviour
 			if (carga <= TiempoCargaLanzamiento)
 			{
 				carga += Time.deltaTime;
-				if ((bool)iconoCarga)
+				if (iconoCarga)
 				{
 					iconoCarga.Carga = carga / TiempoCargaLanzamiento;
 				}
-				if (carga >= TiempoCargaLanzamiento && (bool)vfxCargaLanzamiento)
+				if (carga >= TiempoCargaLanzamiento && vfxCargaLanzamiento)
 				{
 					Instanciador.Instantiate(vfxCargaLanzamiento, base.transform.position, vfxCargaLanzamiento.transform.rotation, Portador.Color);
 				}
 			}
-			if ((bool)iconoCarga)
+			if (iconoCarga)
 			{
 				iconoCarga.transform.right = Portador.DireccionAccion;
 			}
-			if ((bool)Portador.Control && Portador.Control.AtacarReleased)
+			if (Portador.Control && Portador.Control.AtacarReleased)
 			{
 				Portador.visibleInvertido -= estadoTengoBocha;
 				if (desactivaMovimiento)
@@ -247,11 +247,11 @@ public class Pelota : MonoBehaviour
 				cargando = false;
 				if (carga >= TiempoCargaLanzamiento)
 				{
-					if ((bool)rigid)
+					if (rigid)
 					{
 						rigid.velocity = Portador.DireccionAccion * VelocidadMatado;
 					}
-					if ((bool)iconoCarga)
+					if (iconoCarga)
 					{
 						iconoCarga.Visible = false;
 					}
@@ -268,7 +268,7 @@ public class Pelota : MonoBehaviour
 		if (cargando)
 		{
 			cargando = false;
-			if ((bool)iconoCarga)
+			if (iconoCarga)
 			{
 				iconoCarga.Visible = false;
 			}
@@ -284,7 +284,7 @@ public class Pelota : MonoBehaviour
 		if (muerto == Portador)
 		{
 			Soltar();
-			if ((bool)rigid)
+			if (rigid)
 			{
 				rigid.velocity = at.Direccion * VelocidadMatado;
 			}
@@ -293,7 +293,7 @@ public class Pelota : MonoBehaviour
 
 	private System.Collections.IEnumerator fingirCarga(float tiempo, float c)
 	{
-		if ((bool)iconoCarga)
+		if (iconoCarga)
 		{
 			float t = 0f;
 			float carga = c;
@@ -313,19 +313,19 @@ public class Pelota : MonoBehaviour
 
 	public void Soltar()
 	{
-		if ((bool)rigid)
+		if (rigid)
 		{
 			rigid.simulated = true;
 		}
-		if ((bool)Portador)
+		if (Portador)
 		{
 			StartCoroutine(ChanguiVolverAgarrar(Portador));
 		}
-		if ((bool)SpriteSuelto)
+		if (SpriteSuelto)
 		{
 			spriteRenderer.sprite = SpriteSuelto;
 		}
-		if ((bool)MaterialSuelto)
+		if (MaterialSuelto)
 		{
 			spriteRenderer.sharedMaterial = MaterialSuelto;
 		}
@@ -338,7 +338,7 @@ public class Pelota : MonoBehaviour
 			estadoTengoBocha.Interrumpido = true;
 			estadoTengoBocha = null;
 		}
-		if ((bool)partSys)
+		if (partSys)
 		{
 			partSysMain.startColor = colorSuelto;
 			partSysEmisor.rateOverTimeMultiplier = 0f;
@@ -356,12 +356,12 @@ public class Pelota : MonoBehaviour
 		{
 			return;
 		}
-		agarrado = (bool)(Portador = gp);
-		if ((bool)SpriteAgarrado)
+		agarrado = (Portador = gp);
+		if (SpriteAgarrado)
 		{
 			spriteRenderer.sprite = SpriteAgarrado;
 		}
-		if ((bool)MaterialAgarrado)
+		if (MaterialAgarrado)
 		{
 			spriteRenderer.sharedMaterial = MaterialAgarrado;
 		}
@@ -374,12 +374,12 @@ public class Pelota : MonoBehaviour
 			}
 			Portador.ataqueDesactivado += estadoTengoBocha;
 		}
-		if ((bool)partSys)
+		if (partSys)
 		{
 			partSysEmisor.rateOverTimeMultiplier = emisorOverTime;
 			partSysEmisor.rateOverDistanceMultiplier = 0f;
 		}
-		if ((bool)rigid)
+		if (rigid)
 		{
 			rigid.simulated = false;
 		}
@@ -387,7 +387,7 @@ public class Pelota : MonoBehaviour
 
 	private void AlRecibirAtaque(Ataque at)
 	{
-		if (enabled && !Portador && (bool)at.ShadowBrawler)
+		if (enabled && !Portador && at.ShadowBrawler)
 		{
 			Agarrar(at.ShadowBrawler);
 		}
@@ -408,7 +408,7 @@ public class Pelota : MonoBehaviour
 		if (enabled && SeAgarraTocando && !Portador)
 		{
 			ShadowBrawler component = collider.GetComponent<ShadowBrawler>();
-			if ((bool)component)
+			if (component)
 			{
 				Agarrar(component);
 			}

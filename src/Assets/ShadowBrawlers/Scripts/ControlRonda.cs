@@ -126,7 +126,7 @@ public abstract class ControlRonda : MonoBehaviour
                 centroActual.AlRecibirAtaque.AddListener(AlAtacarCapsula);
         }
 
-        if (capsula && (bool)ConfiguracionShadowBrawlers.VfxPowerUpFlash)
+        if (capsula && ConfiguracionShadowBrawlers.VfxPowerUpFlash)
         {
             var vfx = Instanciador.Instantiate(ConfiguracionShadowBrawlers.VfxPowerUpFlash, capsula.transform.position, ConfiguracionShadowBrawlers.VfxPowerUpFlash.transform.rotation);
             vfx.transform.localScale *= 2f;
@@ -304,7 +304,7 @@ public abstract class ControlRonda : MonoBehaviour
             AlInstanciarCampana.Invoke();
             centroActual.AlRecibirAtaque.AddListener(AlAtacarCampana);
         }
-        if (centroActual && (bool)ConfiguracionShadowBrawlers.VfxPowerUpFlash)
+        if (centroActual && ConfiguracionShadowBrawlers.VfxPowerUpFlash)
         {
             var vfx = Instanciador.Instantiate(ConfiguracionShadowBrawlers.VfxPowerUpFlash, centroActual.transform.position, ConfiguracionShadowBrawlers.VfxPowerUpFlash.transform.rotation);
             vfx.transform.localScale *= 2f;

@@ -238,7 +238,7 @@ public class Item : MonoBehaviour
     public void AgarrarArma(ShadowBrawler sb)
     {
         var armaActual = sb.Arma;
-        if (!Arma.Id.Equals((bool)sb.Arma ? sb.Arma.Id : string.Empty))
+        if (!Arma.Id.Equals(sb.Arma ? sb.Arma.Id : string.Empty))
         {
             sb.Equipar(Arma, false);
 
