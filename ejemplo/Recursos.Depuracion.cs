@@ -1,5 +1,5 @@
 // The developer tools: DebugerMaster among the boot objects with its collider overlay (ShowMeColliderQA, a prefab
-// it puts under the main camera), and the prototype level's own tools: DeubgerPlatformer (the target frame rate),
+// it puts under the main camera), and the prototype level's own tools: DebugerPlatformer (the target frame rate),
 // PrenderApagarAlgo (F7 turns the collision test box off and on) and PrenderApagarGlow (Q: the post-processing
 // profile's bloom and vignette; F1 the title; Escape held a second quits).
 using UnityEngine;
@@ -27,7 +27,7 @@ public static partial class Recursos
 	public static void HerramientasDelPrototipo(GameObject cajaDePrueba)
 	{
 		var go = new GameObject("Depuracion");
-		go.AddComponent<DeubgerPlatformer>().frameRate = 60;
+		go.AddComponent<DebugerPlatformer>().frameRate = 60;
 		go.AddComponent<PrenderApagarAlgo>().quien = cajaDePrueba;
 		go.AddComponent<PrenderApagarGlow>().Efectos = PerfilPostprocesado;
 	}

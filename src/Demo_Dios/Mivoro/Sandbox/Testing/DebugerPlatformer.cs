@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class DeubgerPlatformer : MonoBehaviour
+public class DebugerPlatformer : MonoBehaviour
 {
     Dictionary<ShadowBrawler, float> registroSalto = new Dictionary<ShadowBrawler, float>();
     Dictionary<ShadowBrawler, int> registroSaltoFCount = new Dictionary<ShadowBrawler, int>();
