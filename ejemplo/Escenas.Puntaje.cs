@@ -43,8 +43,7 @@ public static partial class Escenas
 			Recursos.Hijo(arena, "PosicionInicial").AddComponent<PosicionInicial>().transform.position = new Vector3(x, -2f, 0f);
 		arena.SetActive(false);
 		menu.animacionDueloIntro = Recursos.Hijo(go, "DueloIntro").AddComponent<PlayableDirector>();
-		menu.animacionDueloIntro.duration = 1.5;
-		EngineHost.PistaDeActivacion(menu.animacionDueloIntro, arena);
+		EngineHost.PistaDeActivacion(menu.animacionDueloIntro, 1.5, arena);
 		menu.posRayoWinDuelo = Recursos.Hijo(go, "RayoDuelo").transform;
 		menu.posRayoWinDuelo.position = new Vector3(0f, 2f, 0f);
 

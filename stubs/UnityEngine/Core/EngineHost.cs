@@ -99,9 +99,10 @@ namespace UnityEngine
         // An animation event: when a state playing the clip passes that time, the method is called on its object.
         public static void EventoDeAnimacion(AnimationClip clip, float tiempo, string funcion) { clip.eventos.Add((tiempo, funcion)); }
 
-        // The objects a timeline's activation track turns on when the director plays it (left on after it stops).
-        public static void PistaDeActivacion(Playables.PlayableDirector director, params GameObject[] objetos)
+        // A timeline of the given length whose activation track turns the objects on when the director plays it (left on after it stops).
+        public static void PistaDeActivacion(Playables.PlayableDirector director, double duracion, params GameObject[] objetos)
         {
+            director.duracion = duracion;
             director.activaciones = objetos;
         }
 

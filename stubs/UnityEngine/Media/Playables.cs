@@ -1,8 +1,8 @@
 // Stand-in for Unity's Playables: a graph holds outputs and clip playables; each playable has a time and,
 // once given a duration, is done when its time reaches it; a graph is done when every playable its outputs
-// play is done. An Animator's graph advances with the Animator. PlayableDirector plays a timeline of a
-// given duration: its time advances each frame while playing and holds at the end; the objects the host bound
-// to its activation track (EngineHost.PistaDeActivacion) turn on when it plays.
+// play is done. An Animator's graph advances with the Animator. PlayableDirector plays a timeline whose length
+// and activation track the host gives (EngineHost.PistaDeActivacion): its time advances each frame while playing
+// and holds at the end; the objects on its activation track turn on when it plays.
 using System.Collections.Generic;
 
 namespace UnityEngine.Playables
@@ -118,12 +118,12 @@ namespace UnityEngine.Playables
 
     public class PlayableDirector : Behaviour
     {
-        [SerializeField] private double duracion;
+        [SerializeField] internal double duracion;
         [SerializeField] internal GameObject[] activaciones = new GameObject[0];
         private double tiempo;
         private bool reproduciendo;
 
-        public double duration { get { return duracion; } set { duracion = value; } }
+        public double duration { get { return duracion; } }
         public double time { get { return tiempo; } set { tiempo = value; } }
 
         public void Play()
